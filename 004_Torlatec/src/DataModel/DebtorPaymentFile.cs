@@ -1,0 +1,124 @@
+using System;
+using Torlatec.Common;
+
+namespace Torlatec.DataModel
+{
+    /// <summary>
+    /// The DebtorPaymentFile defines all formats for doing payment. At the moment only direct debit is supported.
+    /// The format is normally define by bank
+    /// </summary>
+    [Serializable]
+    public class DebtorPaymentFile : TorlatecChildEntity
+    {
+        public int _CompanyId;
+        private int _RowId;
+        public string _Format;
+        public string _CredDirectDebitId;
+        public string _Filename;
+        public string _StatusInfo;
+        public string _FileId;
+        private byte _Flags;
+        public DateTime _Created;
+        public DateTime _Processed;
+        public byte[] _Data;
+
+        public bool MasterIsSet() { return Streaming.HasValue(_Format); }
+        public Type GetMaster() { return typeof(DebtorPaymentFormat); }
+        /// <summary>
+        /// Attaching to a format takes its company and format, and resets the row id to 0 so the
+        /// file is treated as a new row.
+        /// </summary>
+        public void SetMaster(TorlatecBaseEntity MasterEntity) { _CompanyId = MasterEntity.CompanyId; var m = MasterEntity as DebtorPaymentFormat; if (m != null) { _Format = m._Format; _RowId = 0; } }
+
+        #region Properties
+        /// <summary> 1 bit - File status is OK</summary>
+        public bool _IsOk { get { return (_Flags & 1) != 0; } set { _Flags = (byte)((_Flags & ~1) | (value ? 1 : 0)); } }
+
+        /// <summary> 2 bit - File status has Error</summary>
+        public bool _HasError { get { return (_Flags & 2) != 0; } set { _Flags = (byte)((_Flags & ~2) | (value ? 2 : 0)); } }
+
+        /// <summary> 1-2 bit - No File status,Error or OK</summary>
+        public DebtorPaymentStatus _Status { get { return (DebtorPaymentStatus)(_Flags & 3); } set { _Flags = (byte)((_Flags & ~3) | ((int)value & 3)); } }
+
+        /// <summary> 3 bit - Set to Output file</summary>
+        public bool _Output          { get { return (_Flags & 4) != 0; } set { _Flags = (byte)((_Flags & ~4) | (value ? 4 : 0)); } }
+        #endregion
+
+        public Type BaseEntityType() { return typeof(DebtorPaymentFile); }
+
+        /// <summary> 
+        /// This method is for backward compatibility
+        /// </summary>
+        public int Version(int ClientAPIVersion) { return 1; }
+
+        public int ClassId() { return 217; }
+
+        /// <summary>
+        /// Rows with a nonzero row id on either side compare by row id only; two rows with id 0 are
+        /// equal only when they are the same instance.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var readRow = obj as DebtorPaymentFile;
+            if (readRow != null)
+            {
+                if (readRow._RowId != 0 || _RowId != 0)
+                    return _RowId == readRow._RowId;
+            }
+            return this == (object)readRow;
+        }
+        public override int GetHashCode()
+        {
+            return _RowId;
+        }
+
+        /// <summary>
+        /// Fields are written in a fixed order with no mask or version switch; loadFields must read
+        /// them back in exactly this order.
+        /// </summary>
+        public void saveFields(CustomWriter w, int SaveVersion)
+        {
+            StreamingManager.writeNum((long)_RowId, w);
+            w.write(_Flags);
+            Streaming.writeString(_CredDirectDebitId, w);
+            Streaming.writeString(_FileId, w);
+            Streaming.writeString(_Filename, w);
+            Streaming.writeString(_StatusInfo, w);
+            Streaming.writeSmallDateTime(_Created, w);
+            Streaming.writeSmallDateTime(_Processed, w);
+
+            var Format = _Format;
+            Streaming.writeString(Format, w);
+
+            var Data = _Data;
+            Streaming.writeBytes(Data, w);
+        }
+
+        public void loadFields(CustomReader r, int SavedWithVersion)
+        {
+            // Only layout 1 exists for this record; anything else stops loading through
+            // VersionException.
+            if (SavedWithVersion != 1)  
+                VersionException.Exit(this, SavedWithVersion);
+
+            _CompanyId = r.CompanyId;
+            _RowId = (int)r.readNum();
+            _Flags = r.readByte();
+            // The numbers passed to readString are the expected maximum lengths of each text
+            // column.
+            _CredDirectDebitId = r.readString(25);
+            _FileId = r.readString(25);
+            _Filename = r.readString(250);
+            _StatusInfo = r.readString(1000);
+            _Created = Streaming.readSmallDateTimeNull(r);
+            _Processed = Streaming.readSmallDateTimeNull(r);
+            _Format = Streaming.ReadKeyStr(r, typeof(DebtorPaymentFormat));
+            _Data = Streaming.readBytes(r);
+        }
+
+        /// <summary>
+        /// assign respectively CompanyId if not 0. This method is generated by T4 template
+        /// </summary>
+        public int CompanyId { get => _CompanyId; set { if (_CompanyId == 0) _CompanyId = value; } }
+    }
+}
