@@ -91,11 +91,10 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
                 temp = temp.Substring(temp.IndexOf("-") + 1) + "_" + name;
             }
 
-            // The fallback to the bare name only runs when the lookup throws. If the prefixed key
-            // is simply missing, null is returned.
+            // The bare name is the fallback when the prefixed key is missing or the lookup throws.
             try
             {
-                return Resources.ResourceManager.GetString(temp);
+                return Resources.ResourceManager.GetString(temp) ?? Resources.ResourceManager.GetString(name);
             }
             catch
             {
@@ -456,7 +455,7 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
             try
             {
                 // Empty entries, as from "a;;b" or a trailing ";", are skipped further down.
-                string[] pathArray = dirPath.Split(';');
+                string[] pathArray = dirPath.Split(';').Select(x => x.Trim()).ToArray();
                 bool isok;
 
 
@@ -469,7 +468,6 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
                 {
                     if (!String.IsNullOrEmpty(actstring))
                     {
-                        actstring.Trim(); 
                         isok = true;
 
                         DocumentFolder folderToCreate = new DocumentFolder();
@@ -553,9 +551,9 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
         }
 
         /// <summary>
-        /// Returns "" on success, otherwise a localized message. When overwriting is allowed, only
-        /// files directly in the root folder are matched; anything else is created and may
-        /// conflict.
+        /// Returns "" on success, otherwise a localized message. When overwriting is allowed, a
+        /// file with the same path anywhere in the tree is updated; otherwise the file is created
+        /// and may conflict.
         /// </summary>
         public string UploadDocumentStream(string agencyId, string businessIdentityCode, string path, byte[] data, bool overwriteExisting)
         {
@@ -581,7 +579,8 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
                 {
                     DocumentFolder rootFolder = cdr.Get();
 
-                    foreach (Document item in rootFolder.children)
+                    foreach (Document item in Lists.FindRecursive<Document>(rootFolder.children,
+                        x => x is DocumentFolder folder ? folder.children : new List<Document>()))
                     {
                         if (item is DocumentFile && item.path.Substring(4).Equals(df.path))
                         {
