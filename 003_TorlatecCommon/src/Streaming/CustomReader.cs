@@ -37,8 +37,6 @@ namespace Torlatec.Common
         BinaryReader binReader;
 
         public CustomReader() { }
-        public CustomReader(int size) : base(size) { }
-        public CustomReader(byte[] buf) : base(buf) { }
 
         /// <summary>
         /// A BinaryReader over the same position, for the BinaryReader forms of the encodings.

@@ -15,8 +15,6 @@ namespace Torlatec.Common
         BinaryWriter binWriter;
 
         public CustomWriter() { }
-        public CustomWriter(int size) : base(size) { }
-        public CustomWriter(byte[] buf) : base(buf) { }
 
         /// <summary>
         /// A BinaryWriter on the same position, for the BinaryWriter forms of the encodings.
@@ -35,6 +33,12 @@ namespace Torlatec.Common
         }
 
         #region fields
+        /// <summary>
+        /// A byte array of a record: its length, then the bytes, as readBytes reads it.
+        /// Unistream.write appends the bytes bare.
+        /// </summary>
+        public new void write(byte[] val) { writeBytes(val); }
+
         public void writeShortId(short val) { writeNum(val); }
         public void writeDouble(double val) { write(val); }
 

@@ -14,8 +14,6 @@ namespace Torlatec.Common
     public class StreamingManager : CustomWriter
     {
         public StreamingManager() { }
-        public StreamingManager(int size) : base(size) { }
-        public StreamingManager(byte[] buf) : base(buf) { }
 
         public CustomWriter WriteStream { get { return this; } }
         public CustomReader ReadStream { get { return this; } }
@@ -98,12 +96,11 @@ namespace Torlatec.Common
         }
 
         /// <summary>
-        /// True when the value has more than two decimals, so it cannot be sent as money.
+        /// True when the value is not a whole number, so it cannot be sent as an integer.
         /// </summary>
         public static bool HasDecimals(double val)
         {
-            var cents = val * 100d;
-            return Math.Abs(cents - Math.Round(cents)) > 1e-7;
+            return Math.Truncate(val) != val;
         }
 
         /// <summary>

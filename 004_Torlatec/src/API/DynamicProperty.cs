@@ -11,12 +11,8 @@ using Torlatec.Common;
 using Torlatec.Common.Utility;
 using Torlatec.DataModel;
 using Torlatec.API.Service;
-using Torlatec.Common.DataModel;
 using Torlatec.Common.User;
 using Torlatec.API.Plugin;
-#if !SILVERLIGHT
-using Torlatec.Server.ServerPlugin;
-#endif
 using Torlatec.Script;
 using System.IO;
 
@@ -131,7 +127,7 @@ namespace Torlatec.API
     public abstract class Decompress
     {
         static Decompress Manager;
-        public abstract void DeCompressStream(System.IO.Stream outStream, System.IO.Stream inStream);
+        public abstract void DeCompressStream(global::System.IO.Stream outStream, global::System.IO.Stream inStream);
 
         public static bool Implemented { get { return Manager != null; } }
         protected Decompress()

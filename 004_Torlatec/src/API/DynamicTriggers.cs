@@ -12,12 +12,8 @@ using Torlatec.Common;
 using Torlatec.Common.Utility;
 using Torlatec.DataModel;
 using Torlatec.API.Service;
-using Torlatec.Common.DataModel;
 using Torlatec.Common.User;
 using Torlatec.API.Plugin;
-#if !SILVERLIGHT
-using Torlatec.Server.ServerPlugin;
-#endif
 using Torlatec.Script;
 
 namespace Torlatec.API

@@ -6,7 +6,7 @@ using Torlatec.Common;
 using Torlatec.ClientTools.DataModel;
 using Torlatec.Common.Utility;
 using Torlatec.API.System;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 using Torlatec.Common.User;
 using Torlatec.ClientTools;
 using Torlatec.API.Service;
@@ -743,7 +743,7 @@ namespace Torlatec.DataModel
             var origUpdateOnQuery = api.UpdateCacheOnQuery;
             api.UpdateCacheOnQuery = false;
 
-            var task = api.Query<TorlatecBaseEntity>(ObjectType, null);
+            var task = api.Query<TorlatecBaseEntity>(ObjectType, null, null);
             api.UpdateCacheOnQuery = origUpdateOnQuery;
             task.ContinueWith(t =>
             {
@@ -1331,7 +1331,7 @@ namespace Torlatec.DataModel
             {
                 var origUpdateOnQuery = qapi.UpdateCacheOnQuery;
                 qapi.UpdateCacheOnQuery = false;
-                var result = qapi.QuerySync<TorlatecBaseEntity>((TorlatecBaseEntity)rec, null);
+                var result = qapi.QuerySync<TorlatecBaseEntity>((TorlatecBaseEntity)rec, null, null);
                 qapi.UpdateCacheOnQuery = origUpdateOnQuery;
                 if (result != null)
                 {
@@ -2623,7 +2623,8 @@ namespace Torlatec.DataModel
                 // Binary search with max inclusive and the loop ending at min == max. The
                 // remaining candidate is compared after the loop. With one field the loop does not
                 // run and only that check applies.
-                for (int min = 0, max = flds.Length - 1; min < max; )
+                int max = flds.Length - 1;
+                for (int min = 0; min < max; )
                 {
                     var index = ((max - min) >> 1) + min;
                     var fld2 = flds[index];

@@ -5,7 +5,7 @@ using Torlatec.DataModel;
 using Torlatec.Common.Utility;
 using Torlatec.Common;
 using Torlatec.ClientTools.DataModel;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 
 namespace Torlatec.DataModel
 {
@@ -14,7 +14,7 @@ namespace Torlatec.DataModel
     /// binary layout, versions 4 to 7.
     /// </summary>
     [Serializable]
-    public class Contact : TorlatecChildEntity, ITableFieldData, ObjectWithUserDefinedFields
+    public class Contact : TorlatecChildEntity, IdKey, ITableFieldData, ObjectWithUserDefinedFields
     {
         /// <summary>
         /// Bit 0 marks notes and bit 1 marks documents; saved only from version 6.

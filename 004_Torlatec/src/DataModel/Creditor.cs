@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 
 namespace Torlatec.DataModel
 {
-    public class Creditor : DCAccount
+    public class Creditor : DCAccount, Torlatec.Common.IdKey
     {
         public const int CLASSID = 51;
         /// <summary>

@@ -2,7 +2,7 @@ using System;
 
 namespace Torlatec.DataModel
 {
-    public class CreditorGroup : DCGroup
+    public class CreditorGroup : DCGroup, Torlatec.Common.IdKey
     {
         /// <summary>
         /// Type code 2 marks a creditor group; ClassId maps it to 55 and loadFields to creditor

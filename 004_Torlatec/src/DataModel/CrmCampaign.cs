@@ -4,10 +4,10 @@ using System.Xml.Serialization;
 using Torlatec.API.System;
 using Torlatec.Common;
 using Torlatec.Common.User;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 using Torlatec.ClientTools.DataModel;
 using Torlatec.ClientTools;
-using Torlatec.ClientTools.Localization;
+using static Torlatec.ClientTools.Localization;
 
 namespace Torlatec.DataModel
 {

@@ -4,7 +4,7 @@ using Torlatec.DataModel;
 using Torlatec.ClientTools.DataModel;
 using Torlatec.ClientTools;
 using Torlatec.Common.User;
-using Torlatec.ClientTools.Localization;
+using static Torlatec.ClientTools.Localization;
 
 namespace Torlatec.DataModel
 {

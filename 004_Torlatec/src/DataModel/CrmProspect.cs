@@ -6,7 +6,7 @@ namespace Torlatec.DataModel
 {
     #region Class CrmProspect
 
-    public class CrmProspect : TorlatecBaseEntity, TorlatecStreamableEntity, ITableFieldData, IRowId, Torlatec.Script.parser.ObjectWithUserDefinedFields
+    public class CrmProspect : TorlatecBaseEntity, TorlatecStreamableEntity, ITableFieldData, IdKey, IRowId, Torlatec.Script.parser.ObjectWithUserDefinedFields
     {
         // class and database constants
         public DateTime _UpdatedAt;

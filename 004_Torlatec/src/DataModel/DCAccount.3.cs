@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 using Torlatec.ClientTools.DataModel;
 using Torlatec.Common;
 using Torlatec.Script;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 using Torlatec.API.GeneralLedger;
 using Torlatec.API.Service;
 using Torlatec.Common.Attributes;

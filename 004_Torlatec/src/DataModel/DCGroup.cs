@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Torlatec.Common;
 using Torlatec.ClientTools.DataModel;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 
 namespace Torlatec.DataModel
 {

@@ -3,7 +3,7 @@ using Torlatec.ClientTools.DataModel;
 using Torlatec.Common.Utility;
 using Torlatec.ClientTools.Util;
 using Newtonsoft.Json;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 using System;
 using System.Collections.Generic;
 using Torlatec.API.DebtorCreditor;

@@ -327,6 +327,13 @@ namespace Torlatec.DataModel
         public bool _DeliveryIsInvoiceAddress { get { return (_Flags & 32) != 0; } set { _Flags = (byte)((_Flags & ~32) | (value ? 32 : 0)); } }
         public bool _DeliveryDateConfirmed { get { return (_Flags & 64) != 0; } set { _Flags = (byte)((_Flags & ~64) | (value ? 64 : 0)); } }
 
+        // Masks that DCInvoice shares with the order: the same bits as above, and the two
+        // send-error bits above the low byte of the invoice flags, next to ONFLAG's.
+        public const int PricesInclVatFlag = 4;
+        public const int DeliveryInvoiceAdd = 32;
+        public const int Error_Email = 512;
+        public const int Error_Oio = 1024;
+
         public OrderType Ordertype { get { return (OrderType)__DCType(); } }
 
         /// <summary>
@@ -955,7 +962,7 @@ namespace Torlatec.DataModel
             _RowId = (int)r.readNum();
             // String fields and custom-field bytes are read against the cached record with the
             // same company and row id. When none is cached, they are read against this object.
-            var basedOn = (DCOrder?)Company.GetRecordFromCache(_CompanyId, this.BaseEntityType(), _RowId) ?? this;
+            var basedOn = (DCOrder?)Company.GetRecordFromCache(_CompanyId, ((TorlatecBaseEntity)this).BaseEntityType(), _RowId) ?? this;
             // These fields are set only inside a mask-bit branch that has no else. They are reset
             // here first, so a reused object does not keep a value from its last load.
             AttachmentFlags = 0;

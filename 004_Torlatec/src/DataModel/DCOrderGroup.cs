@@ -6,8 +6,7 @@ using Torlatec.Common;
 using Torlatec.ClientTools.DataModel;
 using Torlatec.ClientTools;
 using Torlatec.Common.Utility;
-using TorlatecClient.Utilities;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 
 namespace Torlatec.DataModel
 {

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Linq;
 using Torlatec.Common;
 using Torlatec.ClientTools;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 using Torlatec.ClientTools.DataModel;
 
 

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 
 namespace Torlatec.DataModel
 {
-    public class Debtor : DCAccount
+    public class Debtor : DCAccount, Torlatec.Common.IdKey
     {
         public const int CLASSID = 50;
         /// <summary>

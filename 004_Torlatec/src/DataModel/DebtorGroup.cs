@@ -2,7 +2,7 @@ using System;
 
 namespace Torlatec.DataModel
 {
-    public class DebtorGroup : DCGroup
+    public class DebtorGroup : DCGroup, Torlatec.Common.IdKey
     {
         /// <summary>
         /// Type code 1 marks a debtor group; ClassId maps it to 54.

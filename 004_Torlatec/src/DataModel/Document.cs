@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Torlatec.Common;
 using Torlatec.Common.Utility;
 using Torlatec.ClientTools.DataModel;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 using Streaming = Torlatec.Common.StreamingManager;
 
 namespace Torlatec.DataModel
@@ -590,7 +590,7 @@ namespace Torlatec.DataModel
                 _OffsetAccountList = null;
             // Outside versions 9 to 14 nothing was written for the size, so it is reset to zero.
             if (SavedWithVersion >= 9 && SavedWithVersion <= 14)
-                _SizeKB = Streaming.readShortId(r);
+                _SizeKB = StreamingManager.readShortId(r);
             else
                 _SizeKB = 0;
             if ((flags & (1L << 26)) != 0)
@@ -885,7 +885,7 @@ namespace Torlatec.DataModel
 
         public GLOffsetAccountLine[] GetOffsetAccount(Type type)
         {
-            return _OffsetAccountList == null ? null : (GLOffsetAccountLine[])Streaming.ToArray(type, _OffsetAccountList, 88, _CompanyId);
+            return _OffsetAccountList == null ? null : (GLOffsetAccountLine[])StreamingManager.ToArray(type, _OffsetAccountList, 88, _CompanyId);
         }
         /// <summary>
         /// A null sequence clears the stored offset accounts; otherwise they are streamed into a

@@ -879,7 +879,7 @@ namespace Torlatec.DataModel
             // A raw filter string is applied only when it is shorter than 500 characters; longer
             // ones are ignored.
             if (filter != null && filter.Length < 500)
-                query = DynamicQueryable.Where(query, filter, ReadFromCache);
+                query = System.Linq.Dynamic.Core.DynamicQueryableExtensions.Where(query, filter, ReadFromCache);
 
             // Sorting is applied only to database queries, never to cached reads.
             if (OrderBy != null && !ReadFromCache)

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 using System.Collections.Generic;
 using Torlatec.Common;
 using Torlatec.Common.Utility;

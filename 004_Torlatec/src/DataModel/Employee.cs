@@ -116,7 +116,7 @@ namespace Torlatec.DataModel
 
                 // This is an open-ended range filter on Date, from _TMApproveDate onward,
                 // formatted with the short date pattern of the current culture.
-                var param = new Torlatec.Common.PropValuePair[] { Torlatec.Common.PropValuePair.GenereteWhereElements(nameof(Torlatec.DataModel.TMJournalLine.Date),
+                var param = new Torlatec.Common.PropValuePair[] { Torlatec.Common.PropValuePair.GenereteWhereElements(nameof(Torlatec.ClientTools.DataModel.TMJournalLineClient.Date),
                     typeof(System.DateTime), string.Format("{0:d}..", _TMApproveDate)) };
                 var task = qapi.Query<Torlatec.ClientTools.DataModel.TMJournalLineClient>(this, param);
                 task.ContinueWith((t) =>

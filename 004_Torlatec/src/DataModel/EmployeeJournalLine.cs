@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 using Torlatec.Common;
 using Torlatec.Common.Utility;
 

@@ -4,7 +4,7 @@ namespace Torlatec.DataModel
   using System;
   using System.Collections.Generic;
   using Torlatec.ClientTools.DataModel;
-  using Torlatec.Script.parser;
+  using static Torlatec.Script.parser;
 
   public class GLAccount : ITableFieldData, TorlatecBaseEntity, TorlatecStreamableEntity, IdKey, IRowId, IdKeyName
   {

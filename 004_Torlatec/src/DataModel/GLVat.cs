@@ -5,7 +5,7 @@ using Torlatec.Common.Utility;
 using Torlatec.ClientTools;
 using Torlatec.ClientTools.DataModel;
 using System.Collections.Generic;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 
 namespace Torlatec.DataModel
 {

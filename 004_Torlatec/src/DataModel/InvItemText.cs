@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Torlatec.Common;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 using Torlatec.ClientTools.DataModel;
 
 namespace Torlatec.DataModel

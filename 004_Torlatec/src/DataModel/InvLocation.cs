@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Torlatec.Common;
 using Torlatec.ClientTools.DataModel;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 using Torlatec.Common.Utility;
 
 namespace Torlatec.DataModel

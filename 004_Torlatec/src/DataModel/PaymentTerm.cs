@@ -244,7 +244,7 @@ namespace Torlatec.DataModel
             Streaming.writeMoney(_Pct2, w);
             Streaming.writeMoney(_FirstPartPct, w);
             Streaming.writeMoney(_RemainingPartPct, w);
-            Streaming.writeMaxVal(_CashDiscountDays, 250, w);
+            Streaming.writeMaxVal(_CashDiscountDays, (byte)250, w);
             Streaming.writeMoney(_CashDiscountPct, w);
             // The writer's company is taken over here, so user-field definitions are looked up for
             // the company being saved.

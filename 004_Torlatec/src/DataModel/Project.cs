@@ -320,15 +320,15 @@ namespace Torlatec.DataModel
                 presence |= (long)256;
             if (_Description != null)
                 presence |= (long)512;
-            if (Torlatec.ClientTools.Util.Streaming.HasValue(_StartDate))
+            if (Streaming.HasValue(_StartDate))
                 presence |= (long)1024;
-            if (Torlatec.ClientTools.Util.Streaming.HasValue(_EndDate))
+            if (Streaming.HasValue(_EndDate))
                 presence |= (long)2048;
             if (_Currency != 0)
                 presence |= (long)4096;
             if (_WorkCountry != 0)
                 presence |= (long)16384;
-            if (Torlatec.ClientTools.Util.Streaming.HasValue(_EndDiscountPct))
+            if (Streaming.HasValue(_EndDiscountPct))
                 presence |= (long)8192;
             if (_MasterProject != null)
                 presence |= (long)32768;
@@ -362,11 +362,11 @@ namespace Torlatec.DataModel
             {
                 if (_PrType != null)
                     presence |= (long)268435456;
-                if (Torlatec.ClientTools.Util.Streaming.HasValue(_FixedPrice))
+                if (Streaming.HasValue(_FixedPrice))
                     presence |= (long)536870912;
                 if (_Installation != null)
                     presence |= (long)1073741824;
-                if (Torlatec.ClientTools.Util.Streaming.HasValue(_Completion))
+                if (Streaming.HasValue(_Completion))
                     presence |= (long)2147483648;
                 if (_Requisition != null)
                     presence |= (long)17179869184;
@@ -383,7 +383,7 @@ namespace Torlatec.DataModel
                         presence |= (long)17179869184;
                     if (_RootProject != null)
                         presence |= (long)34359738368;
-                    if (Torlatec.ClientTools.Util.Streaming.HasValue(_SalesPrice))
+                    if (Streaming.HasValue(_SalesPrice))
                         presence |= (long)68719476736;
                 }
             }
@@ -437,11 +437,11 @@ namespace Torlatec.DataModel
             }
             if ((presence & ((long)1024)) != 0)
             {
-                Torlatec.ClientTools.Util.Streaming.writeSmallDate(_StartDate, w);
+                Streaming.writeSmallDate(_StartDate, w);
             }
             if ((presence & ((long)2048)) != 0)
             {
-                Torlatec.ClientTools.Util.Streaming.writeSmallDate(_EndDate, w);
+                Streaming.writeSmallDate(_EndDate, w);
             }
             if ((presence & 17179869184L) != 0)
             {
@@ -452,7 +452,7 @@ namespace Torlatec.DataModel
             w.writeByte(_Flags);
             if ((presence & 536870912) != 0)
             {
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_FixedPrice, w);
+                Streaming.writeMoney(_FixedPrice, w);
             }
             if ((presence & 134217728) != 0)
                 w.writeByte(AttachmentFlags);
@@ -464,47 +464,47 @@ namespace Torlatec.DataModel
             w.writeByte((byte)_Phase);
             if ((presence & ((long)8192)) != 0)
             {
-                Torlatec.ClientTools.Util.Streaming.writeMoneyNotNull(_EndDiscountPct, w);
+                Streaming.writeMoneyNotNull(_EndDiscountPct, w);
             }
             if ((presence & 2147483648) != 0)
             {
-                Torlatec.ClientTools.Util.Streaming.writeMoneyNotNull(_Completion, w);
+                Streaming.writeMoneyNotNull(_Completion, w);
             }
             if ((presence & 68719476736) != 0)
             {
-                Torlatec.ClientTools.Util.Streaming.writeMoneyNotNull(_SalesPrice, w);
+                Streaming.writeMoneyNotNull(_SalesPrice, w);
             }
             if ((presence & 4294967296L) != 0)
             {
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_Revenue, w);
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_MaterialsSales, w);
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_ExternalWorkSales, w);
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_LabourSales, w);
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_ExpensesSales, w);
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_MiscellaneousSales, w);
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_OtherSales, w);
+                Streaming.writeMoney(_Revenue, w);
+                Streaming.writeMoney(_MaterialsSales, w);
+                Streaming.writeMoney(_ExternalWorkSales, w);
+                Streaming.writeMoney(_LabourSales, w);
+                Streaming.writeMoney(_ExpensesSales, w);
+                Streaming.writeMoney(_MiscellaneousSales, w);
+                Streaming.writeMoney(_OtherSales, w);
                 // The number of totals in the sales block grows with the format. Version 7 appends
                 // _OnAccountSales and version 8 also appends _AdjustmentSales. Older formats end
                 // after _OtherSales.
                 if (SaveVersion >= 8)
                 {
-                    Torlatec.ClientTools.Util.Streaming.writeMoney(_OnAccountSales, w);
-                    Torlatec.ClientTools.Util.Streaming.writeMoney(_AdjustmentSales, w);
+                    Streaming.writeMoney(_OnAccountSales, w);
+                    Streaming.writeMoney(_AdjustmentSales, w);
                 }
                 else if (SaveVersion >= 7)
-                    Torlatec.ClientTools.Util.Streaming.writeMoney(_OnAccountSales, w);
+                    Streaming.writeMoney(_OnAccountSales, w);
             }
             if ((presence & 8589934592L) != 0)
             {
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_MaterialsCost, w);
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_ExternalWorkCost, w);
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_LabourCost, w);
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_ExpensesCost, w);
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_MiscellaneousCost, w);
-                Torlatec.ClientTools.Util.Streaming.writeMoney(_OtherCost, w);
+                Streaming.writeMoney(_MaterialsCost, w);
+                Streaming.writeMoney(_ExternalWorkCost, w);
+                Streaming.writeMoney(_LabourCost, w);
+                Streaming.writeMoney(_ExpensesCost, w);
+                Streaming.writeMoney(_MiscellaneousCost, w);
+                Streaming.writeMoney(_OtherCost, w);
                 if (SaveVersion >= 8)
                 {
-                    Torlatec.ClientTools.Util.Streaming.writeMoney(_AdjustmentCost, w);
+                    Streaming.writeMoney(_AdjustmentCost, w);
                 }
             }
             if ((presence & ((long)16384)) != 0)
@@ -593,7 +593,7 @@ namespace Torlatec.DataModel
                     w.writeByte(0); // mark there is no userdata
             }
             else
-                Torlatec.ClientTools.Util.Streaming.writeBytes(_CustomFields, w);
+                Streaming.writeBytes(_CustomFields, w);
             #endregion
         }
 
@@ -627,57 +627,57 @@ namespace Torlatec.DataModel
             // instead of keeping an older value.
             _StartDate = DateTime.MinValue;
             _EndDate = DateTime.MinValue;
-            _Number = Torlatec.ClientTools.Util.Streaming.readString(r,Org._Number, 40);
+            _Number = Streaming.readString(r,Org._Number, 40);
             // The presence mask must be read back in exactly the order saveFields wrote the
             // fields. Each bit tells whether the matching optional value follows in the stream, so
             // reading a field out of turn shifts every value after it.
             long presence = r.readNum();
-            if ((presence & 1) != 0) { this._Name = Torlatec.ClientTools.Util.Streaming.readString(r, Org._Name, 60); } else { this._Name = null; }
-            if ((presence & 2) != 0) { this._YourRef = Torlatec.ClientTools.Util.Streaming.readString(r, Org._YourRef, 60); } else { this._YourRef = null; }
-            if ((presence & 17179869184) != 0) { this._OurRef = Torlatec.ClientTools.Util.Streaming.readString(r, Org._OurRef, 30); } else { this._OurRef = null; }
-            if ((presence & 4) != 0) { this._Email = Torlatec.ClientTools.Util.Streaming.readString(r, Org._Email, 60); } else { this._Email = null; }
-            if ((presence & 8) != 0) { this._Mobil = Torlatec.ClientTools.Util.Streaming.readString(r, Org._Mobil, 20); } else { this._Mobil = null; }
-            if ((presence & 16) != 0) { this._WorkAddress1 = Torlatec.ClientTools.Util.Streaming.readString(r, Org._WorkAddress1, 40); } else { this._WorkAddress1 = null; }
-            if ((presence & 32) != 0) { this._WorkAddress2 = Torlatec.ClientTools.Util.Streaming.readString(r, Org._WorkAddress2, 40); } else { this._WorkAddress2 = null; }
-            if ((presence & 64) != 0) { this._WorkAddress3 = Torlatec.ClientTools.Util.Streaming.readString(r, Org._WorkAddress3, 40); } else { this._WorkAddress3 = null; }
-            if ((presence & 128) != 0) { this._ZipCode = Torlatec.ClientTools.Util.Streaming.readString(r, Org._ZipCode, 12); } else { this._ZipCode = null; }
-            if ((presence & 256) != 0) { this._City = Torlatec.ClientTools.Util.Streaming.readString(r, Org._City, 30); } else { this._City = null; }
-            if ((presence & 512) != 0) { this._Description = Torlatec.ClientTools.Util.Streaming.readString(r, Org._Description, 500); } else { this._Description = null; }
-            if ((presence & 1024) != 0) { this._StartDate = Torlatec.ClientTools.Util.Streaming.readSmallDate(r); } 
-            if ((presence & 2048) != 0) { this._EndDate = Torlatec.ClientTools.Util.Streaming.readSmallDate(r); } 
-            if ((presence & 17179869184) != 0) { this._Requisition = Torlatec.ClientTools.Util.Streaming.readString(r, Org._Requisition, 30); } else { this._Requisition = null; }
+            if ((presence & 1) != 0) { this._Name = Streaming.readString(r, Org._Name, 60); } else { this._Name = null; }
+            if ((presence & 2) != 0) { this._YourRef = Streaming.readString(r, Org._YourRef, 60); } else { this._YourRef = null; }
+            if ((presence & 17179869184) != 0) { this._OurRef = Streaming.readString(r, Org._OurRef, 30); } else { this._OurRef = null; }
+            if ((presence & 4) != 0) { this._Email = Streaming.readString(r, Org._Email, 60); } else { this._Email = null; }
+            if ((presence & 8) != 0) { this._Mobil = Streaming.readString(r, Org._Mobil, 20); } else { this._Mobil = null; }
+            if ((presence & 16) != 0) { this._WorkAddress1 = Streaming.readString(r, Org._WorkAddress1, 40); } else { this._WorkAddress1 = null; }
+            if ((presence & 32) != 0) { this._WorkAddress2 = Streaming.readString(r, Org._WorkAddress2, 40); } else { this._WorkAddress2 = null; }
+            if ((presence & 64) != 0) { this._WorkAddress3 = Streaming.readString(r, Org._WorkAddress3, 40); } else { this._WorkAddress3 = null; }
+            if ((presence & 128) != 0) { this._ZipCode = Streaming.readString(r, Org._ZipCode, 12); } else { this._ZipCode = null; }
+            if ((presence & 256) != 0) { this._City = Streaming.readString(r, Org._City, 30); } else { this._City = null; }
+            if ((presence & 512) != 0) { this._Description = Streaming.readString(r, Org._Description, 500); } else { this._Description = null; }
+            if ((presence & 1024) != 0) { this._StartDate = Streaming.readSmallDate(r); } 
+            if ((presence & 2048) != 0) { this._EndDate = Streaming.readSmallDate(r); } 
+            if ((presence & 17179869184) != 0) { this._Requisition = Streaming.readString(r, Org._Requisition, 30); } else { this._Requisition = null; }
             // _Flags and _Phase are always present in the stream, with no presence bit, so they
             // are read unconditionally at this position.
             this._Flags = r.readByte();
-            if ((presence & 536870912) != 0) { this._FixedPrice = Torlatec.ClientTools.Util.Streaming.readMoney(r); } else { this._FixedPrice = 0.0; }
+            if ((presence & 536870912) != 0) { this._FixedPrice = Streaming.readMoney(r); } else { this._FixedPrice = 0.0; }
             if ((presence & 134217728) != 0) { this.AttachmentFlags = r.readByte(); } else { this.AttachmentFlags = 0; }
             if ((presence & 4096) != 0) { this._Currency = (Torlatec.Common.Currencies)r.readByte(); } else { this._Currency = 0; }
             this._Phase = (Torlatec.DataModel.ProjectPhase)r.readByte(); 
-            if ((presence & 8192) != 0) { this._EndDiscountPct = Torlatec.ClientTools.Util.Streaming.readMoney(r); } else { this._EndDiscountPct = 0.0; }
-            if ((presence & 2147483648) != 0) { this._Completion = Torlatec.ClientTools.Util.Streaming.readMoney(r); } else { this._Completion = 0.0; }
-            if ((presence & 68719476736) != 0) { this._SalesPrice = Torlatec.ClientTools.Util.Streaming.readMoney(r); } else { this._SalesPrice = 0.0; }
+            if ((presence & 8192) != 0) { this._EndDiscountPct = Streaming.readMoney(r); } else { this._EndDiscountPct = 0.0; }
+            if ((presence & 2147483648) != 0) { this._Completion = Streaming.readMoney(r); } else { this._Completion = 0.0; }
+            if ((presence & 68719476736) != 0) { this._SalesPrice = Streaming.readMoney(r); } else { this._SalesPrice = 0.0; }
             // Within the sales block the field count depends on the saved version. Version 8 adds
             // two trailing values, version 7 adds one, and older versions stop after _OtherSales.
             // This must match the SaveVersion branches in saveFields.
             if ((presence & 4294967296) != 0)
             {
-                this._Revenue = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                this._MaterialsSales = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                this._ExternalWorkSales = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                this._LabourSales = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                this._ExpensesSales = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                this._MiscellaneousSales = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                this._OtherSales = Torlatec.ClientTools.Util.Streaming.readMoney(r);
+                this._Revenue = Streaming.readMoney(r);
+                this._MaterialsSales = Streaming.readMoney(r);
+                this._ExternalWorkSales = Streaming.readMoney(r);
+                this._LabourSales = Streaming.readMoney(r);
+                this._ExpensesSales = Streaming.readMoney(r);
+                this._MiscellaneousSales = Streaming.readMoney(r);
+                this._OtherSales = Streaming.readMoney(r);
                 // _OnAccountSales and _AdjustmentSales keep their current values when an older
                 // stream leaves them out of the block. They are only zeroed when the whole block
                 // is absent.
                 if (SavedWithVersion >= 8)
                 {
-                    this._OnAccountSales = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                    this._AdjustmentSales = Torlatec.ClientTools.Util.Streaming.readMoney(r);
+                    this._OnAccountSales = Streaming.readMoney(r);
+                    this._AdjustmentSales = Streaming.readMoney(r);
                 }
                 else if (SavedWithVersion >= 7)
-                    this._OnAccountSales = Torlatec.ClientTools.Util.Streaming.readMoney(r);
+                    this._OnAccountSales = Streaming.readMoney(r);
             }
             else
             {
@@ -693,15 +693,15 @@ namespace Torlatec.DataModel
             }
             if ((presence & 8589934592) != 0)
             {
-                this._MaterialsCost = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                this._ExternalWorkCost = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                this._LabourCost = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                this._ExpensesCost = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                this._MiscellaneousCost = Torlatec.ClientTools.Util.Streaming.readMoney(r);
-                this._OtherCost = Torlatec.ClientTools.Util.Streaming.readMoney(r);
+                this._MaterialsCost = Streaming.readMoney(r);
+                this._ExternalWorkCost = Streaming.readMoney(r);
+                this._LabourCost = Streaming.readMoney(r);
+                this._ExpensesCost = Streaming.readMoney(r);
+                this._MiscellaneousCost = Streaming.readMoney(r);
+                this._OtherCost = Streaming.readMoney(r);
                 if (SavedWithVersion >= 8)
                 {
-                    this._AdjustmentCost = Torlatec.ClientTools.Util.Streaming.readMoney(r);
+                    this._AdjustmentCost = Streaming.readMoney(r);
                 }
             }
             else
@@ -715,30 +715,30 @@ namespace Torlatec.DataModel
                 this._AdjustmentCost = 0;
             }
             if ((presence & 16384) != 0) { this._WorkCountry = (Torlatec.Common.CountryCode)r.readByte(); } else { this._WorkCountry = 0; }
-            if ((presence & 32768) != 0) { this._MasterProject = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(Project)); } else { this._MasterProject = null; }
+            if ((presence & 32768) != 0) { this._MasterProject = Streaming.ReadKeyStr(r, typeof(Project)); } else { this._MasterProject = null; }
             // The account key has no presence bit and is always read. This matches the
             // unconditional w.write(_DCAccount) in saveFields.
-            this._DCAccount = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(Debtor));
-            if ((presence & 65536) != 0) { this._Group = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(ProjectGroup)); } else { this._Group = null; }
-            if ((presence & 131072) != 0) { this._PrStandard = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(PrStandard)); } else { this._PrStandard = null; }
-            if ((presence & 262144) != 0) { this._Vat = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(GLVat)); } else { this._Vat = null; }
-            if ((presence & 524288) != 0) { this._PersonInCharge = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(Employee)); } else { this._PersonInCharge = null; }
-            if ((presence & 1048576) != 0) { this._Purchaser = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(Employee)); } else { this._Purchaser = null; }
-            if ((presence & 2097152) != 0) { this._Payment = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(PaymentTerm)); } else { this._Payment = null; }
-            if ((presence & 4194304) != 0) { this._Dim1 = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(GLDimType1)); } else { this._Dim1 = null; }
-            if ((presence & 8388608) != 0) { this._Dim2 = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(GLDimType2)); } else { this._Dim2 = null; }
-            if ((presence & 16777216) != 0) { this._Dim3 = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(GLDimType3)); } else { this._Dim3 = null; }
-            if ((presence & 33554432) != 0) { this._Dim4 = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(GLDimType4)); } else { this._Dim4 = null; }
-            if ((presence & 67108864) != 0) { this._Dim5 = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(GLDimType5)); } else { this._Dim5 = null; }
-            if ((presence & 268435456) != 0) { this._PrType = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(PrType)); } else { this._PrType = null; }
-            if ((presence & 1073741824) != 0) { this._Installation = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(WorkInstallation)); } else { this._Installation = null; }
-            if ((presence & 34359738368) != 0) { this._RootProject = Torlatec.ClientTools.Util.Streaming.ReadKeyStr(r, typeof(Project)); } else { this._RootProject = null; }
+            this._DCAccount = Streaming.ReadKeyStr(r, typeof(Debtor));
+            if ((presence & 65536) != 0) { this._Group = Streaming.ReadKeyStr(r, typeof(ProjectGroup)); } else { this._Group = null; }
+            if ((presence & 131072) != 0) { this._PrStandard = Streaming.ReadKeyStr(r, typeof(PrStandard)); } else { this._PrStandard = null; }
+            if ((presence & 262144) != 0) { this._Vat = Streaming.ReadKeyStr(r, typeof(GLVat)); } else { this._Vat = null; }
+            if ((presence & 524288) != 0) { this._PersonInCharge = Streaming.ReadKeyStr(r, typeof(Employee)); } else { this._PersonInCharge = null; }
+            if ((presence & 1048576) != 0) { this._Purchaser = Streaming.ReadKeyStr(r, typeof(Employee)); } else { this._Purchaser = null; }
+            if ((presence & 2097152) != 0) { this._Payment = Streaming.ReadKeyStr(r, typeof(PaymentTerm)); } else { this._Payment = null; }
+            if ((presence & 4194304) != 0) { this._Dim1 = Streaming.ReadKeyStr(r, typeof(GLDimType1)); } else { this._Dim1 = null; }
+            if ((presence & 8388608) != 0) { this._Dim2 = Streaming.ReadKeyStr(r, typeof(GLDimType2)); } else { this._Dim2 = null; }
+            if ((presence & 16777216) != 0) { this._Dim3 = Streaming.ReadKeyStr(r, typeof(GLDimType3)); } else { this._Dim3 = null; }
+            if ((presence & 33554432) != 0) { this._Dim4 = Streaming.ReadKeyStr(r, typeof(GLDimType4)); } else { this._Dim4 = null; }
+            if ((presence & 67108864) != 0) { this._Dim5 = Streaming.ReadKeyStr(r, typeof(GLDimType5)); } else { this._Dim5 = null; }
+            if ((presence & 268435456) != 0) { this._PrType = Streaming.ReadKeyStr(r, typeof(PrType)); } else { this._PrType = null; }
+            if ((presence & 1073741824) != 0) { this._Installation = Streaming.ReadKeyStr(r, typeof(WorkInstallation)); } else { this._Installation = null; }
+            if ((presence & 34359738368) != 0) { this._RootProject = Streaming.ReadKeyStr(r, typeof(Project)); } else { this._RootProject = null; }
             bool userFieldInRow;
             // readBytes reports whether the row carried its own user-field data. The unpacked
             // userFields of the cached instance are reused only when the row has that data and the
             // reader is not for internal use. In every other case they are cleared, so UserField
             // unpacks them again from _CustomFields.
-            this._CustomFields = Torlatec.ClientTools.Util.Streaming.readBytes(Org._CustomFields, r, out userFieldInRow);
+            this._CustomFields = Streaming.readBytes(Org._CustomFields, r, out userFieldInRow);
             if (!r.InternalUse & userFieldInRow) userFields = Org.userFields;
             else userFields = null;
             // This runs last so the cached instance's categories and tasks are kept once all

@@ -45,17 +45,17 @@ namespace Torlatec.DataModel
         short _Modules;
         byte _Flags;
 
-        public override bool MasterIsSet()
+        public bool MasterIsSet()
         {
             return true;
         }
 
-        public override Type GetMaster()
+        public Type GetMaster()
         {
             return typeof(Partner);
         }
 
-        public override void SetMaster(TorlatecBaseEntity MasterEntity)
+        public void SetMaster(TorlatecBaseEntity MasterEntity)
         {
             var p = MasterEntity as Partner;
             if (p != null)
@@ -85,7 +85,7 @@ namespace Torlatec.DataModel
             get { return (AttachmentFlags & 2) != 0; }
             set { AttachmentFlags = (byte)((AttachmentFlags & ~2) | (value ? 2 : 0)); }
         }
-        public override Type BaseEntityType() { return typeof(PartnerProspect); }
+        public Type BaseEntityType() { return typeof(PartnerProspect); }
         public override bool Equals(object obj)
         {
             var o = obj as PartnerProspect;
@@ -158,10 +158,10 @@ namespace Torlatec.DataModel
             set { _Modules = (short)((_Modules & ~128) | (value ? 128 : 0)); }
         }
 
-        public override int ClassId() { return CLASSID; }
-        public override int Version(int ClientAPIVersion) { return 1; }
+        public int ClassId() { return CLASSID; }
+        public int Version(int ClientAPIVersion) { return 1; }
 
-        protected override void saveFields(CustomWriter w, int SaveVersion)
+        public void saveFields(CustomWriter w, int SaveVersion)
         {
             int fieldFlags = 0;
             if (_Address1 != null) fieldFlags |= 2;
@@ -235,7 +235,7 @@ namespace Torlatec.DataModel
             if ((fieldFlags & 134217728) != 0) w.writeNum(_Sid);
         }
 
-        protected override void loadFields(CustomReader r, int SavedWithVersion)
+        public void loadFields(CustomReader r, int SavedWithVersion)
         {
             if (SavedWithVersion != 1)
                 VersionException.Exit(this, SavedWithVersion);
@@ -309,17 +309,17 @@ namespace Torlatec.DataModel
         public string _Text;
         public double _Amount;
 
-        public override bool MasterIsSet()
+        public bool MasterIsSet()
         {
             return _PPRowId != 0;
         }
 
-        public override Type GetMaster()
+        public Type GetMaster()
         {
             return typeof(PartnerProspect);
         }
 
-        public override void SetMaster(TorlatecBaseEntity MasterEntity)
+        public void SetMaster(TorlatecBaseEntity MasterEntity)
         {
             var o = (MasterEntity as PartnerProspect);
             if (o != null)
@@ -338,11 +338,11 @@ namespace Torlatec.DataModel
         }
         public override int GetHashCode() { return this._RowId; }
 
-        public override Type BaseEntityType() { return typeof(PartnerProspectFollowUp); }
-        public override int Version(int ClientAPIVersion) { return 1; }
-        public override int ClassId() { return CLASSID; }
+        public Type BaseEntityType() { return typeof(PartnerProspectFollowUp); }
+        public int Version(int ClientAPIVersion) { return 1; }
+        public int ClassId() { return CLASSID; }
 
-        protected override void saveFields(CustomWriter w, int SaveVersion)
+        public void saveFields(CustomWriter w, int SaveVersion)
         {
             StreamingManager.writeNum(_PPRowId, w);
             StreamingManager.writeNum(_RowId, w);
@@ -358,7 +358,7 @@ namespace Torlatec.DataModel
             Streaming.writeString(_UserName, w);
         }
 
-        protected override void loadFields(CustomReader r, int SavedWithVersion)
+        public void loadFields(CustomReader r, int SavedWithVersion)
         {
             if (SavedWithVersion != 1)
                 VersionException.Exit(this, SavedWithVersion);

@@ -1,6 +1,6 @@
 using System;
 using Torlatec.Common;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 using Torlatec.Common.Utility;
 
 namespace Torlatec.DataModel

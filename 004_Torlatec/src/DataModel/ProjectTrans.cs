@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Torlatec.Common;
-using Torlatec.Common.Schema;
 using Torlatec.Common.User;
 using Torlatec.API.Service;
 using Torlatec.DataModel;
 using Torlatec.ClientTools.DataModel;
 using System.ComponentModel.DataAnnotations;
 using Torlatec.ClientTools.Util;
-using TorlatecClient.Utilities;
 using Torlatec.API.Project;
-using Torlatec.Common.Enums;
 using Torlatec.ClientTools;
 namespace Torlatec.DataModel
 {

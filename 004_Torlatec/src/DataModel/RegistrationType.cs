@@ -6,6 +6,8 @@ namespace Torlatec.DataModel
     public enum RegistrationType
     {
         Hours,
-        Mileage
+        Mileage,
+        // Time postings are the hours registrations.
+        TimePosting = Hours
     }
 }

@@ -170,13 +170,13 @@ namespace Torlatec.DataModel
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static bool HasValue(string val) { return !string.IsNullOrEmpty(val); }
+        public static bool HasValue(this string val) { return !string.IsNullOrEmpty(val); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static bool HasValue(Guid? val) { return val != null; }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static bool HasValue(Guid val) { return val != Guid.Empty; }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static bool HasValue(DateTime val) { return val != DateTime.MinValue; }
+        public static bool HasValue(this DateTime val) { return val != DateTime.MinValue; }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static bool HasValue(DateTime? val) { return (val != null); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -806,7 +806,7 @@ namespace Torlatec.DataModel
 			// The package byte comes before the amount. loadFields reads them in the same order,
 			// so moving either line breaks every later field.
 			if ((flags & 0x40) != 0) w.write((byte)_Package);
-			if ((flags & 0x20) != 0) StreamingManager.writeNum(_Amount, w);
+			if ((flags & 0x20) != 0) StreamingManager.writeMoney(_Amount, w);
 			// The line number is written for every line, whatever the flags say.
 			StreamingManager.writeShortId(_LineNumber, w);
 			if ((flags & 0x80) != 0)
@@ -869,7 +869,7 @@ namespace Torlatec.DataModel
 			else if (parentRecord != null)
 				_Package = parentRecord._Package;
 			if ((flags & 0x20) != 0)
-				_Amount = r.readNum();
+				_Amount = StreamingManager.readMoney(r);
 			else
 				_Amount = parentRecord._Amount;
 			_LineNumber = StreamingManager.readShortId(r);

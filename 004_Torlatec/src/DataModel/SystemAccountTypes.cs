@@ -21,7 +21,14 @@ namespace Torlatec.DataModel
         WithholdingBuy,
         SalesTaxOffset,
         ExpenseFixedAssets,
-        ErrorAccount
+        ErrorAccount,
+        VatToPay,
+        VatToReceive,
+        VatDue,
+        RoundingExpense,
+        RoundingReceive,
+        RoundingPurchase,
+        ForReconciliation
     }
 
 }

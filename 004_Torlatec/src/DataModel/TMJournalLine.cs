@@ -1,6 +1,7 @@
 using Torlatec.Common;
 using Torlatec.Common.Utility;
 using System;
+using System.ComponentModel.DataAnnotations;
 using Torlatec.Common.Attributes;
 
 namespace Torlatec.DataModel

@@ -1,9 +1,10 @@
 using Torlatec.ClientTools.DataModel;
 using Torlatec.Common;
 using Torlatec.Common.Utility;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 
 #nullable enable
 
@@ -19,15 +20,15 @@ namespace Torlatec.DataModel
         private const int CLASSID = 65;
         TableFieldDataRow? userFields;
         public byte[]? _Data;
-        [Key(1)]
+        [DataMember(Order = 1)]
         protected internal int _CompanyId;
-        [Key(2)]
+        [DataMember(Order = 2)]
         public int _TableId;
-        [Key(3)]
+        [DataMember(Order = 3)]
         public int _TableRowId;
-        [Key(4)]
+        [DataMember(Order = 4)]
         public int _RowId;
-        [Key(5)]
+        [DataMember(Order = 5)]
         public int _Uid;
         [NoSqlManagement]
         [NotMapped(false)]

@@ -2,7 +2,7 @@ using System;
 using Torlatec.Common;
 using Torlatec.API.Service;
 using Torlatec.ClientTools.DataModel;
-using Torlatec.Script.parser;
+using static Torlatec.Script.parser;
 
 namespace Torlatec.DataModel
 {

@@ -1,6 +1,7 @@
 using Torlatec.Common;
 using Torlatec.Common.Utility;
 using System;
+using System.Runtime.Serialization;
 
 #nullable enable
 
@@ -16,11 +17,11 @@ namespace Torlatec.DataModel
         public const int CLASS_ID = 2;
 
         int _CompanyId;
-        [Key(1)]
+        [DataMember(Order = 1)]
         public int CompanyId { get { return _CompanyId; } set { if (_CompanyId == 0) _CompanyId = value; } }
-        [Key(2)]
+        [DataMember(Order = 2)]
         int _Uid;
-        [Key(3)]
+        [DataMember(Order = 3)]
         [NoSqlManagement]
         [NotMapped(false)]
         public int Uid
@@ -28,7 +29,7 @@ namespace Torlatec.DataModel
             get { return _Uid; }
             internal set { _Uid = value; }
         }
-        [Key(4)]
+        [DataMember(Order = 4)]
         int _Pid;
         [NoSqlManagement]
         [NotMapped(false)]
@@ -114,10 +115,10 @@ namespace Torlatec.DataModel
         [NotMapped(false)]
         public int _DefaultCompany;
         
-        [Key(16)] 
+        [DataMember(Order = 16)] 
         public int _Belongs2Pid;
 
-        [Key(17)]
+        [DataMember(Order = 17)]
         public int _CreatedBy;
 
         public void SetMaster(TorlatecBaseEntity MasterEntity)

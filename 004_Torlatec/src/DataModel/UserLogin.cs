@@ -100,7 +100,7 @@ namespace Torlatec.DataModel
             else
                 _Origin = right._Origin;
             if ((flag & 8) != 0)
-                _Mode = (User.LoginType)r.readByte();
+                _Mode = (Torlatec.Common.User.LoginType)r.readByte();
             else
                 _Mode = right._Mode;
             if ((flag & 16) != 0)

@@ -9,7 +9,7 @@ namespace Torlatec.DataModel
     /// that absent values cost no bytes.
     /// </summary>
     [Serializable]
-    public class WorkInstallation : ITableFieldData
+    public class WorkInstallation : ITableFieldData, IdKey
     {
         public const int CLASSID = 180;
         TableFieldDataRow userFields;
@@ -454,20 +454,20 @@ namespace Torlatec.DataModel
         }
 
         public int UserFieldTableId() { return CLASSID; }
-        public Torlatec.Common.TableField[] UserFieldDef() { return TableFieldDataRow.GetFieldDef(_CompanyId, CLASSID); }
+        public TableField[] UserFieldDef() { return TableFieldDataRow.GetFieldDef(_CompanyId, CLASSID); }
         public int GetUserFieldIndex(string Name)
         {
-            return Torlatec.Common.TableField.GetUserFieldIndex(this._CompanyId, CLASSID, Name);
+            return TableField.GetUserFieldIndex(this._CompanyId, CLASSID, Name);
         }
 
         public object GetUserField(string Name)
         {
-            return Torlatec.Common.TableField.GetUserField(this._CompanyId, CLASSID, this.UserField, Name);
+            return TableField.GetUserField(this._CompanyId, CLASSID, this.UserField, Name);
         }
 
         public bool SetUserField(string Name, object value)
         {
-            return Torlatec.Common.TableField.SetUserField(this._CompanyId, CLASSID, this.UserField, Name, value);
+            return TableField.SetUserField(this._CompanyId, CLASSID, this.UserField, Name, value);
         }
 
         public void SetUserFieldIdx(int index, object value)

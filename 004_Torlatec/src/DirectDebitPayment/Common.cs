@@ -6,21 +6,16 @@ using System.Text;
 using Torlatec.API.DebtorCreditor;
 using Torlatec.API.GeneralLedger;
 using Torlatec.API.System;
-using Torlatec.Client.Pages;
 using Torlatec.ClientTools;
 using Torlatec.ClientTools.DataModel;
-using Torlatec.ClientTools.Page;
 using Torlatec.Common;
 using Torlatec.Common.Utility;
 using Torlatec.DataModel;
 using Torlatec.DirectDebitPayment;
-using TorlatecClient.Pages.CustomerPayment;
 using System.Windows;
-using Torlatec.Client.Tools;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Controls;
-using TorlatecClient.Controls.Dialogs;
 using Torlatec.DirectDebitPayment.NETS;
 using Torlatec.DirectDebitPayment.SEPA;
 using Torlatec.DirectDebitPayment.Iceland_Claims.Spar;
@@ -32,6 +27,7 @@ using Torlatec.DirectDebitPayment.NETS.BS;
 using Torlatec.DirectDebitPayment.Iceland_Claims.Islandsbanki;
 using Torlatec.DirectDebitPayment.Iceland_Claims.Arion;
 using Torlatec.DirectDebitPayment.Iceland_Claims.Landsbanki;
+using Localization = Torlatec.ClientTools.Localization;
 
 
 namespace Torlatec.DirectDebitPayment
@@ -248,7 +244,7 @@ namespace Torlatec.DirectDebitPayment
 
         /// <summary>
         /// Makes sure every debtor in the batch has a usable mandate before a payment file is
-        /// built. This applies only to the Betalingsservice export with the CORE scheme; every
+        /// built. This applies only to the Betalingsservice export of the Total type; every
         /// other format returns at once without changes.
         /// </summary>
         public static async Task CreateMandates(CrudAPI capi, IEnumerable<DebtorTransDirectDebit> transactions, DebtorPaymentFormat debPaymFormat, SQLCache debtorCache, SQLTableCache<DebtorPaymentMandateClient> MandateCache)
@@ -260,7 +256,7 @@ namespace Torlatec.DirectDebitPayment
             // The Nets-specific fields (Type, _Format) are read through a client copy of the
             // format record, not through the record passed in.
             StreamingManager.Copy(debPaymFormat, nets);
-            if (nets.Type != DirectDebitScheme.CORE)
+            if (nets.Type != NetsBSType.Total)
                 return;
 
             var lstInsert = new List<DebtorPaymentMandate>();

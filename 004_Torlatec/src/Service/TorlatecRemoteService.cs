@@ -29,7 +29,10 @@ namespace Torlatec.Service
                 // Both send and receive time out after one minute.
                 b.ReceiveTimeout = new TimeSpan(0, 1, 0);
                 b.SendTimeout = new TimeSpan(0, 1, 0);
-                b.Elements.Add(new BinaryMessageEncodingBindingElement());
+                var enc = new BinaryMessageEncodingBindingElement();
+                // A reply is one byte array, so the array quota must allow the 200 MB messages too.
+                enc.ReaderQuotas.MaxArrayLength = 209715200;
+                b.Elements.Add(enc);
 
                 HttpTransportBindingElement h;
                 if (https)
@@ -52,6 +55,7 @@ namespace Torlatec.Service
                 b.SendTimeout = new TimeSpan(0, 1, 0);
                 b.MaxBufferSize = 209715200;
                 b.MaxReceivedMessageSize = 209715200L;
+                b.ReaderQuotas.MaxArrayLength = 209715200;
                 serviceBinding = b;
                 return b;
             }

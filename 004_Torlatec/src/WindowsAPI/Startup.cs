@@ -13,7 +13,7 @@ namespace Torlatec.WindowsAPI
 
             Common.Startup.OnLoad();
 
-            ClientTools.DataModel.ClientHelper.Init();
+            Torlatec.ClientTools.DataModel.ClientHelper.Init();
         }
         public static void OnRun()
         {

@@ -6,14 +6,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using Torlatec.API.Service;
 using Torlatec.Common;
-using Torlatec.Common.UserFiles;
 using DMCrm = Torlatec.DataModel;
 
 namespace Torlatec.API.Crm
 {
     public class CrmAPI : BaseAPI
     {
-        public CrmAPI(Session session, Company CompanyEntity) : base(session, CompanyEntity) { }
+        public CrmAPI(Session session, DMCrm.Company CompanyEntity) : base(session, CompanyEntity) { }
         public CrmAPI(BaseAPI api) : base(api) { }
 
         /// <summary>
@@ -88,7 +87,7 @@ namespace Torlatec.API.Crm
                         // is removed, so lists reflect the conversion without a reload.
                         var debcache = CompanyEntity.GetCache(typeof(DMCrm.Debtor));
                         if (debcache != null)
-                            Torlatec.API.System.CrudAPI.UpdateCache(debcache, debtor, Torlatec.Common.CacheUpdateAction.Upd);
+                            Torlatec.API.System.CrudAPI.UpdateCache(debcache, debtor, Torlatec.Common.CacheUpdateAction.Update);
                         debcache = CompanyEntity.GetCache(typeof(DMCrm.CrmProspect));
                         if (debcache != null)
                             Torlatec.API.System.CrudAPI.UpdateCache(debcache, prospect, Torlatec.Common.CacheUpdateAction.Delete);

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Torlatec.API.Service;
 using Torlatec.Common;
-using Torlatec.Common.Exceptions;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using Torlatec.Common.Utility;
 
 

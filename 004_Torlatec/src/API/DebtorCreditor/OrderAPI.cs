@@ -5,6 +5,7 @@ using System.IO;
 using Torlatec.Common;
 using Torlatec.Common.Utility;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using System.Threading.Tasks;
 
 namespace Torlatec.API.DebtorCreditor

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Torlatec.API.Service;
 using Torlatec.Common;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 
 namespace Torlatec.API.GeneralLedger
 {
@@ -316,7 +317,7 @@ namespace Torlatec.API.GeneralLedger
                 }
                 // On mismatch the writer is released before throwing, so the caller must not use
                 // it afterwards.
-                if (Math.Abs(transRemain) > NumberConvert.ToLong(100d * Bank._AllowedDifInMatch))
+                if (Math.Abs(transRemain) > Torlatec.Common.Utility.NumberConvert.ToLong(100d * Bank._AllowedDifInMatch))
                 {
                     w.Release();
                     throw new TorlatecException("Sum of settlements does not equal the same value");

@@ -5,8 +5,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Torlatec.Common;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using Torlatec.API.Service;
-using Torlatec.DataModel.Streaming;
+using static Torlatec.DataModel.Streaming;
 
 namespace Torlatec.API.GeneralLedger
 {
@@ -128,7 +129,7 @@ namespace Torlatec.API.GeneralLedger
                 var acc = Key as GLAccount;
                 if (acc != null)
                     AccType = 0;
-                else if (Key is Project)
+                else if (Key is Torlatec.DataModel.Project)
                     AccType = 3;
                 else
                 {

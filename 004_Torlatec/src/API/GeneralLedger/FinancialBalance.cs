@@ -42,6 +42,7 @@ namespace Torlatec.API.GeneralLedger
         /// </summary>
         public int Version(int ClientAPIVersion) { return ClientAPIVersion < 81 ? ClientAPIVersion < 70 ? ClientAPIVersion < 12 ? 1 : 2 : 3 : 4; }
         public int ClassId() { return 124; }
+        public Type BaseEntityType() { return typeof(FinancialBalance); }
         public void saveFields(CustomWriter w, int SaveVersion)
         {
         }

@@ -3,7 +3,8 @@ using System.Threading.Tasks;
 using Torlatec.API.Service;
 using Torlatec.Common;
 using Torlatec.DataModel;
-using Torlatec.DataModel.Streaming;
+using Streaming = Torlatec.DataModel.Streaming;
+using static Torlatec.DataModel.Streaming;
 
 namespace Torlatec.API.GeneralLedger
 {

@@ -3,7 +3,8 @@ using System.Threading.Tasks;
 using Torlatec.API.Service;
 using Torlatec.Common;
 using Torlatec.DataModel;
-using Torlatec.DataModel.Streaming;
+using Streaming = Torlatec.DataModel.Streaming;
+using static Torlatec.DataModel.Streaming;
 
 namespace Torlatec.API.GeneralLedger
 {
@@ -38,7 +39,7 @@ namespace Torlatec.API.GeneralLedger
         ///Read more
         /// <a href='Generating_Periodesum_from_excel.htm#periodesum'> Generating Periodesum from excel </a>
         ///</para>
-        public System.Threading.Tasks.Task<GLPeriodSum[]> Generate(DateTime FromDate, DateTime ToDate)
+        public global::System.Threading.Tasks.Task<GLPeriodSum[]> Generate(DateTime FromDate, DateTime ToDate)
         {
             // Both dates go out as small dates, so times of day are not sent; pass dates with the
             // time part removed.

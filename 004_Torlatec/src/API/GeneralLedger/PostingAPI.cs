@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Torlatec.API.Service;
 using Torlatec.Common;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using Torlatec.Common.Utility;
 
 namespace Torlatec.API.GeneralLedger
@@ -240,7 +241,7 @@ namespace Torlatec.API.GeneralLedger
 
           tcs.TrySetResult(PostingResult);
         }
-      }, System.Threading.Tasks.TaskContinuationOptions.None);
+      }, global::System.Threading.Tasks.TaskContinuationOptions.None);
       return tcs.Task;
     }
     /// <summary>
@@ -745,7 +746,7 @@ namespace Torlatec.API.GeneralLedger
         if (len == 0)
           len = ImportedFile.Length;
         cS.writeNum(len);
-        ImportedFile.Seek(0, System.IO.SeekOrigin.Begin);
+        ImportedFile.Seek(0, global::System.IO.SeekOrigin.Begin);
         // The length written above must match the bytes copied here, or the server reads past or
         // short of the file.
         cS.CopyFrom(ImportedFile);  // file in stream

@@ -1,6 +1,7 @@
 using System;
 using Torlatec.Common;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 
 /* Classes used for sending data to the API */
 

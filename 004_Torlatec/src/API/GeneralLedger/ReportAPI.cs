@@ -6,6 +6,7 @@ using Torlatec.API.Service;
 using Torlatec.Common;
 using Torlatec.Common.Utility;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using Torlatec.Script;
 
 namespace Torlatec.API.GeneralLedger

@@ -11,7 +11,7 @@ namespace Torlatec.API.GeneralLedger
         {
         }
 
-        static System.Guid GetStandardGLAccountGuid = new System.Guid("620c88e6-1e73-4684-9faa-12c5673ada94");
+        static global::System.Guid GetStandardGLAccountGuid = new global::System.Guid("620c88e6-1e73-4684-9faa-12c5673ada94");
         /// <summary>
         /// Never faults: on a failed call the task completes with a null array and _LastError is
         /// set to InternalError, so callers must test for null instead of catching.

@@ -1,6 +1,7 @@
 using System;
 using Torlatec.API.Service;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using Torlatec.Common;
 using System.Threading.Tasks;
 

@@ -1,5 +1,6 @@
 using Torlatec.API.Service;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using System.Threading.Tasks;
 using Torlatec.Common;
 using Torlatec.API.GeneralLedger;

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Torlatec.API.Service;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using Torlatec.Common;
 using Torlatec.API.GeneralLedger;
 using System;

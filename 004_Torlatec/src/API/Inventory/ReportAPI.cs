@@ -5,6 +5,7 @@ using System.Net.Http;
 using Torlatec.API.Service;
 using Torlatec.API.System;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 
 namespace Torlatec.API.Inventory
 {

@@ -1,6 +1,7 @@
 using System;
 using Torlatec.Common;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 
 namespace Torlatec.API.Inventory
 {
@@ -17,18 +18,18 @@ namespace Torlatec.API.Inventory
         public double _Cost;
         public double _Sales;
 
-        public override int Version(int ClientAPIVersion)
+        public int Version(int ClientAPIVersion)
         {
             return 1; // version must allways be 1 for Statistick 
         }
-        public override int ClassId()
+        public int ClassId()
         {
             return 131;
         }
-        public override void saveFields(CustomWriter w, int SaveVersion)
+        public void saveFields(CustomWriter w, int SaveVersion)
         {
         }
-        public override void loadFields(CustomReader r, int SavedWithVersion)
+        public void loadFields(CustomReader r, int SavedWithVersion)
         {
             // Only version 1 is understood; any other version throws.
             if (SavedWithVersion != 1)

@@ -3,6 +3,7 @@ using System;
 using System.Threading.Tasks;
 using Torlatec.API.Service;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 
 namespace Torlatec.API.Inventory
 {
@@ -128,7 +129,7 @@ namespace Torlatec.API.Inventory
             // Inbound movements (buy, accumulated cost, production start) subtract from the batch
             // and outbound ones add to it; any other movement type decides by the sign of Qty.
             bool Subtract;
-            switch (trans._MovementType)
+            switch ((InvMovementType)trans._MovementType)
             {
                 case InvMovementType.Buy:
                 case InvMovementType.AccumulatedCost:

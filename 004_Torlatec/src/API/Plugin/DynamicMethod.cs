@@ -15,13 +15,10 @@ using Torlatec.API.Project;
 using Torlatec.API.Service;
 using Torlatec.API.System;
 using Torlatec.Common;
-using Torlatec.Common.UserFiles;
 using Torlatec.Common.Utility;
 using Torlatec.DataModel;
 #if !SILVERLIGHT
-using Torlatec.Scripting;
 using System.ServiceModel.Activation;
-using Torlatec.Server.ServerPlugin;
 #endif
 
 namespace Torlatec.API.Plugin

@@ -9,13 +9,13 @@ namespace Torlatec.API.Plugin
 {
     public class EventTriggerCompile
     {
-        static System.Collections.Generic.Dictionary<long, Assembly> assemblyCache;
+        static global::System.Collections.Generic.Dictionary<long, Assembly> assemblyCache;
         private static Assembly checkCache(string source)
         {
             // The lazy creation runs outside any lock, so two first callers can each create a
             // dictionary and one of them is lost.
             if (assemblyCache == null)
-                assemblyCache = new System.Collections.Generic.Dictionary<long, Assembly>();
+                assemblyCache = new global::System.Collections.Generic.Dictionary<long, Assembly>();
 
             // The key packs the source length into the high 32 bits and adds the string hash, so
             // sources of different lengths only collide through the hash. Two different sources
@@ -235,7 +235,7 @@ namespace Torlatec.API.Plugin
             return ErrorCodes.Succeeded;
         }
 
-        public override void Record_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        public override void Record_PropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
         {
         }
 

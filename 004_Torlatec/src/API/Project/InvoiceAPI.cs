@@ -5,6 +5,7 @@ using Torlatec.Common;
 using System.Threading.Tasks;
 using Torlatec.API.DebtorCreditor;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 
 namespace Torlatec.API.Project
 {

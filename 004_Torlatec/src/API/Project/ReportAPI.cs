@@ -3,6 +3,7 @@ using System;
 using System.Threading.Tasks;
 using Torlatec.API.Service;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 
 namespace Torlatec.API.Project
 {

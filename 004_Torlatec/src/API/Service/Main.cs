@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Torlatec.Common;
 using Torlatec.Common.Utility;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using Torlatec.Service;
 using Torlatec.WindowsAPI;
 
@@ -81,7 +82,7 @@ namespace Torlatec.API.Service {
         /// <summary>
         /// Relies on the APITarget value being a valid index into servers (0..4).
         /// </summary>
-        public string Server { get { return servers[(int)target]; } }
+        public string Server { get { return Environment.GetEnvironmentVariable("TORLATEC_SERVER") ?? servers[(int)target]; } }
         static string[] servers = new string[5] { "203.0.113.10", "erp.melleza.com", "erp.torlatec.com", "localhost:53413", "localhost:4040" };
 
         TorlatecConnection(string IP, bool Xamarin, bool InternalCall, HttpProtocol prot)
@@ -90,7 +91,7 @@ namespace Torlatec.API.Service {
             // before any session or service setup.
             if (Torlatec.Common.APIVersion.GetVersion() != Torlatec.Version.APIVersion.GetVersion())
                 throw new TorlatecException("Torlatec.Common.DLL does not have the same version as API. Please take both DLL's that was shipped");
-            Startup.OnLoad();
+            Torlatec.WindowsAPI.Startup.OnLoad();
             Session.Init();
             Torlatec.API.Service.IdObject.Init();
             // An empty address skips creating the remote service. ServiceConnection then stays
@@ -113,7 +114,7 @@ namespace Torlatec.API.Service {
         }
 
         public TorlatecConnection(APITarget target, bool Xamarin, HttpProtocol Protocol)
-            : this(servers[(int)target], Xamarin, target == APITarget.Internal, Protocol)
+            : this(Environment.GetEnvironmentVariable("TORLATEC_SERVER") ?? servers[(int)target], Xamarin, target == APITarget.Internal, Protocol)
         {
             this.target = target;
             // This is a static flag, so constructing any connection through a target turns it on

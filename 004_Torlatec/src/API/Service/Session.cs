@@ -1,21 +1,21 @@
 namespace Torlatec.API.Service;
 
-using System;
-using System.Collections;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
-using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Threading;
-using System.Threading.Tasks;
+using global::System;
+using global::System.Collections;
+using global::System.Collections.Concurrent;
+using global::System.Collections.Generic;
+using global::System.Linq;
+using global::System.Net.Http;
+using global::System.Net.Http.Headers;
+using global::System.Threading;
+using global::System.Threading.Tasks;
 using Torlatec.ClientTools;
 using Torlatec.ClientTools.DataModel;
-using Torlatec.ClientTools.Tools;
 using Torlatec.Common;
 using Torlatec.Common.User;
 using Torlatec.Common.Utility;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using Torlatec.Service;
 
 public delegate void NotificationHandler(Torlatec.Common.User.UserNotificationType Notification);
@@ -1193,7 +1193,7 @@ public class Session
                     return;
                 lastExMessage = ExceptionMessage;
                 lastExStackTrace = ExceptionStackTrace;
-                var st = new System.Diagnostics.StackTrace(ex, true);
+                var st = new global::System.Diagnostics.StackTrace(ex, true);
                 var fr = st.GetFrame(0);
                 if (fr != null)
                 {

@@ -54,7 +54,7 @@ namespace Torlatec.API.System
         /// </summary>
         /// <param name="SearchValue">SearchValue is a known mail or id of the user</param>
         /// <param name="DefaultRights">The rights as bit-field defined in Company Permissions</param>
-        public Task<ErrorCodes> GiveNewUserAccess(string SearchValue, User.CompanyPermissions DefaultRights)
+        public Task<ErrorCodes> GiveNewUserAccess(string SearchValue, Torlatec.Common.User.CompanyPermissions DefaultRights)
         {
             var writer = InitCall(new Guid("6D3C0C09-55CA-4220-8AC0-F49BA010C29B"));
             writer.write(SearchValue);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Torlatec.ClientTools.DataModel;
 using Torlatec.Common;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using Torlatec.API.Service;
 using System.Threading.Tasks;
 

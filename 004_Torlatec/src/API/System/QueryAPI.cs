@@ -350,11 +350,11 @@ namespace Torlatec.API.System
                     if (p == null)
                         continue;
                     if (ar == null)
-                        ar = new PropValuePair[TorlatecBaseEntity.MaxDepth + 1];
+                        ar = new PropValuePair[BaseDocument.MaxDepth + 1];
 
                     // Order entries become local sort keys only when LocalSort is true; otherwise
                     // they fall through and are streamed to the server like any other entry.
-                    if (p.Nodetype == SelectType.Order)
+                    if (p.Nodetype == Torlatec.Common.SelectType.Order)
                     {
                         if (LocalSort)
                         {
@@ -364,7 +364,7 @@ namespace Torlatec.API.System
                             continue;
                         }
                     }
-                    else if (p.Nodetype <= SelectType.And)
+                    else if (p.Nodetype <= Torlatec.Common.SelectType.And)
                     {
                         var pname = p.Prop;
                         if (string.IsNullOrEmpty(pname))
@@ -408,7 +408,7 @@ namespace Torlatec.API.System
                                     var combinedList = wp.OrList.ToList();
                                     combinedList.AddRange(p.OrList);
                                     wp.OrList = combinedList;
-                                    if (combinedList.Count > TorlatecBaseEntity.MaxPropValuePairInOrList)
+                                    if (combinedList.Count > BaseDocument.MaxPropValuePairInOrList)
                                         throw new TorlatecException("Too many OR/AND in where element");
                                 }
                                 found = true;
@@ -419,26 +419,26 @@ namespace Torlatec.API.System
                             continue;
                         // An entry kept on its own has its OR list length checked here, because
                         // the merge path never reaches this line.
-                        if (p.OrList != null && p.OrList.Count > TorlatecBaseEntity.MaxPropValuePairInOrList)
+                        if (p.OrList != null && p.OrList.Count > BaseDocument.MaxPropValuePairInOrList)
                             throw new TorlatecException("Too many OR/AND in where element");
                     }
                     // Any entry that was not merged or turned into a sort key takes the next slot.
                     // Going past MaxPropValuePair throws, and this happens before the array
                     // overflows.
                     ar[count++] = p;
-                    if (count > TorlatecBaseEntity.MaxPropValuePair)
+                    if (count > BaseDocument.MaxPropValuePair)
                         throw new TorlatecException("Too many PropValuePair in query");
                     // A where string is test-parsed against a one-element array of the select type
                     // on the client, so a bad expression fails here rather than on the server.
                     // NoCheck skips this test.
-                    if (p.Nodetype == SelectType.WhereFromString && !p.NoCheck && !String.IsNullOrEmpty(p.Arg))
+                    if (p.Nodetype == Torlatec.Common.SelectType.WhereFromString && !p.NoCheck && !String.IsNullOrEmpty(p.Arg))
                     {
                         try
                         {
                             var arr = Array.CreateInstance(SelectType.GetType(), 1);
                             arr.SetValue(SelectType, 0);
                             var qab = ((Array)arr).AsQueryable();
-                            qab.Where(p.Arg, SelectType is IdKey);
+                            global::System.Linq.Dynamic.Core.DynamicQueryableExtensions.Where(qab, p.Arg, SelectType is IdKey);
                         }
                         catch (Exception ex)
                         {
@@ -468,7 +468,7 @@ namespace Torlatec.API.System
             return sorter != null && sorter.HasSorting ? sorter : null;
         }
 
-        public Task<T[]> Query<T>(T SelectType, IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere ) where T : TorlatecBaseEntity
+        public Task<T[]> Query<T>(T SelectType, IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere ) where T : class, TorlatecBaseEntity
         {
             if (!session._LoggendIn)
             {
@@ -551,31 +551,31 @@ namespace Torlatec.API.System
             return tcsT.Task;
         }
 
-        public Task<T[]> Query<T>(IEnumerable<PropValuePair> PropWhere) where T : TorlatecBaseEntity, new()
+        public Task<T[]> Query<T>(IEnumerable<PropValuePair> PropWhere) where T : class, TorlatecBaseEntity, new()
         {
             return Query<T>(new T(), null, PropWhere);
         }
 
-        public Task<T[]> Query<T>(TorlatecBaseEntity Masters) where T : TorlatecBaseEntity, new()
+        public Task<T[]> Query<T>(TorlatecBaseEntity Masters) where T : class, TorlatecBaseEntity, new()
         {
             if (Masters != null)
                 return Query<T>(new T(), new TorlatecBaseEntity[] { Masters }, null);
             return Query<T>(new T(), null, null);
         }
 
-        public Task<T[]> Query<T>(TorlatecBaseEntity Masters, IEnumerable<PropValuePair> PropWhere) where T : TorlatecBaseEntity, new()
+        public Task<T[]> Query<T>(TorlatecBaseEntity Masters, IEnumerable<PropValuePair> PropWhere) where T : class, TorlatecBaseEntity, new()
         {
             if (Masters != null)
                 return Query<T>(new T(), new TorlatecBaseEntity[] { Masters }, PropWhere);
             return Query<T>(new T(), null, PropWhere);
         }
 
-        public Task<T[]> Query<T>(IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : TorlatecBaseEntity, new()    
+        public Task<T[]> Query<T>(IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : class, TorlatecBaseEntity, new()    
         {
             return Query<T>(new T(), Masters, PropWhere);
         }
 
-        public Task<T[]> Query<T>() where T : TorlatecBaseEntity, new()
+        public Task<T[]> Query<T>() where T : class, TorlatecBaseEntity, new()
         {
             return Query<T>(new T(), null, null);
         }
@@ -637,7 +637,7 @@ namespace Torlatec.API.System
         /// This path does not check whether the session is logged in, does not sort locally and
         /// does not update the cache.
         /// </summary>
-        public Task<StreamingQueryReader<T>> QueryReader<T>(T SelectType, IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : TorlatecBaseEntity
+        public Task<StreamingQueryReader<T>> QueryReader<T>(T SelectType, IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : class, TorlatecBaseEntity
         {
             var cs = InitCall(QueryGuid);
             PackWhere(cs, SelectType, Masters, PropWhere, false, ForcePrimarySQL);
@@ -668,31 +668,31 @@ namespace Torlatec.API.System
             return tcs.Task;
         }
 
-        public Task<StreamingQueryReader<T>> QueryReader<T>(IEnumerable<PropValuePair> PropWhere) where T : TorlatecBaseEntity, new()
+        public Task<StreamingQueryReader<T>> QueryReader<T>(IEnumerable<PropValuePair> PropWhere) where T : class, TorlatecBaseEntity, new()
         {
             return QueryReader<T>(new T(), null, PropWhere);
         }
 
-        public Task<StreamingQueryReader<T>> QueryReader<T>(TorlatecBaseEntity Masters) where T : TorlatecBaseEntity, new()
+        public Task<StreamingQueryReader<T>> QueryReader<T>(TorlatecBaseEntity Masters) where T : class, TorlatecBaseEntity, new()
         {
             if (Masters != null)
                 return QueryReader<T>(new T(), new TorlatecBaseEntity[] { Masters }, null);
             return QueryReader<T>(new T(), null, null);
         }
 
-        public Task<StreamingQueryReader<T>> QueryReader<T>(TorlatecBaseEntity Masters, IEnumerable<PropValuePair> PropWhere) where T : TorlatecBaseEntity, new()
+        public Task<StreamingQueryReader<T>> QueryReader<T>(TorlatecBaseEntity Masters, IEnumerable<PropValuePair> PropWhere) where T : class, TorlatecBaseEntity, new()
         {
             if (Masters != null)
                 return QueryReader<T>(new T(), new TorlatecBaseEntity[] { Masters }, PropWhere);
             return QueryReader<T>(new T(), null, PropWhere);
         }
 
-        public Task<StreamingQueryReader<T>> QueryReader<T>(IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : TorlatecBaseEntity, new()
+        public Task<StreamingQueryReader<T>> QueryReader<T>(IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : class, TorlatecBaseEntity, new()
         {
             return QueryReader<T>(new T(), Masters, PropWhere);
         }
 
-        public Task<StreamingQueryReader<T>> QueryReader<T>() where T : TorlatecBaseEntity, new()
+        public Task<StreamingQueryReader<T>> QueryReader<T>() where T : class, TorlatecBaseEntity, new()
         {
             return QueryReader<T>(new T(), null, null);
         }
@@ -718,7 +718,7 @@ namespace Torlatec.API.System
         /// Works like the async Query but blocks. It makes no login check and has no
         /// ReturnNullOnException handling, so call failures reach the caller.
         /// </summary>
-        public T[] QuerySync<T>(T SelectType, IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : TorlatecBaseEntity
+        public T[] QuerySync<T>(T SelectType, IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : class, TorlatecBaseEntity
         {
             Type orgType = SelectType.GetType();
             bool newLoadType = false;
@@ -758,12 +758,12 @@ namespace Torlatec.API.System
             return ts;
         }
 
-        public T[] QuerySync<T>(IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : TorlatecBaseEntity, new()
+        public T[] QuerySync<T>(IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : class, TorlatecBaseEntity, new()
         {
             return QuerySync(new T(), Masters, PropWhere);
         }
 
-        public T[] QuerySync<T>() where T : TorlatecBaseEntity, new()
+        public T[] QuerySync<T>() where T : class, TorlatecBaseEntity, new()
         {
             return QuerySync(new T(), null, null);
         }
@@ -771,12 +771,12 @@ namespace Torlatec.API.System
         /// <summary>
         /// The SelectType argument is not used; a new T is queried instead, with no masters.
         /// </summary>
-        public StreamingQueryReader<T> QueryReaderSync<T>(T SelectType, IEnumerable<PropValuePair> PropWhere) where T : TorlatecBaseEntity, new()
+        public StreamingQueryReader<T> QueryReaderSync<T>(T SelectType, IEnumerable<PropValuePair> PropWhere) where T : class, TorlatecBaseEntity, new()
         {
             return QueryReaderSync<T>(new T(), null, PropWhere);
         }
 
-        public StreamingQueryReader<T> QueryReaderSync<T>(T SelectType, IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : TorlatecBaseEntity
+        public StreamingQueryReader<T> QueryReaderSync<T>(T SelectType, IEnumerable<TorlatecBaseEntity> Masters, IEnumerable<PropValuePair> PropWhere) where T : class, TorlatecBaseEntity
         {
             var cs = InitCall(QueryGuid);
             PackWhere(cs, SelectType, Masters, PropWhere, false, ForcePrimarySQL);

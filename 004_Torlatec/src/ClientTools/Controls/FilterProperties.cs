@@ -27,10 +27,10 @@ namespace Torlatec.ClientTools.Controls
 
         public void saveFields(CustomWriter w, int SaveVersion)
         {
-            DataModel.Streaming.writeString(PropertyName, w);
-            DataModel.Streaming.writeString(UserInput, w);
+            Torlatec.DataModel.Streaming.writeString(PropertyName, w);
+            Torlatec.DataModel.Streaming.writeString(UserInput, w);
             // A null type is written as an empty string.
-            DataModel.Streaming.writeString(ParameterType != null ? ParameterType.Name : string.Empty, w);
+            Torlatec.DataModel.Streaming.writeString(ParameterType != null ? ParameterType.Name : string.Empty, w);
         }
 
         public int Version(int ClientAPIVersion)

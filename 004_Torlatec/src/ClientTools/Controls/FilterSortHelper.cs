@@ -295,7 +295,7 @@ namespace Torlatec.ClientTools.Controls
             var piW = pi.Where(p => p.GetCustomAttributes(typeof(DisplayAttribute), true).Length > 0);
 
             if (hideNoSQL)
-                piW = piW.Where(p => (p.GetCustomAttributes(typeof(NoSQL), true).Length == 0));
+                piW = piW.Where(p => (p.GetCustomAttributes(typeof(NoSQLAttribute), true).Length == 0));
 
             var dispList = new List<DisplayProperties>(pi.Length);
 
@@ -354,7 +354,7 @@ namespace Torlatec.ClientTools.Controls
 
             var varProp = pi.Where(p => p.Name.StartsWith("Variant"))
                             .Where(p => (p.GetCustomAttributes(typeof(DisplayAttribute), true).Length > 0))
-                            .Where(p => (p.GetCustomAttributes(typeof(NoSQL), true).Length == 0));
+                            .Where(p => (p.GetCustomAttributes(typeof(NoSQLAttribute), true).Length == 0));
 
             // Variant properties are always filtered for NoSQL whatever hideNoSQL says; the Where
             // result is never null, so only API decides.

@@ -42,7 +42,7 @@ namespace Torlatec.ClientTools.Controls
 
         public void saveFields(CustomWriter w, int SaveVersion)
         {
-            DataModel.Streaming.writeString(PropertyName, w);
+            Torlatec.DataModel.Streaming.writeString(PropertyName, w);
             w.write(Ascending);
         }
 

@@ -1,15 +1,12 @@
-using TorlatecClient.Pages;
 using Torlatec.Common.Utility;
 using Torlatec.ClientTools;
 using Torlatec.ClientTools.Controls;
 using Torlatec.ClientTools.DataModel;
-using Torlatec.ClientTools.Page;
 using Torlatec.ClientTools.Util;
 using Torlatec.Common;
 using Torlatec.DataModel;
 using Torlatec.API.DebtorCreditor;
 using Torlatec.API.System;
-using TorlatecClient;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using Newtonsoft.Json;

@@ -279,7 +279,7 @@ namespace Torlatec.ClientTools.DataModel
         /// <summary>
         /// Looked up from CompanyId on each read and never stored on the object.
         /// </summary>
-        [Torlatec.ClientTools.Reporting]
+        [Torlatec.ClientTools.DataModel.Reporting]
         public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
     }
 
@@ -570,7 +570,7 @@ namespace Torlatec.ClientTools.DataModel
         [Newtonsoft.Json.JsonIgnore]
         public object CalculatedFields { get { return this; } }
 
-        [Torlatec.ClientTools.Reporting]
+        [Torlatec.ClientTools.DataModel.Reporting]
         public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
+using Torlatec.Common;
 using Torlatec.DataModel;
 using System.ComponentModel;
 using Torlatec.ClientTools.Util;

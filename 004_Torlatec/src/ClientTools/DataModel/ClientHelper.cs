@@ -209,7 +209,7 @@ namespace Torlatec.ClientTools.DataModel
                 return val as T;
 
             var newRec = comp.CreateUserType<T>();
-            newRec.CompanyId = CompanyId;
+            ((dynamic)newRec).CompanyId = CompanyId;
             lock (dict)
             {
                 dict.Add(TableType, newRec);

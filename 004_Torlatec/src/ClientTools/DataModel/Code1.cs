@@ -169,7 +169,7 @@ namespace Torlatec.ClientTools.DataModel
             get
             {
                 // Looked up through Global from the stored company id on every read.
-                return Global.CompanyRef(_CompanyId);
+                return Global.CompanyRef(CompanyId);
             }
         }    
     }    
@@ -302,7 +302,7 @@ namespace Torlatec.ClientTools.DataModel
         {
             get
             {
-                return Global.CompanyRef(_CompanyId);
+                return Global.CompanyRef(CompanyId);
             }
         }
     }

@@ -27,14 +27,14 @@ namespace Torlatec.ClientTools.DataModel
         /// Marked [Key] and read-only. The identity comes from RowId and cannot be changed through
         /// binding.
         /// </summary>
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.CompanyId, ResourceType = typeof(CompanyClientText)), Key]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.CompanyId), ResourceType = typeof(CompanyClientText)), Key]
         public int PrimaryKeyId { get { return RowId; } }
 
         /// <summary>
         /// CompanyName is the only [Required] field. The length limits across this class are
         /// DataAnnotations validation rules and are not enforced by the setters.
         /// </summary>
-        [StringLength(60), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.CompanyName, ResourceType = typeof(CompanyClientText)), Required]
+        [StringLength(60), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.CompanyName), ResourceType = typeof(CompanyClientText)), Required]
         public string CompanyName
         {
             get { return _Name; }
@@ -50,10 +50,10 @@ namespace Torlatec.ClientTools.DataModel
         /// BackupFrom, Accountant, TransCount, NDimensions) have no setter, so bound editors show
         /// them but cannot write them.
         /// </summary>
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.OwnerId, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.OwnerId), ResourceType = typeof(CompanyClientText))]
         public int OwnerUid { get { return _OwnerUid; } }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Country, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Country), ResourceType = typeof(CompanyClientText))]
         public CountryCode Country
         {
             get { return _CountryId; }
@@ -65,7 +65,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.DCAccountText.CountryName, ResourceType = typeof(DCAccountText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.DCAccountText.CountryName), ResourceType = typeof(DCAccountText))]
         public string CountryName
         {
             get { return UtilFunctions.CountryName(_CountryId); }
@@ -74,7 +74,7 @@ namespace Torlatec.ClientTools.DataModel
             set { _CountryId = UtilFunctions.SetCountry(value, _CountryId); NotifyPropertyChanged("CountryName"); }
         }
 
-        [AppEnum(EnumName = "Currencies", Enumtype = typeof(Currencies)), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Currency, ResourceType = typeof(CompanyClientText))]
+        [AppEnum(EnumName = "Currencies", Enumtype = typeof(Currencies)), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Currency), ResourceType = typeof(CompanyClientText))]
         public string Currency
         {
             get { return AppEnums.Currencies.ToString((int)_CurrencyId); }
@@ -91,7 +91,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [AppEnum(EnumName = "PaymentCodeOption"), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.PaymentCodeOption, ResourceType = typeof(CompanyClientText))]
+        [AppEnum(EnumName = "PaymentCodeOption"), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.PaymentCodeOption), ResourceType = typeof(CompanyClientText))]
         public string PaymentCodeOption
         {
             get { return AppEnums.PaymentCodeOption.ToString(_PaymentCodeOption); }
@@ -105,7 +105,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(40), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Address1, ResourceType = typeof(CompanyClientText))]
+        [StringLength(40), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Address1), ResourceType = typeof(CompanyClientText))]
         public string Address1
         {
             get { return _Address1; }
@@ -117,7 +117,7 @@ namespace Torlatec.ClientTools.DataModel
         }
 
 
-        [StringLength(40), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Address2, ResourceType = typeof(CompanyClientText))]
+        [StringLength(40), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Address2), ResourceType = typeof(CompanyClientText))]
         public string Address2
         {
             get { return _Address2; }
@@ -128,7 +128,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(40), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Address3, ResourceType = typeof(CompanyClientText))]
+        [StringLength(40), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Address3), ResourceType = typeof(CompanyClientText))]
         public string Address3
         {
             get { return _Address3; }
@@ -139,7 +139,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(20), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.CompanyRegNo, ResourceType = typeof(CompanyClientText))]
+        [StringLength(20), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.CompanyRegNo), ResourceType = typeof(CompanyClientText))]
         public string Id
         {
             get { return _Id; }
@@ -176,7 +176,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(30), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.BankAccount, ResourceType = typeof(CompanyClientText))]
+        [StringLength(30), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.BankAccount), ResourceType = typeof(CompanyClientText))]
         public string NationalBank
         {
             get { return _NationalBank; }
@@ -187,7 +187,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(50), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.BankName, ResourceType = typeof(CompanyClientText))]
+        [StringLength(50), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.BankName), ResourceType = typeof(CompanyClientText))]
         public string BankName
         {
             get { return _BankName; }
@@ -198,7 +198,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(10), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.BankGiro, ResourceType = typeof(CompanyClientText))]
+        [StringLength(10), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.BankGiro), ResourceType = typeof(CompanyClientText))]
         public string FIK
         {
             get { return _FIK; }
@@ -209,7 +209,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(20), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Phone, ResourceType = typeof(CompanyClientText))]
+        [StringLength(20), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Phone), ResourceType = typeof(CompanyClientText))]
         public string Phone
         {
             get { return _Phone; }
@@ -220,18 +220,18 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.ScanEmail, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.ScanEmail), ResourceType = typeof(CompanyClientText))]
         public string ScanMail { get { return ScanEmail; } }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Created, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Created), ResourceType = typeof(CompanyClientText))]
         public DateTime Created { get { return _Created; } }
 
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.LastInvoice, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.LastInvoice), ResourceType = typeof(CompanyClientText))]
         public DateTime LastInvoice { get { return _LastInvoice; } }
 
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.ResellerAccess, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.ResellerAccess), ResourceType = typeof(CompanyClientText))]
         public bool ResellerAccess
         {
             get { return _ResellerAccess; }
@@ -245,7 +245,7 @@ namespace Torlatec.ClientTools.DataModel
         /// <summary>
         /// Delete and Deleted share the same display label, CompanyClientText.Deleted.
         /// </summary>
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Deleted, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Deleted), ResourceType = typeof(CompanyClientText))]
         public bool Delete
         {
             get { return _Delete; }
@@ -256,7 +256,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Deleted, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Deleted), ResourceType = typeof(CompanyClientText))]
         public DateTime Deleted
         {
             get { return _Deleted; }
@@ -267,7 +267,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Deactivate, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Deactivate), ResourceType = typeof(CompanyClientText))]
         public bool Deactive
         {
             get { return _Deactive; }
@@ -278,7 +278,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Deactivated, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Deactivated), ResourceType = typeof(CompanyClientText))]
         public DateTime Deactivated
         {
             get { return _Deactivated; }
@@ -289,7 +289,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.DoInvoice, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.DoInvoice), ResourceType = typeof(CompanyClientText))]
         public bool DoInvoice
         {
             get { return _DoInvoice; }
@@ -303,7 +303,7 @@ namespace Torlatec.ClientTools.DataModel
         /// <summary>
         /// Holds the key of a Withholding row as text. [ForeignKey] names the table it refers to.
         /// </summary>
-        [ForeignKey(ForeignKeyTable = typeof(Withholding)), Display(Name = Torlatec.ClientTools.DataModel.GLDailyJournalText.Withholding, ResourceType = typeof(GLDailyJournalText))]
+        [ForeignKey(ForeignKeyTable = typeof(Withholding)), Display(Name = nameof(Torlatec.ClientTools.DataModel.GLDailyJournalText.Withholding), ResourceType = typeof(GLDailyJournalText))]
         public string Withholding
         {
             get { return _Withholding; }
@@ -314,7 +314,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.LogTableChanges, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.LogTableChanges), ResourceType = typeof(CompanyClientText))]
         public bool LogTableChanges
         {
             get { return _LogTableChanges; }
@@ -325,7 +325,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.DebtorAccountLen, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.DebtorAccountLen), ResourceType = typeof(CompanyClientText))]
         public byte DebtorAccountLen
         {
             // The displayed name and the backing field differ. The value is a byte, so 0–255.
@@ -337,7 +337,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.CompanyType, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.CompanyType), ResourceType = typeof(CompanyClientText))]
         public Torlatec.DataModel.CompanyTypeType CompanyType
         {
             get { return _CompanyType; }
@@ -348,10 +348,10 @@ namespace Torlatec.ClientTools.DataModel
         /// The stored value is cast to ConvertFromType with no range check. A value outside the
         /// enum shows as its raw number.
         /// </summary>
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.ConvertedFrom, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.ConvertedFrom), ResourceType = typeof(CompanyClientText))]
         public Torlatec.DataModel.ConvertFromType ConvertedFrom { get { return (ConvertFromType)_ConvertedFrom; } }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.AllowMinusDebCre, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.AllowMinusDebCre), ResourceType = typeof(CompanyClientText))]
         public bool AllowMinusDebetCredit
         {
             // Wraps the base member AllowMinusDebCre under another name. The notification uses the
@@ -364,7 +364,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [AppEnum(EnumName = "AutoSettlement"), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.AutoSettlement, ResourceType = typeof(CompanyClientText))]
+        [AppEnum(EnumName = "AutoSettlement"), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.AutoSettlement), ResourceType = typeof(CompanyClientText))]
         public string AutoSettlement
         {
             get { return AppEnums.AutoSettlement.ToString(_AutoSettlement); }
@@ -378,7 +378,7 @@ namespace Torlatec.ClientTools.DataModel
         }
 
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.RestateCostPerLocation, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.RestateCostPerLocation), ResourceType = typeof(CompanyClientText))]
         public bool RestateCostPerLocation
         {
             get { return _RestateCostPerLocation; }
@@ -388,7 +388,7 @@ namespace Torlatec.ClientTools.DataModel
                 NotifyPropertyChanged("RestateCostPerLocation");
             }
         }
-        [StringLength(9), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Duns, ResourceType = typeof(CompanyClientText))]
+        [StringLength(9), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Duns), ResourceType = typeof(CompanyClientText))]
         public string Duns
         {
             get { return _Duns; }
@@ -498,7 +498,7 @@ namespace Torlatec.ClientTools.DataModel
         /// OrderLineStorage and PurchaseLineStorage share the DCOrderText.Storage label.
         /// OrderLineOne and PurchaseLineOne share SetQtyToOne.
         /// </summary>
-        [AppEnum(EnumName = "StorageRegister"), Display(Name = Torlatec.ClientTools.DataModel.DCOrderText.Storage, ResourceType = typeof(DCOrderText))]
+        [AppEnum(EnumName = "StorageRegister"), Display(Name = nameof(Torlatec.ClientTools.DataModel.DCOrderText.Storage), ResourceType = typeof(DCOrderText))]
         public string OrderLineStorage
         {
             get { return AppEnums.StorageRegister.ToString((int)_OrderLineStorage); }
@@ -519,7 +519,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.SetQtyToOne, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.SetQtyToOne), ResourceType = typeof(CompanyClientText))]
         public bool OrderLineOne
         {
             get { return _OrderLineOne; }
@@ -531,7 +531,7 @@ namespace Torlatec.ClientTools.DataModel
 
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.OrderLineEditDelivered, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.OrderLineEditDelivered), ResourceType = typeof(CompanyClientText))]
         public bool OrderLineEditDelivered
         {
             get { return _OrderLineEditDelivered; }
@@ -542,7 +542,7 @@ namespace Torlatec.ClientTools.DataModel
             }
 
         }
-        [AppEnum(EnumName = "StorageRegisterPurchage"), Display(Name = Torlatec.ClientTools.DataModel.DCOrderText.Storage, ResourceType = typeof(DCOrderText))]
+        [AppEnum(EnumName = "StorageRegisterPurchage"), Display(Name = nameof(Torlatec.ClientTools.DataModel.DCOrderText.Storage), ResourceType = typeof(DCOrderText))]
         public string PurchaseLineStorage
         {
             get { return AppEnums.StorageRegisterPurchage.ToString((int)_PurchaseLineStorage); }
@@ -565,7 +565,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.SetQtyToOne, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.SetQtyToOne), ResourceType = typeof(CompanyClientText))]
         public bool PurchaseLineOne
         {
             get { return _PurchaseLineOne; }
@@ -577,7 +577,7 @@ namespace Torlatec.ClientTools.DataModel
 
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.PurchaseLineEditDelivered, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.PurchaseLineEditDelivered), ResourceType = typeof(CompanyClientText))]
         public bool PurchaseLineEditDelivered
         {
             get { return _PurchaseLineEditDelivered; }
@@ -590,7 +590,7 @@ namespace Torlatec.ClientTools.DataModel
         }
 
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.InvoiceAccountOnInvTrans, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.InvoiceAccountOnInvTrans), ResourceType = typeof(CompanyClientText))]
         public bool InvoiceAccountOnInvTrans
         {
             get { return _InvoiceAccountOnInvTrans; }
@@ -603,7 +603,7 @@ namespace Torlatec.ClientTools.DataModel
         }
 
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Checkean, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Checkean), ResourceType = typeof(CompanyClientText))]
         public bool Checkean
         {
             // Wraps CheckEAN. Notifications use "Checkean", the name bindings use.
@@ -616,10 +616,10 @@ namespace Torlatec.ClientTools.DataModel
 
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.BackupFrom, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.BackupFrom), ResourceType = typeof(CompanyClientText))]
         public int BackupFrom { get { return _BackupFrom; } }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.OnHandScreenInOrder, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.OnHandScreenInOrder), ResourceType = typeof(CompanyClientText))]
         public bool OnHandScreenInOrder
         {
             get { return _OnHandScreenInOrder; }
@@ -631,7 +631,7 @@ namespace Torlatec.ClientTools.DataModel
 
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.UpdateCostOnPurchase, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.UpdateCostOnPurchase), ResourceType = typeof(CompanyClientText))]
         public bool UpdateCostOnPurchase
         {
             get { return _UpdateCostOnPurchase; }
@@ -643,7 +643,7 @@ namespace Torlatec.ClientTools.DataModel
 
         }
 
-        [StringLength(100), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Director, ResourceType = typeof(CompanyClientText))]
+        [StringLength(100), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Director), ResourceType = typeof(CompanyClientText))]
         public string Director
         {
             get { return _Director; }
@@ -654,7 +654,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(60), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Chairman, ResourceType = typeof(CompanyClientText))]
+        [StringLength(60), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Chairman), ResourceType = typeof(CompanyClientText))]
         public string Chairman
         {
             get { return _Chairman; }
@@ -665,7 +665,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(20), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.VatNumber, ResourceType = typeof(CompanyClientText))]
+        [StringLength(20), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.VatNumber), ResourceType = typeof(CompanyClientText))]
         public string VatNumber
         {
             get { return _VatNumber; }
@@ -676,7 +676,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(20), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.CreditorIdNumber, ResourceType = typeof(CompanyClientText))]
+        [StringLength(20), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.CreditorIdNumber), ResourceType = typeof(CompanyClientText))]
         public string CreditorIdNumber
         {
             get { return _CreditorIdNumber; }
@@ -698,7 +698,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(60), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Email, ResourceType = typeof(CompanyClientText))]
+        [StringLength(60), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Email), ResourceType = typeof(CompanyClientText))]
         public string Email
         {
             get { return _Email; }
@@ -709,7 +709,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(20), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Fax, ResourceType = typeof(CompanyClientText))]
+        [StringLength(20), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Fax), ResourceType = typeof(CompanyClientText))]
         public string Fax
         {
             get { return _Fax; }
@@ -720,7 +720,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [StringLength(40), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Court, ResourceType = typeof(CompanyClientText))]
+        [StringLength(40), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Court), ResourceType = typeof(CompanyClientText))]
         public string Court
         {
             get { return _Court; }
@@ -731,7 +731,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.NegativStock, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.NegativStock), ResourceType = typeof(CompanyClientText))]
         public bool AllowNegativStock
         {
             get { return _AllowNegativStock; }
@@ -742,7 +742,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.BlockSendEmail, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.BlockSendEmail), ResourceType = typeof(CompanyClientText))]
         public bool BlockSendEmail
         {
             get { return _BlockSendEmail; }
@@ -753,7 +753,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.InvoiceUseQtyNow, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.InvoiceUseQtyNow), ResourceType = typeof(CompanyClientText))]
         public bool InvoiceUseQtyNow
         {
             get { return _InvoiceUseQtyNow; }
@@ -763,7 +763,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.InvoiceUseQtyNowCre, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.InvoiceUseQtyNowCre), ResourceType = typeof(CompanyClientText))]
         public bool InvoiceUseQtyNowCre
         {
             get { return _InvoiceUseQtyNowCre; }
@@ -773,7 +773,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.InvoiceShowEmptyLines, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.InvoiceShowEmptyLines), ResourceType = typeof(CompanyClientText))]
         public bool InvoiceShowEmptyLines
         {
             get { return _InvoiceShowEmptyLines; }
@@ -783,7 +783,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.PacknoteShowEmptyLines, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.PacknoteShowEmptyLines), ResourceType = typeof(CompanyClientText))]
         public bool PacknoteShowEmptyLines
         {
             get { return _PacknoteShowEmptyLines; }
@@ -793,7 +793,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.UseActualCostPrice, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.UseActualCostPrice), ResourceType = typeof(CompanyClientText))]
         public bool UseActualCostPrice
         {
             get { return _UseActualCostPrice; }
@@ -804,7 +804,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.UseQtyInLedger, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.UseQtyInLedger), ResourceType = typeof(CompanyClientText))]
         public bool UseQtyInLedger
         {
             get { return _UseQtyInLedger; }
@@ -815,7 +815,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.UpdateDeliveryDate, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.UpdateDeliveryDate), ResourceType = typeof(CompanyClientText))]
         public bool UpdateDeliveryDate
         {
             get { return _UpdateDeliveryDate; }
@@ -840,7 +840,7 @@ namespace Torlatec.ClientTools.DataModel
             set { _EORI = value; NotifyPropertyChanged("EORI"); }
         }
 
-        [StringLength(20), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.ClientId, ResourceType = typeof(CompanyClientText))]
+        [StringLength(20), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.ClientId), ResourceType = typeof(CompanyClientText))]
         public string ClientId
         {
             get { return _ClientId; }
@@ -852,17 +852,17 @@ namespace Torlatec.ClientTools.DataModel
 
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.Accountant, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.Accountant), ResourceType = typeof(CompanyClientText))]
         public int Accountant { get { return _Accountant; } }
 
-        [StringLength(200), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.StartupUrl, ResourceType = typeof(CompanyClientText))]
+        [StringLength(200), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.StartupUrl), ResourceType = typeof(CompanyClientText))]
         public string StartupUrl
         {
             get { return _StartupUrl; }
             set { _StartupUrl = value; NotifyPropertyChanged("StartupUrl"); }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.UseVatOperation, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.UseVatOperation), ResourceType = typeof(CompanyClientText))]
         public bool UseVatOperation
         {
             get { return _UseVatOperation; }
@@ -873,10 +873,10 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.SubscriptionInvoiceClientText.TransCount, ResourceType = typeof(SubscriptionInvoiceClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.SubscriptionInvoiceClientText.TransCount), ResourceType = typeof(SubscriptionInvoiceClientText))]
         public int TransCount { get { return _TransInYear; } }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.UseUnrealizedVat, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.UseUnrealizedVat), ResourceType = typeof(CompanyClientText))]
         public bool UseUnrealizedVat
         {
             get { return _UseUnrealizedVat; }
@@ -887,7 +887,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [AppEnum(EnumName = "VatPeriod"), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.VatPeriod, ResourceType = typeof(CompanyClientText))]
+        [AppEnum(EnumName = "VatPeriod"), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.VatPeriod), ResourceType = typeof(CompanyClientText))]
         public string VatPeriod
         {
             get { return AppEnums.VatPeriod.ToString((int)_VatPeriod); }
@@ -903,10 +903,10 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.NumberOfDimensions, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.NumberOfDimensions), ResourceType = typeof(CompanyClientText))]
         public int NDimensions { get { return this.NumberOfDimensions; } }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.SetupSizes, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.SetupSizes), ResourceType = typeof(CompanyClientText))]
         public bool SetupSizesInvGrp
         {
             // Wraps SetupSizes under the name SetupSizesInvGrp, and notifies with that name.
@@ -919,7 +919,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.ApproveSalesOrders, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.ApproveSalesOrders), ResourceType = typeof(CompanyClientText))]
         public bool AprvSalesOrders
         {
             // Wraps ApproveSalesOrders. Bindings and notifications use AprvSalesOrders.
@@ -932,7 +932,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.ApprovePurchaseOrders, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.ApprovePurchaseOrders), ResourceType = typeof(CompanyClientText))]
         public bool AprvePurchaseOrders
         {
             // Wraps ApprovePurchaseOrders. Bindings and notifications use AprvePurchaseOrders.
@@ -945,7 +945,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.LoadVariantsInCounting, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.LoadVariantsInCounting), ResourceType = typeof(CompanyClientText))]
         public bool LoadVariantsInCounting
         {
             get { return _LoadVariantsInCounting; }
@@ -956,7 +956,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.DimFromProject, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.DimFromProject), ResourceType = typeof(CompanyClientText))]
         public bool DimFromProject
         {
             get { return _DimFromProject; }
@@ -967,7 +967,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.OIOUBLSendOnServer, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.OIOUBLSendOnServer), ResourceType = typeof(CompanyClientText))]
         public bool OIOUBLSendOnServer
         {
             get { return _OIOUBLSendOnServer; }
@@ -978,7 +978,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.ProjShowPctAcontoInvoice, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.ProjShowPctAcontoInvoice), ResourceType = typeof(CompanyClientText))]
         public bool ProjShowPctAcontoInvoice
         {
             get { return _ProjShowPctAcontoInvoice; }
@@ -989,7 +989,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.ProjZeroInvoice, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.ProjZeroInvoice), ResourceType = typeof(CompanyClientText))]
         public bool ProjZeroInvoice
         {
             get { return _ProjZeroInvoice; }
@@ -1000,7 +1000,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.ProjOrderInvoice, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.ProjOrderInvoice), ResourceType = typeof(CompanyClientText))]
         public bool ProjOrderInvoice
         {
             get { return _ProjOrderInvoice; }
@@ -1011,7 +1011,7 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.AllowDocumentGuid, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.AllowDocumentGuid), ResourceType = typeof(CompanyClientText))]
         public bool AllowDocumentGuid
         {
             get { return _AllowDocumentGuid; }
@@ -1028,7 +1028,7 @@ namespace Torlatec.ClientTools.DataModel
         /// the text that was typed. The setter raises the notification even when the mask is
         /// unchanged.
         /// </summary>
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.ApprovalReminders, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.ApprovalReminders), ResourceType = typeof(CompanyClientText))]
         public string ApprovalReminders
         {
             get { return GetWeekDays(SendApproveReminder); }
@@ -1038,7 +1038,7 @@ namespace Torlatec.ClientTools.DataModel
         /// <summary>
         /// Stored as long rather than string, so it holds digits only.
         /// </summary>
-        [Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.MobilePay, ResourceType = typeof(CompanyClientText))]
+        [Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.MobilePay), ResourceType = typeof(CompanyClientText))]
         public long MobilePay
         {
             get { return _MobilePay; }
@@ -1091,7 +1091,7 @@ namespace Torlatec.ClientTools.DataModel
             return res;
         }
 
-        [StringLength(60), Display(Name = Torlatec.ClientTools.DataModel.CompanyClientText.ForwardEmail, ResourceType = typeof(CompanyClientText))]
+        [StringLength(60), Display(Name = nameof(Torlatec.ClientTools.DataModel.CompanyClientText.ForwardEmail), ResourceType = typeof(CompanyClientText))]
         public string ForwardEmail
         {
             get { return _ForwardEmail; }

@@ -9,9 +9,7 @@ using Torlatec.ClientTools.Controls;
 using Torlatec.ClientTools.Util;
 using Torlatec.Common;
 using Torlatec.Common.Utility;
-using TorlatecClient.Pages;
 using System.Linq;
-using Torlatec.ClientTools.Page;
 using System.Runtime.CompilerServices;
 
 namespace Torlatec.ClientTools.DataModel

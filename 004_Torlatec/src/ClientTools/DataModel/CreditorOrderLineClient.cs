@@ -13,7 +13,7 @@ namespace Torlatec.ClientTools.DataModel
     [ClientTable(LabelKey = "PurchaseLines")]
     public class CreditorOrderLineClient : DCOrderLineClient, TorlatecChildEntity, IDefaultValues
     {
-        public override byte __DCType() { return (byte)Torlatec.ClientTools.DataModel.DCType.CreditorOrder; }
+        public override byte __DCType() { return (byte)DCType.CreditorOrder; }
         public Type BaseEntityType() { return typeof(Torlatec.DataModel.CreditorOrderLine); }
         public Type GetMaster() { return typeof(CreditorOrderClient); }
         public void OnInit(DefaultValuesFiller parm) { }

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using Torlatec.Common;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using Newtonsoft.Json;
 
 namespace Torlatec.ClientTools.DataModel

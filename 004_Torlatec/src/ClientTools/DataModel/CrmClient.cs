@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Torlatec.Client.Pages;
 using Torlatec.Common;
 using Torlatec.Common.Utility;
 using Torlatec.DataModel;

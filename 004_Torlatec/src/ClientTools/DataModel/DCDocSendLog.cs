@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using Torlatec.Common;
 using Torlatec.DataModel;
-using Torlatec.ClientTools.Localization;
+using static Torlatec.ClientTools.Localization;
 
 namespace Torlatec.ClientTools.DataModel
 {

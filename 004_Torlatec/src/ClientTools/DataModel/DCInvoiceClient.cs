@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System;
 using System.ComponentModel.DataAnnotations;
-using Torlatec.Common.ServiceCalls;
 using Torlatec.ClientTools.Controls;
 using Torlatec.API.Service;
 
@@ -103,7 +102,7 @@ namespace Torlatec.ClientTools.DataModel
         /// These overrides make the inherited code treat the row as a pack note backed by
         /// CreditorDeliveryNote.
         /// </summary>
-        public override byte __DCType() { return (byte)AppEnums.DocumentType.PackNote; }
+        public override byte __DCType() { return 9; }
         public override Type BaseEntityType() { return typeof(CreditorDeliveryNote); }
 
         /// <summary>

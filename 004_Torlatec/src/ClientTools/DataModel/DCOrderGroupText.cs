@@ -16,7 +16,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region DebtorOrderGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "DebtorOrderGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "DebtorOrderGroups")]
     public class DebtorOrderGroupClient : Torlatec.DataModel.DebtorOrderGroup
     {
     }
@@ -24,7 +24,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region CreditorOrderGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "CreditorOrderGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "CreditorOrderGroups")]
     public class CreditorOrderGroupClient : Torlatec.DataModel.CreditorOrderGroup
     {
     }
@@ -32,7 +32,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region ShipmentType
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "Shipments")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "Shipments")]
     public class ShipmentTypeClient : Torlatec.DataModel.ShipmentType
     {
     }
@@ -40,7 +40,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region CrmGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "CRMGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "CRMGroups")]
     public class CrmGroupClient : Torlatec.DataModel.CrmGroup
     {
     }
@@ -48,7 +48,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region CrmFollowUpGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "FollowUpGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "FollowUpGroups")]
     public class CrmFollowUpGroupClient : Torlatec.DataModel.CrmFollowUpGroup
     {
     }
@@ -56,7 +56,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region CrmCampaignGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "CampaignGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "CampaignGroups")]
     public class CrmCampaignGroupClient : Torlatec.DataModel.CrmCampaignGroup
     {
     }
@@ -64,7 +64,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region NoteGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "NoteGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "NoteGroups")]
     public class NoteGroupClient : Torlatec.DataModel.NoteGroup
     {
     }
@@ -72,7 +72,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region AttachmentGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "AttachmentGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "AttachmentGroups")]
     public class AttachmentGroupClient : Torlatec.DataModel.AttachmentGroup
     {
     }
@@ -80,7 +80,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region EmployeeGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "EmployeeGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "EmployeeGroups")]
     public class EmployeeGroupClient : Torlatec.DataModel.EmployeeGroup
     {
         [ForeignKey(ForeignKeyTable = typeof(Torlatec.DataModel.GLAccount)), 
@@ -91,7 +91,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region DeliveryTerm
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "DeliveryTerms")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "DeliveryTerms")]
     public class DeliveryTermClient : Torlatec.DataModel.DeliveryTerm
     {
     }
@@ -99,7 +99,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region WorkInstallationGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "InstallationGroup")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "InstallationGroup")]
     public class WorkInstallationGroupClient : Torlatec.DataModel.WorkInstallationGroup
     {
     }
@@ -107,7 +107,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region ProductionOrderGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "ProductionGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "ProductionGroups")]
     public class ProductionOrderGroupClient : Torlatec.DataModel.ProductionOrderGroup
     {
     }
@@ -115,7 +115,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region InvDiscountGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "DiscountGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "DiscountGroups")]
     public class InvDiscountGroupClient : Torlatec.DataModel.InvDiscountGroup
     {
     }
@@ -123,7 +123,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region InvBrandGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "BrandGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "BrandGroups")]
     public class InvBrandGroupClient : Torlatec.DataModel.InvBrandGroup
     {
     }
@@ -131,7 +131,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region InvCategoryGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "ItemCategoryGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "ItemCategoryGroups")]
     public class InvCategoryGroupClient : Torlatec.DataModel.InvCategoryGroup
     {
     }
@@ -139,7 +139,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region ProjectBudgetGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "ProjectBudgetGroup")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "ProjectBudgetGroup")]
     public class ProjectBudgetGroupClient : Torlatec.DataModel.ProjectBudgetGroup
     {
         [Display(ResourceType = typeof(DCAccountText), Name = nameof(Blocked))] // Blocked
@@ -149,7 +149,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region PrWorkSpace
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "Workspace")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "Workspace")]
     public class PrWorkSpaceClient : Torlatec.DataModel.PrWorkSpace
     {
         [Display(ResourceType = typeof(DCGroupText), Name = nameof(IsDefault))]
@@ -159,7 +159,7 @@ namespace Torlatec.ClientTools.DataModel
     #endregion
     #region PrTaskGroup
     #if !SILVERLIGHT
-    [Torlatec.ClientTools.Controls.ClientTable(LabelKey = "TaskGroups")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "TaskGroups")]
     public class PrTaskGroupClient : Torlatec.DataModel.PrTaskGroup
     {
     }

@@ -165,7 +165,7 @@ namespace Torlatec.ClientTools.DataModel
             get { return ClientHelper.DateTestNull(_Date); }
             set
             {
-                _Date = Util.Value(value);
+                _Date = Torlatec.Common.Utility.Util.Value(value);
                 NotifyPropertyChanged("Date");
             }
         }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Torlatec.ClientTools.Localization;
+using static Torlatec.ClientTools.Localization;
 using Torlatec.Common;
 using Torlatec.DataModel;
 using System.ComponentModel;

@@ -4,7 +4,6 @@ using System.ComponentModel.DataAnnotations;
 using Torlatec.Common;
 using Torlatec.ClientTools.Util;
 using System.ComponentModel;
-using Torlatec.DataModel.Util;
 using Torlatec.Common.Utility;
 using Newtonsoft.Json;
 using Torlatec.API.DebtorCreditor;

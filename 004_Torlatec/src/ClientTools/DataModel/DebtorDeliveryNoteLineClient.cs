@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Torlatec.ClientTools.Localization;
+using static Torlatec.ClientTools.Localization;
 using Torlatec.Common;
 using Torlatec.Common.Utility;
 using Torlatec.DataModel;

@@ -1,5 +1,4 @@
 using System;
-using TorlatecClient.Utilities;
 using Torlatec.ClientTools;
 using Torlatec.DataModel;
 using Torlatec.Common;

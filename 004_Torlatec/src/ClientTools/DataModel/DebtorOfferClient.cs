@@ -1,6 +1,5 @@
 using Torlatec.Common;
 using Torlatec.DataModel;
-using Torlatec.ClientTools.Controls.Reporting;
 using System.ComponentModel.DataAnnotations;
 using System;
 using System.Collections.Generic;

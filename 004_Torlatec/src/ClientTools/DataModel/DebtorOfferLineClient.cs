@@ -13,7 +13,7 @@ namespace Torlatec.ClientTools.DataModel
     [ClientTable(LabelKey = "OfferLine")]
     public class DebtorOfferLineClient : DCOrderLineClient, TorlatecChildEntity, IDefaultValues
     {
-        public override byte __DCType() { return (byte)Torlatec.ClientTools.DataModel.DCType.DebtorOffer; }
+        public override byte __DCType() { return (byte)DCType.DebtorOffer; }
         public Type BaseEntityType() { return typeof(Torlatec.DataModel.DebtorOfferLine); }
         public Type GetMaster() { return typeof(DebtorOfferClient); }
         public void OnInit(DefaultValuesFiller parm) { }

@@ -14,7 +14,7 @@ namespace Torlatec.ClientTools.DataModel
     [ClientTable(LabelKey = "OrdersLine")]
     public class DebtorOrderLineClient : DebtorCommonOrderLineClient, TorlatecChildEntity
     {
-        public override byte __DCType() { return (byte)Torlatec.ClientTools.DataModel.DCType.DebtorOrder; }
+        public override byte __DCType() { return (byte)DCType.DebtorOrder; }
         public Type BaseEntityType() { return typeof(Torlatec.DataModel.DebtorOrderLine); }
         public Type GetMaster() { return typeof(DebtorOrderClient); }
         /// <summary>

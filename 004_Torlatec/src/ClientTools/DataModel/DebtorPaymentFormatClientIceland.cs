@@ -1,5 +1,6 @@
 using Torlatec.Common;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using System.ComponentModel.DataAnnotations;
 using Formatting = Newtonsoft.Json.Formatting;
 

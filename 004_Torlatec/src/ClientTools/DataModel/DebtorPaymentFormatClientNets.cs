@@ -1,6 +1,7 @@
 using System;
 using Torlatec.Common;
 using Torlatec.DataModel;
+using Streaming = Torlatec.DataModel.Streaming;
 using System.ComponentModel.DataAnnotations;
 using Formatting = Newtonsoft.Json.Formatting;
 

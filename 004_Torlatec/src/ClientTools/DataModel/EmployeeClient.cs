@@ -1,5 +1,4 @@
 #if !SILVERLIGHT
-using TorlatecClient.Utilities;
 using Torlatec.API.System;
 using Torlatec.Common;
 using System.ComponentModel.DataAnnotations;
@@ -251,7 +250,7 @@ namespace Torlatec.ClientTools.DataModel
         }
 
         [Reporting]
-        public CompanyClient CompanyRef { get { return Modules.BusinessAPI.Global.CompanyRef(CompanyId); } }
+        public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
         public static Employee GetUserEmployee(CrudAPI api)
         {
             var cache = api.GetCache(typeof(Torlatec.DataModel.Employee)) ?? api.LoadCache(typeof(Torlatec.DataModel.Employee)).GetAwaiter().GetResult();

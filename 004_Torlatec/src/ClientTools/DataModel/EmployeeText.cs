@@ -1,7 +1,6 @@
 using Torlatec.DataModel;
 using Torlatec.ClientTools;
 using Torlatec.Common;
-using TorlatecClient.Pages;
 using Torlatec.ClientTools.DataModel;
 using System.ComponentModel.DataAnnotations;
 using Torlatec.Common.Attributes;

@@ -6,9 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
-using TorlatecClient.Utilities;
 using Newtonsoft.Json;
-using TorlatecClient.Pages;
 
 namespace Torlatec.ClientTools.DataModel
 {

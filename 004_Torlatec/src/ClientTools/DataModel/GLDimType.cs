@@ -17,7 +17,7 @@ namespace Torlatec.ClientTools.DataModel
     /// The Dimension1 fields on statements and lines point to these rows. Type 2 repeats this class
     /// over a different base, so changes must be made to both.
     /// </summary>
-    [Torlatec.ClientTools.DataModel.ClientTable(LabelKey = "Dimensions")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "Dimensions")]
     public class GLDimType1Client : GLDimType1, INotifyPropertyChanged
     {
         new public event PropertyChangedEventHandler PropertyChanged;
@@ -68,7 +68,7 @@ namespace Torlatec.ClientTools.DataModel
     /// <summary>
     /// Copy of GLDimType1Client over GLDimType2, for the Dimension2 references.
     /// </summary>
-    [Torlatec.ClientTools.DataModel.ClientTable(LabelKey = "Dimensions")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "Dimensions")]
     public class GLDimType2Client : GLDimType2, INotifyPropertyChanged
     {
         new public event PropertyChangedEventHandler PropertyChanged;

@@ -2,11 +2,9 @@ using Torlatec.DataModel;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using TorlatecClient.Utilities;
 using Torlatec.Common;
 using Torlatec.ClientTools.DataModel;
 using Newtonsoft.Json;
-using TorlatecClient.Pages;
 
 namespace Torlatec.ClientTools.DataModel
 {

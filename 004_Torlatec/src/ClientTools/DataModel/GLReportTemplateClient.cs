@@ -2,11 +2,9 @@ using Torlatec.DataModel;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using TorlatecClient.Utilities;
 using Torlatec.Common;
 using Newtonsoft.Json;
 using Torlatec.ClientTools.Util;
-using TorlatecClient.Pages;
 
 namespace Torlatec.ClientTools.DataModel
 {

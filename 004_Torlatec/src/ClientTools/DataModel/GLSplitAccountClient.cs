@@ -2,10 +2,8 @@ using Torlatec.DataModel;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using TorlatecClient.Utilities;
 using Torlatec.Common;
 using Newtonsoft.Json;
-using TorlatecClient.Pages;
 
 namespace Torlatec.ClientTools.DataModel
 {
@@ -91,11 +89,11 @@ namespace Torlatec.ClientTools.DataModel
             }
         }
 
-        [Display(Name = nameof(NumberOfAccruals), ResourceType = typeof(GLSplitAccountText))]
+        [Display(Name = nameof(GLSplitAccountText.NumberOfAccruals), ResourceType = typeof(GLSplitAccountText))]
         public int Periods { get { return _Periods; } set { _Periods = (byte)value; NotifyPropertyChanged(nameof(Periods)); } }
 
         [AppEnum(EnumName = "AccrualInterval")]
-        [Display(Name = nameof(EveryNthMonth), ResourceType = typeof(GLSplitAccountText))]
+        [Display(Name = nameof(GLSplitAccountText.EveryNthMonth), ResourceType = typeof(GLSplitAccountText))]
         public string EneryNthMonth
         {
             get { return AppEnums.AccrualInterval.ToString((int)_EneryNthMonth); }

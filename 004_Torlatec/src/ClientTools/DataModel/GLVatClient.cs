@@ -295,7 +295,7 @@ namespace Torlatec.ClientTools.DataModel
         /// <summary>
         /// Looked up from CompanyId on every read, so it follows the current CompanyId.
         /// </summary>
-        [Torlatec.ClientTools.Reporting]
+        [Torlatec.ClientTools.DataModel.Reporting]
         public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
         #endregion
 	}

@@ -22,7 +22,7 @@ namespace Torlatec.ClientTools.DataModel
         [Key]
         public Torlatec.Common.CountryCode Country { get { return (Torlatec.Common.CountryCode)_CountryId; } set { _CountryId = (byte)value; NotifyPropertyChanged("Country"); NotifyPropertyChanged("CountryName"); } }
         [Display(Name = "CountryName", ResourceType = typeof(DCAccountText))]
-        public string CountryName { get { return UtilFunctions.CountryName((CountryCode)this._CountryId); } set { this._CountryId = (byte)UtilFunctions.SetCountry(value); NotifyPropertyChanged("CountryName"); } }
+        public string CountryName { get { return UtilFunctions.CountryName((CountryCode)this._CountryId); } set { this._CountryId = (byte)UtilFunctions.SetCountry(value, (CountryCode)this._CountryId); NotifyPropertyChanged("CountryName"); } }
         [Display(Name = "PrimaryKey", ResourceType = typeof(GLVatText))]
         [Key] // Should have been implied since we are authoring the class, but since we do rely on the underlying class definition they are generated anyway
         public byte PrimaryKey
@@ -152,7 +152,7 @@ namespace Torlatec.ClientTools.DataModel
 		#endregion
 
 		#region ICompanyEntity, Help functions
-        [Torlatec.ClientTools.Reporting]
+        [Torlatec.ClientTools.DataModel.Reporting]
         public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
         #endregion
     }

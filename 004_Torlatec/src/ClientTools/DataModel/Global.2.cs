@@ -361,7 +361,7 @@ namespace Torlatec.ClientTools.DataModel
         public static IEnumerable<Type> GetStandardRefTables() { return ClientRefTypes.Keys; }
         public static IEnumerable<Type> GetStandardUserRefTables() { return ClientRefTypes.Values; }
 
-        static public Type BaseType2ClientRefType(Type baseType)
+        static public Type BaseType2ClientRefType(this Type baseType)
         {
             Type result;
             if (ClientRefTypes.TryGetValue(baseType, out result))

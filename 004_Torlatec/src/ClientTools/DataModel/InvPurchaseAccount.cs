@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Torlatec.DataModel;
-using TorlatecClient.Utilities;
 using Torlatec.ClientTools.Controls;
 using Torlatec.Common;
 using System.ComponentModel;

@@ -7,7 +7,6 @@ using System.ComponentModel.DataAnnotations;
 #if !SILVERLIGHT
 using Newtonsoft.Json;
 #endif
-using TorlatecClient.Utilities;
 using Torlatec.ClientTools.Controls;
 using Torlatec.ClientTools.Util;
 using System.Collections;

@@ -7,7 +7,6 @@ using Torlatec.DataModel;
 using Torlatec.ClientTools;
 using Torlatec.Common.Utility;
 using System.ComponentModel.DataAnnotations;
-using TorlatecClient.Utilities;
 using Torlatec.Common.Attributes;
 using Torlatec.API.Service;
 using Newtonsoft.Json;

@@ -3,10 +3,8 @@ using Torlatec.Common;
 using Torlatec.API.System;
 using Torlatec.Common.Attributes;
 using Torlatec.Common.Utility;
-using TorlatecClient.Utilities;
 using Torlatec.API.Service;
 #if !SILVERLIGHT
-using Torlatec.Reports.Utility;
 #endif
 using Torlatec.DataModel;
 

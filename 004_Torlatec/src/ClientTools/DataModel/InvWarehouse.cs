@@ -6,6 +6,7 @@ using Torlatec.API.System;
 using Torlatec.DataModel;
 using Torlatec.ClientTools;
 using Newtonsoft.Json;
+using JetBrains.Annotations;
 using Torlatec.Common.Utility;
 
 namespace Torlatec.ClientTools.DataModel
@@ -43,7 +44,7 @@ namespace Torlatec.ClientTools.DataModel
 
         [UsedImplicitly]
         [Reporting]
-        public CompanyClient CompanyRef { get { return TorlatecClient.Utilities.Global.CompanyRef(CompanyId); } }
+        public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
 
         public event PropertyChangedEventHandler PropertyChanged;
         public void NotifyPropertyChanged(string propertyName)

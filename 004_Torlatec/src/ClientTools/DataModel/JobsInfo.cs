@@ -1,5 +1,4 @@
 using System;
-using TorlatecClient.Utilities;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using Torlatec.Common;
-using Torlatec.Common.DB;
 using Torlatec.Common.Utility;
 using Torlatec.DataModel;
 

@@ -1,4 +1,3 @@
-using TorlatecClient.Utilities;
 using Torlatec.API.System;
 using Torlatec.Common;
 using Torlatec.DataModel;

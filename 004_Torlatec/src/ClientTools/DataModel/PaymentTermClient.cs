@@ -3,7 +3,6 @@ using Torlatec.ClientTools;
 using Torlatec.ClientTools.DataModel;
 using Torlatec.Common;
 using Torlatec.DataModel;
-using TorlatecClient.Utilities;
 using System.ComponentModel.DataAnnotations;
 using Torlatec.Common.Attributes;
 

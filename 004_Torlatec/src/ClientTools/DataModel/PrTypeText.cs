@@ -1,14 +1,11 @@
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Torlatec.ClientTools.Util;
-using TorlatecClient.Pages;
 using System.Collections.Concurrent;
 using Torlatec.API.Service;
 using Torlatec.Common;
 using Torlatec.Common.User;
 using Torlatec.DataModel;
-using Torlatec.DataProvider;
-using TorlatecClient.Pages.CustomPage;
 
 namespace Torlatec.ClientTools.DataModel
 {

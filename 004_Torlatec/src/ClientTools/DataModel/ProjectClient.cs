@@ -7,7 +7,6 @@ using Torlatec.Common;
 using Torlatec.DataModel;
 using Torlatec.ClientTools.Util;
 using Torlatec.Common.Attributes;
-using TorlatecClient.Utilities;
 
 namespace Torlatec.ClientTools.DataModel
 {

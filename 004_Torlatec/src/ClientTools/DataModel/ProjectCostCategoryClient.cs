@@ -1,7 +1,6 @@
 using Torlatec.DataModel;
 using Torlatec.Common.Attributes;
 using System.ComponentModel.DataAnnotations;
-using TorlatecClient.Utilities;
 using Torlatec.Common;
 using Torlatec.ClientTools.Util;
 using System.ComponentModel;

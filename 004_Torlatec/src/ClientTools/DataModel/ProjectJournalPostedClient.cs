@@ -6,10 +6,8 @@ using Torlatec.ClientTools;
 using Torlatec.ClientTools.Util;
 using Torlatec.Common.Attributes;
 using Torlatec.DataModel;
-using Torlatec.ClientTools.Page;
 using System.Collections;
 using Newtonsoft.Json;
-using TorlatecClient.Models;
 
 namespace Torlatec.ClientTools.DataModel
 {
@@ -31,57 +29,57 @@ namespace Torlatec.ClientTools.DataModel
     [ClientTable(LabelKey = "PostedJournals", CanDelete = false, CanUpdate = false, CanInsert = false)]
     public class ProjectJournalPostedClient : Torlatec.DataModel.PrJournalPosted
     {
-        [Display(Name = "SeqNumber", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "SeqNumber", ResourceType = typeof(GLDailyJournalText))]
         [Key]
         public int SeqNumber { get { return RowId; } }
 
         [ForeignKeyAttribute(ForeignKeyTable = typeof(PrJournal))]
-        [Display(Name = "Journal", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "Journal", ResourceType = typeof(GLDailyJournalText))]
         public string Journal { get { return _Reference == ProjectPostedJournalType.Journal ? _ReferenceId : null; } }
 
         [ForeignKeyAttribute(ForeignKeyTable = typeof(Employee))]
         [Display(Name = "Employee", ResourceType = typeof(ProjectTransClientText))]
         public string Employee { get { return _Reference == ProjectPostedJournalType.Time ? _ReferenceId : null; } }
 
-        [Display(Name = "JournalPostedId", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "JournalPostedId", ResourceType = typeof(GLDailyJournalText))]
         public int GLJournalPostedId { get { return _GLJournalPostedId; } }
 
-        [Display(Name = "NumberSerie", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "NumberSerie", ResourceType = typeof(GLDailyJournalText))]
         public string NumberSerie { get { return _NumberSerie; } }
 
         /// <summary>
         /// The stored time is converted to the machine's local time on every read and never written
         /// back.
         /// </summary>
-        [Display(Name = "PostedOn", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "PostedOn", ResourceType = typeof(GLDailyJournalText))]
         public DateTime Posted { get { return base._Posted.ToLocalTime(); } }
 
-        [Display(Name = "PostedBy", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "PostedBy", ResourceType = typeof(GLDailyJournalText))]
         public string PostedBy { get { return _PostedBy; } }
 
-        [Display(Name = "Voucher", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "Voucher", ResourceType = typeof(GLDailyJournalText))]
         public int Voucher { get { return _Voucher; } }
 
-        [Display(Name = "NumberOfLines", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "NumberOfLines", ResourceType = typeof(GLDailyJournalText))]
         public int Lines { get { return _Lines; } }
 
-        [Display(Name = "Comment", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "Comment", ResourceType = typeof(GLDailyJournalText))]
         public string Comment { get { return _Comment; } }
 
-        [Display(Name = "FromDate", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "FromDate", ResourceType = typeof(GLDailyJournalText))]
         public DateTime DateMin { get { return _DateMin; } }
 
-        [Display(Name = "ToDate", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "ToDate", ResourceType = typeof(GLDailyJournalText))]
         public DateTime DateMax { get { return _DateMax; } }
 
         /// <summary>
         /// DateTime.MinValue marks a journal that was never deleted and is returned as null. Any
         /// other value is shown in local time.
         /// </summary>
-        [Display(Name = "Deleted", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "Deleted", ResourceType = typeof(GLDailyJournalText))]
         public DateTime? Deleted { get { return _Deleted == DateTime.MinValue ? null : (DateTime?)_Deleted.ToLocalTime(); } }
 
-        [Display(Name = "DeletedBy", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "DeletedBy", ResourceType = typeof(GLDailyJournalText))]
         public string DeletedBy { get { return _DeletedBy; } }
 
         public IEnumerable<ProjectTransClient> Transactions { get; set; }

@@ -4,7 +4,6 @@ using Torlatec.Common;
 using Torlatec.DataModel;
 using Torlatec.ClientTools;
 using Torlatec.Common.Attributes;
-using TorlatecClient.Models;
 using System.ComponentModel;
 
 namespace Torlatec.ClientTools.DataModel
@@ -23,7 +22,7 @@ namespace Torlatec.ClientTools.DataModel
         public int PrimaryKey1Id { get { return RowId; } }
 
         [StringLength(1000)]
-        [Display(Name = "Text", ResourceType = typeof(TorlatecClient.Pages.GLDailyJournalText))]
+        [Display(Name = "Text", ResourceType = typeof(GLDailyJournalText))]
         public string Text
         {
             get
@@ -40,7 +39,7 @@ namespace Torlatec.ClientTools.DataModel
         [ForeignKeyAttribute(ForeignKeyTable = typeof(Torlatec.DataModel.Project))]
         [Key]
         [Required]
-        [Display(Name = "Project", ResourceType = typeof(TorlatecClient.Pages.PrStandardCategoryText))]
+        [Display(Name = "Project", ResourceType = typeof(PrStandardCategoryText))]
         public string Project
         {
             get { return _Project; }
@@ -76,7 +75,7 @@ namespace Torlatec.ClientTools.DataModel
         public double LineAmount { get { return _LineAmount; } }
 
         [ForeignKeyAttribute(ForeignKeyTable = typeof(Torlatec.DataModel.GLAccount))]
-        [Display(Name = "RevenueAccount", ResourceType = typeof(TorlatecClient.Pages.DCOrderText))]
+        [Display(Name = "RevenueAccount", ResourceType = typeof(DCOrderText))]
         public string Account
         {
             get { return _Account; }
@@ -88,7 +87,7 @@ namespace Torlatec.ClientTools.DataModel
         }
 
         [ForeignKeyAttribute(ForeignKeyTable = typeof(Torlatec.DataModel.InvItem))]
-        [Display(Name = "ItemNumber", ResourceType = typeof(TorlatecClient.Pages.DCOrderText))]
+        [Display(Name = "ItemNumber", ResourceType = typeof(DCOrderText))]
         public string Item
         {
             get { return _Item; }
@@ -104,7 +103,7 @@ namespace Torlatec.ClientTools.DataModel
                 }
             }
         }
-        [Display(Name = "ItemName", ResourceType = typeof(TorlatecClient.Pages.InvTransText))]
+        [Display(Name = "ItemName", ResourceType = typeof(InvTransText))]
         [NoSQL]
         public string ItemName
         {
@@ -154,7 +153,7 @@ namespace Torlatec.ClientTools.DataModel
         }
 
         [StringLength(1000)]
-        [Display(Name = "Note", ResourceType = typeof(TorlatecClient.Pages.DCOrderText))]
+        [Display(Name = "Note", ResourceType = typeof(DCOrderText))]
         public string Note
         {
             get { return _Note; }

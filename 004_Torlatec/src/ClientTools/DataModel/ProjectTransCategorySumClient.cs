@@ -79,10 +79,10 @@ namespace Torlatec.ClientTools.DataModel
 
         [AppEnum(EnumName = "ItemUnit")]
         [NoSQL]
-        [Display(Name = "Unit", ResourceType = typeof(TorlatecClient.Pages.InventoryText))]
+        [Display(Name = "Unit", ResourceType = typeof(InventoryText))]
         public string Unit { get { var item = itemRec; return item != null ? AppEnums.ItemUnit.ToString((int)item._Unit) : null; } }
 
-        [Display(Name = "ItemName", ResourceType = typeof(TorlatecClient.Pages.InvTransText))]
+        [Display(Name = "ItemName", ResourceType = typeof(InvTransText))]
         [NoSQL]
         public string ItemName { get { return itemRec?._Name; } }
         [Reporting]
@@ -121,7 +121,7 @@ namespace Torlatec.ClientTools.DataModel
         [Key]
         public string PrCategory { get { return _PrCategory; } }
 
-        [Display(Name = "CategoryName", ResourceType = typeof(TorlatecClient.Pages.PrCategoryText))]
+        [Display(Name = "CategoryName", ResourceType = typeof(PrCategoryText))]
         [NoSQL]
         public string CategoryName { get { return ClientHelper.GetName(_CompanyId, typeof(PrCategory), _PrCategory); } }
 
@@ -159,7 +159,7 @@ namespace Torlatec.ClientTools.DataModel
         public override int SumVersion { get { return 2; } }
 
         [AppEnum(EnumName = "CategoryType")]
-        [Display(Name = "CatType", ResourceType = typeof(TorlatecClient.Pages.PrCategoryText))]
+        [Display(Name = "CatType", ResourceType = typeof(PrCategoryText))]
         [Key]
         public string CatType { get { return AppEnums.CategoryType.ToString((int)_CatType); } }
     }
@@ -182,16 +182,16 @@ namespace Torlatec.ClientTools.DataModel
         [Display(Name = "Sales", ResourceType = typeof(ProjectTransCategorySumClientText))]
         public double Sales { get { return _Sales; } }
 
-        [Display(Name = "Margin", ResourceType = typeof(TorlatecClient.Pages.DCInvoiceText))]
+        [Display(Name = "Margin", ResourceType = typeof(DCInvoiceText))]
         [NoSQL]
         public double Margin { get { return _Sales - _Cost; } }
 
-        [Display(Name = "MarginRatio", ResourceType = typeof(TorlatecClient.Pages.DCInvoiceText))]
+        [Display(Name = "MarginRatio", ResourceType = typeof(DCInvoiceText))]
         [NoSQL]
         public double MarginRatio { get { var sales = _Sales; return sales != 0d ? Math.Round((sales - _Cost) * 100d / sales, 2) : 0d; } }
 
         [ForeignKeyAttribute(ForeignKeyTable = typeof(Torlatec.DataModel.Project))]
-        [Display(Name = "Project", ResourceType = typeof(TorlatecClient.Pages.PrStandardCategoryText))]
+        [Display(Name = "Project", ResourceType = typeof(PrStandardCategoryText))]
         [Key]
         public string Project { get { return _Project; } }
 

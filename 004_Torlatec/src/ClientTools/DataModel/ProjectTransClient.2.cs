@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using TorlatecClient.CustomControls;
-using TorlatecClient.Models;
 using Torlatec.ClientTools;
 using Torlatec.ClientTools.Controls;
 using System.Collections.Concurrent;
@@ -19,16 +17,11 @@ using System.ComponentModel.DataAnnotations;
 using System.ServiceModel;
 using System.Windows.Input;
 using System.Windows.Controls;
-using Torlatec.ClientTools.Page;
 using Torlatec.ClientTools.Util;
 using Torlatec.Common;
 using Torlatec.Common.User;
 using Torlatec.DataModel;
-using Torlatec.DataProvider;
-using TorlatecClient.Pages;
 using System.Web;
-using TorlatecClient.Pages.CustomPage;
-using Torlatec.Common.UserDefined;
 
 
 namespace Torlatec.ClientTools.DataModel
@@ -669,7 +662,7 @@ namespace Torlatec.ClientTools.DataModel
         }
 
         [Reporting]
-        public TorlatecClient.Models.InvItemClient InvItem { get { return ClientHelper.GetRefClient<TorlatecClient.Models.InvItemClient>(_CompanyId, typeof(Torlatec.DataModel.InvItem), _Item); } }
+        public InvItemClient InvItem { get { return ClientHelper.GetRefClient<InvItemClient>(_CompanyId, typeof(Torlatec.DataModel.InvItem), _Item); } }
         [Reporting]
         public CreditorClient CreditorRef { get { return ClientHelper.GetRefClient<CreditorClient>(_CompanyId, typeof(Torlatec.DataModel.Creditor), _CreditorAccount); } }
         [Reporting]

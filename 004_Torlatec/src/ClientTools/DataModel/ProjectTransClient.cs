@@ -7,16 +7,10 @@ using Torlatec.API.DebtorCreditor;
 using Torlatec.API.Service;
 using Torlatec.ClientTools.Util;
 using Torlatec.Common.Attributes;
-using TorlatecClient.Utilities;
 using Torlatec.DataModel;
-using Torlatec.ClientTools.Page;
 using Microsoft.Win32;
 using System.Collections.Generic;
-using TorlatecClient.Pages.CustomControlsWPF;
-using TorlatecClient.Pages.CustomPage;
-using TorlatecClient.Pages;
 using Torlatec.API.System;
-using TorlatecClient.Pages.Project;
 using Newtonsoft.Json;
 
 namespace Torlatec.ClientTools.DataModel

@@ -12,10 +12,8 @@ using Torlatec.Common.User;
 using Torlatec.ClientTools;
 using Torlatec.ClientTools.Controls;
 using Torlatec.ClientTools.Util;
-using TorlatecClient.Utilities;
 using Torlatec.DataModel;
 using Torlatec.Common.Utility;
-using Torlatec.Common.Cache;
 
 namespace Torlatec.ClientTools.DataModel
 {

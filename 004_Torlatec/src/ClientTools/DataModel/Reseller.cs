@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using TorlatecClient.Utilities;
 using Torlatec.ClientTools.Util;
 using Torlatec.Common;
 using Torlatec.Common.Utility;

@@ -80,43 +80,43 @@ namespace Torlatec.ClientTools.DataModel
     /// </summary>
     public class SubscriptionClientText
     {
-        public static string CompanyName { get { return Torlatec.ClientTools.DataModel.Localization.lookup("InvoiceCompany"); } }
-        public static string Package { get { return Torlatec.ClientTools.DataModel.Localization.lookup("BasePackage"); } }
-        public static string Logistic { get { return Torlatec.ClientTools.DataModel.Localization.lookup("LogisticModule"); } }
-        public static string Project { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Project"); } }
-        public static string Crm { get { return Torlatec.ClientTools.DataModel.Localization.lookup("CRM"); } }
-        public static string Order { get { return Torlatec.ClientTools.DataModel.Localization.lookup("SalesAndPurchage"); } }
-        public static string Production { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Production"); } }
-        public static string Users { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Users"); } }
-        public static string Companies { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Companies"); } }
-        public static string Subscriptionid { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Subscriptionid"); } }
-        public static string OwnerUid { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Owner"); } }
-        public static string UserName { get { return Torlatec.ClientTools.DataModel.Localization.lookup("UserName"); } }
-        public static string Account { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Account"); } }
-        public static string Comment { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Comment"); } }
-        public static string Reseller { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Reseller"); } }
-        public static string Cancel { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Cancel"); } }
-        public static string Start { get { return Torlatec.ClientTools.DataModel.Localization.lookup("StartDate"); } }
-        public static string UnivisorOwner { get { return Torlatec.ClientTools.DataModel.Localization.lookup("UnivisorOwner"); } }
-        public static string Region { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Region"); } }
-        public static string Yearly { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Yearly"); } }
-        public static string Distributor { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Distributor"); } }
-        public static string Line { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Line"); } }
-        public static string ChargeType { get { return Torlatec.ClientTools.DataModel.Localization.lookup("ChargeType"); } }
-        public static string Disabled { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Disabled"); } }
-        public static string DeleteOnInvoice { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Delete"); } }
-        public static string Product { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Product"); } }
+        public static string CompanyName { get { return Torlatec.ClientTools.Localization.lookup("InvoiceCompany"); } }
+        public static string Package { get { return Torlatec.ClientTools.Localization.lookup("BasePackage"); } }
+        public static string Logistic { get { return Torlatec.ClientTools.Localization.lookup("LogisticModule"); } }
+        public static string Project { get { return Torlatec.ClientTools.Localization.lookup("Project"); } }
+        public static string Crm { get { return Torlatec.ClientTools.Localization.lookup("CRM"); } }
+        public static string Order { get { return Torlatec.ClientTools.Localization.lookup("SalesAndPurchage"); } }
+        public static string Production { get { return Torlatec.ClientTools.Localization.lookup("Production"); } }
+        public static string Users { get { return Torlatec.ClientTools.Localization.lookup("Users"); } }
+        public static string Companies { get { return Torlatec.ClientTools.Localization.lookup("Companies"); } }
+        public static string Subscriptionid { get { return Torlatec.ClientTools.Localization.lookup("Subscriptionid"); } }
+        public static string OwnerUid { get { return Torlatec.ClientTools.Localization.lookup("Owner"); } }
+        public static string UserName { get { return Torlatec.ClientTools.Localization.lookup("UserName"); } }
+        public static string Account { get { return Torlatec.ClientTools.Localization.lookup("Account"); } }
+        public static string Comment { get { return Torlatec.ClientTools.Localization.lookup("Comment"); } }
+        public static string Reseller { get { return Torlatec.ClientTools.Localization.lookup("Reseller"); } }
+        public static string Cancel { get { return Torlatec.ClientTools.Localization.lookup("Cancel"); } }
+        public static string Start { get { return Torlatec.ClientTools.Localization.lookup("StartDate"); } }
+        public static string UnivisorOwner { get { return Torlatec.ClientTools.Localization.lookup("UnivisorOwner"); } }
+        public static string Region { get { return Torlatec.ClientTools.Localization.lookup("Region"); } }
+        public static string Yearly { get { return Torlatec.ClientTools.Localization.lookup("Yearly"); } }
+        public static string Distributor { get { return Torlatec.ClientTools.Localization.lookup("Distributor"); } }
+        public static string Line { get { return Torlatec.ClientTools.Localization.lookup("Line"); } }
+        public static string ChargeType { get { return Torlatec.ClientTools.Localization.lookup("ChargeType"); } }
+        public static string Disabled { get { return Torlatec.ClientTools.Localization.lookup("Disabled"); } }
+        public static string DeleteOnInvoice { get { return Torlatec.ClientTools.Localization.lookup("Delete"); } }
+        public static string Product { get { return Torlatec.ClientTools.Localization.lookup("Product"); } }
         /// <summary>
         /// This combines two lookups. For example, lookups of "Name" and "Reseller" give "Name
         /// (Reseller)".
         /// </summary>
-        public static string ResellerName { get { return string.Format("{0} ({1})", Torlatec.ClientTools.DataModel.Localization.lookup("Name"), Torlatec.ClientTools.DataModel.Localization.lookup("Reseller")); } }
-        public static string FreeTime { get { return Torlatec.ClientTools.DataModel.Localization.lookup("FreeTime"); } }
-        public static string FixedPrice { get { return Torlatec.ClientTools.DataModel.Localization.lookup("FixedPrice"); } }
-        public static string Master { get { return Torlatec.ClientTools.DataModel.Localization.lookup("Master"); } }
-        public static string MasterName { get { return Torlatec.ClientTools.DataModel.Localization.lookup("MasterName"); } }
-        public static string ADClientId { get { return Torlatec.ClientTools.DataModel.Localization.lookup("AzureClientId"); } }
-        public static string ADTenantId { get { return Torlatec.ClientTools.DataModel.Localization.lookup("AzureTenantId"); } }
+        public static string ResellerName { get { return string.Format("{0} ({1})", Torlatec.ClientTools.Localization.lookup("Name"), Torlatec.ClientTools.Localization.lookup("Reseller")); } }
+        public static string FreeTime { get { return Torlatec.ClientTools.Localization.lookup("FreeTime"); } }
+        public static string FixedPrice { get { return Torlatec.ClientTools.Localization.lookup("FixedPrice"); } }
+        public static string Master { get { return Torlatec.ClientTools.Localization.lookup("Master"); } }
+        public static string MasterName { get { return Torlatec.ClientTools.Localization.lookup("MasterName"); } }
+        public static string ADClientId { get { return Torlatec.ClientTools.Localization.lookup("AzureClientId"); } }
+        public static string ADTenantId { get { return Torlatec.ClientTools.Localization.lookup("AzureTenantId"); } }
     }
 
     [ClientTable(LabelKey = "Subscriptions", Backup = false)]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TorlatecClient.Utilities;
 using Torlatec.Common;
 using Torlatec.DataModel;
 using System.Windows;

@@ -49,6 +49,6 @@ namespace Torlatec.ClientTools.DataModel
         }
 
         [Reporting]
-        public CompanyClient CompanyRef { get { return Modules.BusinessAPI.Global.CompanyRef(CompanyId); } }
+        public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
     }
 }

@@ -41,7 +41,7 @@ namespace Torlatec.ClientTools.DataModel
         [Reporting]
         public TMEmpCalendarClient CalendarRef { get { return ClientHelper.GetRefClient<TMEmpCalendarClient>(CompanyId, typeof(TMEmpCalendar), _Calendar); } }
         [Reporting]
-        public CompanyClient CompanyRef { get { return Modules.BusinessAPI.Global.CompanyRef(CompanyId); } }
+        public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
 
 #if !SILVERLIGHT
         public event PropertyChangedEventHandler PropertyChanged;

@@ -1,6 +1,5 @@
 #if !SILVERLIGHT
 using System.ComponentModel.DataAnnotations;
-using TorlatecClient.Utilities;
 using Torlatec.API.System;
 #endif
 using System;
@@ -46,7 +45,7 @@ namespace Torlatec.ClientTools.DataModel
         [Reporting]
         public EmployeeClient EmployeeRef { get { return ClientHelper.GetRefClient<EmployeeClient>(CompanyId, typeof(Torlatec.DataModel.Employee), _Employee); } }
         [Reporting]
-        public CompanyClient CompanyRef { get { return Modules.BusinessAPI.Global.CompanyRef(CompanyId); } }
+        public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
 
 
 #if !SILVERLIGHT

@@ -460,7 +460,7 @@ namespace Torlatec.ClientTools.DataModel
         public object CalculatedFields { get { return this; } }
 
         [Reporting]
-        public CompanyClient CompanyRef { get { return Torlatec.ClientTools.Global.CompanyRef(CompanyId); } }
+        public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
 
         public static string GetMileageFormattedText(string purpose, string fromAddress, string toAddress, string vechicleRegNo)
         {

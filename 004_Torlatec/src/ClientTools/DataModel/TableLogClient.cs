@@ -6,7 +6,6 @@ using Torlatec.ClientTools;
 using Torlatec.ClientTools.Controls;
 using Torlatec.Common.User;
 using Torlatec.DataModel;
-using Torlatec.ClientTools.Page;
 using Torlatec.ClientTools.Util;
 using Newtonsoft.Json;
 using System.ComponentModel.DataAnnotations;
@@ -86,7 +85,7 @@ namespace Torlatec.ClientTools.DataModel
                 // of exactly 0 counts as absent, so a change to or from zero shows _OldStr
                 // instead.
                 if (_OldInt != 0)
-                    return Utility.NumberConvert.ToString(_OldInt);
+                    return Torlatec.Common.Utility.NumberConvert.ToString(_OldInt);
                 if (_OldDbl != 0d)
                     return Convert.ToString(_OldDbl);
                 return _OldStr;
@@ -100,7 +99,7 @@ namespace Torlatec.ClientTools.DataModel
             get
             {
                 if (_NewInt != 0)
-                    return Utility.NumberConvert.ToString(_NewInt);
+                    return Torlatec.Common.Utility.NumberConvert.ToString(_NewInt);
                 if (_NewDbl != 0d)
                     return Convert.ToString(_NewDbl);
                 // Same precedence as OldValue: a zero _NewInt or _NewDbl falls through to _NewStr.

@@ -66,7 +66,7 @@ namespace Torlatec.ClientTools.DataModel
             // clearing item makes later reads stop at the null check instead of querying again.
             if (found)
             {
-                _img = doc._Data ?? doc._Url;
+                _img = (object)doc._Data ?? doc._Url;
                 if (_img == null)
                     item = null;
             }
@@ -91,8 +91,8 @@ namespace Torlatec.ClientTools.DataModel
             // Cleared before the await so reads made while the load is pending do not start a
             // second load. This also means an empty result is never retried.
             this.item = null;
-            await comp.AttachmentLoad(doc, loadData: true);
-            _img = doc._Data ?? doc._Url;
+            await comp.AttachmentLoad(doc, null, true);
+            _img = (object)doc._Data ?? doc._Url;
             if (_img != null)
             {
                 if (item is InvItemClient)
@@ -116,7 +116,7 @@ namespace Torlatec.ClientTools.DataModel
             var found = comp.AttachmentCacheGet(doc);
             _photo = doc._RowId;
             if (found)
-                _img = doc._Data ?? doc._Url;
+                _img = (object)doc._Data ?? doc._Url;
             else if (Torlatec.API.Service.Session.GlobalSession != null)
                 return LoadSync(doc, comp);
 
@@ -130,8 +130,8 @@ namespace Torlatec.ClientTools.DataModel
                 return null;
             this.item = null;
             // Blocks the calling thread until the attachment has loaded.
-            comp.AttachmentLoad(doc, loadData: true).GetAwaiter().GetResult();
-            _img = doc._Data ?? doc._Url;
+            comp.AttachmentLoad(doc, null, true).GetAwaiter().GetResult();
+            _img = (object)doc._Data ?? doc._Url;
             if (_img != null)
             {
                 // Raises "ImageReport", not "Image", so only the report binding refreshes after a

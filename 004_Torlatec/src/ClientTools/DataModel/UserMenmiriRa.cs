@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using Torlatec.ClientTools;
 using Torlatec.ClientTools.Controls;
-using Torlatec.ClientTools.util;
 using Torlatec.Common;
 using Torlatec.Common.User;
 using Torlatec.DataModel;

@@ -57,7 +57,7 @@ namespace Torlatec.ClientTools.DataModel
     /// A stored report layout bound to grids. Each setter writes the base field and raises
     /// PropertyChanged with the property name.
     /// </summary>
-    [Torlatec.Common.ClientTable(LabelKey = "UserReport")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "UserReport")]
     public class UserReportDevExpressClient : UserReportDevExpress, System.ComponentModel.INotifyPropertyChanged
     {
         [Display(Name = "Name", ResourceType = typeof(UserReportDevExpressClientText))]
@@ -125,7 +125,7 @@ namespace Torlatec.ClientTools.DataModel
     /// number. The numbers are distinct across these classes and do not follow declaration order
     /// (Requisition 19, PurchaseOrder 20), so a new class needs an unused value.
     /// </summary>
-    [Torlatec.Common.ClientTable(LabelKey = "AccountStatement")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "AccountStatement")]
     public class StandardStatementReportClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -134,7 +134,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "CollectionLetter")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "CollectionLetter")]
     public class StandardCollectionReportClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -143,7 +143,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "InterestNote")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "InterestNote")]
     public class StandardInterestNoteReportClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -152,7 +152,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "StatementCurrency")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "StatementCurrency")]
     public class StandardStatementCurrencyReportClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -161,7 +161,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "Invoice")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "Invoice")]
     public class StandardInvoiceReportClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -171,7 +171,7 @@ namespace Torlatec.ClientTools.DataModel
     }
 
 
-    [Torlatec.Common.ClientTable(LabelKey = "Offer")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "Offer")]
     public class StandardQuotationReportClient : UserReportDevExpressClient
     {
 
@@ -181,7 +181,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "OrderConfirmation")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "OrderConfirmation")]
     public class StandardOrderConfirmationClient : UserReportDevExpressClient
     {
 
@@ -191,7 +191,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "PackNote")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "PackNote")]
     public class StandardPackNoteClient : UserReportDevExpressClient
     {
 
@@ -201,7 +201,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "PurchaseOrder")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "PurchaseOrder")]
     public class StandardPurchaseOrderClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -210,7 +210,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "Requisition")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "Requisition")]
     public class StandardRequisitionClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -219,7 +219,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "CreditorPackNote")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "CreditorPackNote")]
     public class StandardPurchasePackNoteClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -231,7 +231,7 @@ namespace Torlatec.ClientTools.DataModel
     /// <summary>
     /// Dashboards use the same record type and version scheme as printed layouts.
     /// </summary>
-    [Torlatec.Common.ClientTable(LabelKey = "DashBoard")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "DashBoard")]
     public class DashboardClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -240,7 +240,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "CollectionLetterCurrency")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "CollectionLetterCurrency")]
     public class StandardCollectionCurrencyClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -249,7 +249,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "InterestNoteCurrency")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "InterestNoteCurrency")]
     public class StandardInterestNoteCurrencyClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -258,7 +258,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
     
-    [Torlatec.Common.ClientTable(LabelKey = "PurchaseInvoice")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "PurchaseInvoice")]
     public class StandardPurchaseInvoiceClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -267,7 +267,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "PickingList")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "PickingList")]
     public class StandardSalesPickingListClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -276,7 +276,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "BalanceFrontPage")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "BalanceFrontPage")]
     public class StandardBalanceFrontPageClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()
@@ -285,7 +285,7 @@ namespace Torlatec.ClientTools.DataModel
         }
     }
 
-    [Torlatec.Common.ClientTable(LabelKey = "ProductionOrder")]
+    [Torlatec.ClientTools.ClientTable(LabelKey = "ProductionOrder")]
     public class StandardProductionOrderClient : UserReportDevExpressClient
     {
         public override byte __ReportVersion()

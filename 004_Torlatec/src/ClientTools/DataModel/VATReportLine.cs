@@ -1,5 +1,4 @@
 using System;
-using TorlatecClient.Utilities;
 using Torlatec.ClientTools.Util;
 using Torlatec.Common;
 using Torlatec.DataModel;

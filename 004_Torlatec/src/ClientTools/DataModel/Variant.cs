@@ -7,6 +7,7 @@ using Torlatec.API.System;
 using Torlatec.DataModel;
 using Torlatec.ClientTools;
 using Newtonsoft.Json;
+using JetBrains.Annotations;
 using Torlatec.Common.Utility;
 
 namespace Torlatec.ClientTools.DataModel
@@ -129,7 +130,7 @@ namespace Torlatec.ClientTools.DataModel
         /// </summary>
         [UsedImplicitly]
         [Reporting]
-        public CompanyClient CompanyRef { get { return TorlatecClient.Utilities.Global.CompanyRef(CompanyId); } }
+        public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
     }
 
     /// <summary>
@@ -167,7 +168,7 @@ namespace Torlatec.ClientTools.DataModel
 
         [UsedImplicitly]
         [Reporting]
-        public CompanyClient CompanyRef { get { return TorlatecClient.Utilities.Global.CompanyRef(CompanyId); } }
+        public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
     }
 
     /// <summary>
@@ -205,7 +206,7 @@ namespace Torlatec.ClientTools.DataModel
 
         [UsedImplicitly]
         [Reporting]
-        public CompanyClient CompanyRef { get { return TorlatecClient.Utilities.Global.CompanyRef(CompanyId); } }
+        public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
     }
 
     /// <summary>
@@ -243,6 +244,6 @@ namespace Torlatec.ClientTools.DataModel
 
         [UsedImplicitly]
         [Reporting]
-        public CompanyClient CompanyRef { get { return TorlatecClient.Utilities.Global.CompanyRef(CompanyId); } }
+        public CompanyClient CompanyRef { get { return Global.CompanyRef(CompanyId); } }
     }
 }

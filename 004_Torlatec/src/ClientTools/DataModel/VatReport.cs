@@ -3,7 +3,6 @@ using Localization = Torlatec.ClientTools.Localization;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using Torlatec.Common.Utility;
-using TorlatecClient.Pages;
 using Torlatec.ClientTools.DataModel;
 using Newtonsoft.Json;
 using Torlatec.ClientTools;

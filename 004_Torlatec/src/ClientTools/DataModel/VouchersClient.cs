@@ -277,7 +277,7 @@ namespace Torlatec.ClientTools.DataModel
                                    }
                               // Writes through Amount so Amount, Debit and Credit all raise
                               // notifications.
-                              set { Amount = Util.Value(value); }
+                              set { Amount = Torlatec.Common.Utility.Util.Value(value); }
                             }
         [Display(Name = "Credit", ResourceType = typeof(GLDailyJournalText))]
         [NoSQL]
@@ -291,7 +291,7 @@ namespace Torlatec.ClientTools.DataModel
                 return val < 0 ? -val : default(double?);
             }
             // Stored negated, so entering Credit 40 sets Amount to -40.
-            set { Amount = -Util.Value(value); }
+            set { Amount = -Torlatec.Common.Utility.Util.Value(value); }
         }
         [Display(Name = "Qty", ResourceType = typeof(ProjectTransClientText))]
         public double Qty { get { return _Qty; } set { _Qty = value; NotifyPropertyChanged("Qty"); } }

@@ -20,7 +20,6 @@ using Torlatec.ClientTools.DataModel;
 using Torlatec.ClientTools.Controls;
 using Torlatec.API.System;
 using Torlatec.Script;
-using TorlatecClient.Utilities.Dialogs;
 
 
 namespace Torlatec.ClientTools.Util
@@ -260,12 +259,12 @@ namespace Torlatec.ClientTools.Util
                 if (debtor._Language != Language.Undefined)
                     return debtor._Language;
                 if (debtor._Country != 0)
-                    return Enums.Country2Language.Convert(debtor._Country);
+                    return Torlatec.Common.Enums.Country2Language.Convert(debtor._Country);
                 if (Comp == null)
                     Comp = Company.Get(debtor.CompanyId);
             }
             if (Comp != null)
-                return Enums.Country2Language.Convert(Comp._Country);
+                return Torlatec.Common.Enums.Country2Language.Convert((CountryCode)Comp._Country);
             return Language.Undefined;
         }
 
@@ -459,7 +458,7 @@ namespace Torlatec.ClientTools.Util
         }
 
 
-        public static string LocalizePrompt(string userFieldPrompt)
+        public static string LocalizePrompt(this string userFieldPrompt)
         {
             if (userFieldPrompt == null)
                 return null;
@@ -640,7 +639,7 @@ namespace Torlatec.ClientTools.Util
             {
                 if (isReadWrite.HasValue && pInfo.CanWrite != isReadWrite)
                     continue;
-                if (hideNoSQL && pInfo.GetCustomAttributes(typeof(Common.NoSQL), true).Length > 0)
+                if (hideNoSQL && pInfo.GetCustomAttributes(typeof(Common.NoSQLAttribute), true).Length > 0)
                     continue;
                 filtList.Add(pInfo.Name);
             }
@@ -656,7 +655,7 @@ namespace Torlatec.ClientTools.Util
             {
                 if (isReadWrite.HasValue && pInfo.CanWrite != isReadWrite)
                     continue;
-                if (hideNoSQL && pInfo.GetCustomAttributes(typeof(NoSQL), true).Length > 0)
+                if (hideNoSQL && pInfo.GetCustomAttributes(typeof(NoSQLAttribute), true).Length > 0)
                     continue;
 
                 var displayName = GetDisplayNameFromPropertyInfo(pInfo);

@@ -13,7 +13,6 @@ using Torlatec.ClientTools.DataModel;
 using Torlatec.ClientTools.Util;
 using System.Xml.Serialization;
 using System.IO;
-using Torlatec.DirectDebit.SEPA;
 
 namespace Torlatec.DirectDebitPayment.SEPA
 {

@@ -5,7 +5,7 @@ using Torlatec.ClientTools.DataModel;
 using Torlatec.Common;
 using Torlatec.DataModel;
 using System.Windows;
-using static Torlatec.DirectDebitPayment.SEPA.Common;
+using static Torlatec.DirectDebitPayment.Common;
 
 
 namespace Torlatec.DirectDebitPayment.SEPA

@@ -2,7 +2,6 @@ namespace Torlatec.WindowsAPI.TorlatecService {
     using System;
     
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://localhost/U5.Common/", ConfigurationName="Melleza.TorlatecService.MellezaWCFService")]
     public interface IMellezaWCFService {

@@ -6,7 +6,7 @@ using Torlatec.DataModel;
 using System.ComponentModel;
 using Torlatec.Common;
 
-namespace Torlatec.ClientTools.DataModel.System
+namespace Torlatec.ClientTools.DataModel
 {
     /// <summary>
     /// Static properties let DisplayAttribute read the labels through ResourceType. Each read calls
@@ -44,12 +44,12 @@ namespace Torlatec.ClientTools.DataModel.System
         public string GenerateTaskString()
         {
             StringBuilder builder = new StringBuilder();
-            foreach (User.CompanyTasks Task in Enum.GetValues(typeof(User.CompanyTasks)))
+            foreach (Torlatec.Common.User.CompanyTasks Task in Enum.GetValues(typeof(Torlatec.Common.User.CompanyTasks)))
             {
                 // Both texts are looked up by integer, so AppEnums.CompanyTasks and
                 // AppEnums.CompanyPermissions must use the same numbering as the enums cast here.
                 builder.Append(AppEnums.CompanyTasks.ToString((int)Task)); builder.Append("=");
-                builder.Append(AppEnums.CompanyPermissions.ToString((int)User.AccessLevel.Get(_Rights, Task))); builder.Append(";");
+                builder.Append(AppEnums.CompanyPermissions.ToString((int)Torlatec.Common.User.AccessLevel.Get(_Rights, Task))); builder.Append(";");
             }
             return builder.ToString();
         }

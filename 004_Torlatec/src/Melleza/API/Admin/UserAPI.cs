@@ -190,7 +190,7 @@ namespace Melleza.API.Admin
         {
             // Here the call is started on the session with this API's version, while the other
             // methods use InitCall.
-            var cs = session.InitCall(usGetPartner, bapiversion: Version);
+            var cs = session.InitCall(usGetPartner, 0, Version);
             cs.write((byte)Code);
             cs.write(PartnerType.__PType());
 
