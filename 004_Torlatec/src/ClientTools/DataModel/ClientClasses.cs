@@ -149,7 +149,11 @@ namespace Torlatec.ClientTools.DataModel
     public class CreditorOrderCostClient : CreditorOrderCost { }
     public class CreditorOrderCostLineClient : CreditorOrderCostLine { }
     public class CreditorPriceClient : CreditorPrice { }
-    public class CompanyFinanceYearClient : CompanyFinanceYear { }
+    public class CompanyFinanceYearClient : CompanyFinanceYear
+    {
+        public DateTime FromDate { get { return _FromDate; } }
+        public DateTime ToDate { get { return _ToDate; } }
+    }
     public class CompanyDocumentLayoutClient : CompanyDocumentLayout { }
     public class CompanySettingsClient : CompanySettings { }
     public class CompanySMTPClient : CompanySMTP { }
