@@ -235,7 +235,7 @@ namespace Torlatec.DataModel
                 w.write(_Qty);
 
             if ((macheMask & LMFlags) != 0)
-                w.write(_Flags);
+                w.write((byte)_Flags);
 
             if ((macheMask & LMDateOnOrder) != 0)
                 Streaming.writeSmallDate(_DateOnOrder, w);

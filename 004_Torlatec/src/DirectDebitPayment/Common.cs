@@ -15,7 +15,6 @@ using Torlatec.DirectDebitPayment;
 using System.Windows;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using System.Windows.Controls;
 using Torlatec.DirectDebitPayment.NETS;
 using Torlatec.DirectDebitPayment.SEPA;
 using Torlatec.DirectDebitPayment.Iceland_Claims.Spar;

@@ -129,7 +129,7 @@ namespace Torlatec.DirectDebitPayment.SEPA
         {
             // Skipped when the debtor check has already failed, so a missing scheme shows only
             // after the bank data is fixed.
-            if (!err && rec.DirectDebitScheme == null)
+            if (!err && rec.DirectDebitScheme == DirectDebitScheme.None)
             {
                 checkErrors.Add(new MandateError() { Message = String.Format(Torlatec.ClientTools.Localization.lookup("MandatoryField"),
                                                                       $"{Torlatec.ClientTools.Localization.lookup("DirectDebitScheme")} ({Torlatec.ClientTools.Localization.lookup("PaymentFormats")})"),
