@@ -3,6 +3,9 @@ using System.Text;
 using Torlatec.Common.Utility;
 using Xunit;
 
+// The pools are static, so tests that look into them must not run beside others.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TorlatecCommon.Tests
 {
     public class NumberConvertTests
@@ -109,6 +112,32 @@ namespace TorlatecCommon.Tests
             Assert.False(Util.IsValidEAN("40063813339"));
             Assert.False(Util.IsValidEAN("40063A1333931"));
             Assert.True(Util.IsValidEAN(null));
+        }
+    }
+}
+
+namespace TorlatecCommon.Tests
+{
+    public class ReuseTests
+    {
+        [Fact]
+        public void PooledBuffersAndBuildersAreReused()
+        {
+            Torlatec.Common.Startup.OnLoad();
+            var buf = new byte[100000];
+            ReuseBuffer.Release(buf);
+            Assert.Null(ReuseBuffer.Get(200000, 3));
+            Assert.Same(buf, ReuseBuffer.Get(90000, 3));
+            Assert.Null(ReuseBuffer.Get(90000, 3));
+
+            var sb = StringBuilderReuse.Create("ab");
+            sb.Append('c').AppendNum(-42).Insert(0, "x").Replace("c", "C");
+            Assert.Equal(7, sb.Length);
+            Assert.Equal("xabC-42", sb.ToStringAndRelease());
+            var again = StringBuilderReuse.Create();
+            Assert.Same(sb, again);
+            Assert.Equal(0, again.Length);
+            again.Release();
         }
     }
 }
