@@ -30,7 +30,8 @@ namespace Torlatec.Common
         Slovenian,
         ChineseSimple,
         French_Belgium,
-        German_Switzerland,
+        // Localization falls back to German for 22 and 23, and to English from 24 on.
+        German_Switzerland = 22,
         German_Austria,
         English_Canada,
     }

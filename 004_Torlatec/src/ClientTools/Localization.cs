@@ -201,8 +201,9 @@ namespace Torlatec.ClientTools
                     baseLan = _getLocalization(Language.de);
 
                 // The constructor stores itself in languages only when the file is found;
-                // otherwise loc has no dictionary yet is still returned.
-                loc = new Localization(res, baseLan);
+                // otherwise loc stays null and English is returned.
+                new Localization(res, baseLan);
+                loc = languages[resi];
             }
             if (loc != null)
                 return loc;

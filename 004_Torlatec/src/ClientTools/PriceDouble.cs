@@ -67,10 +67,10 @@ namespace Torlatec.ClientTools
             if ((unscaled % 1000) != 0)
             {
                 strformat = "N3";
-                if ((unscaled % 10000) != 0)
+                if ((unscaled % 100) != 0)
                 {
                     strformat = "N4";
-                    if ((unscaled % 100000) != 0)
+                    if ((unscaled % 10) != 0)
                         strformat = "N5";
                 }
             }
@@ -94,10 +94,10 @@ namespace Torlatec.ClientTools
                 if ((unscaled % 1000) != 0)
                 {
                     format = "N3";
-                    if ((unscaled % 10000) != 0)
+                    if ((unscaled % 100) != 0)
                     {
                         format = "N4";
-                        if ((unscaled % 100000) != 0)
+                        if ((unscaled % 10) != 0)
                             format = "N5";
                     }
                 }

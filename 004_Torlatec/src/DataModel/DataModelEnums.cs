@@ -116,7 +116,8 @@ namespace Torlatec.DataModel
         Sum = 1,
         ProfitAndLoss = 2,
         GroupEnd = ProfitAndLoss,
-        CalculationExpression = 3,
+        // A calculated line takes no postings either; ReportAPI.Format uses 3 for its posting dummies.
+        CalculationExpression = 2,
         HeadlineDebit = 4,
         HeadlineCredit = 5,
         DebtorsControlAccount = 6,

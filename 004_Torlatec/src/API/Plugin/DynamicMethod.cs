@@ -98,7 +98,7 @@ namespace Torlatec.API.Plugin
             {
                 var buildSource = BuildClass(source, recordType, retValue);
                 results = EventTriggerCompile.compile(buildSource, TorlatecAPIDirectoryPath);
-                if (results.Errors.Count == 0)
+                if (!results.Errors.HasErrors)
                 {
                     var compiled = results.CompiledAssembly;
                     return compiled != null ? EventTriggerCompile.CreateObject(compiled, typeof(DynamicFunction)) as DynamicFunction : null;

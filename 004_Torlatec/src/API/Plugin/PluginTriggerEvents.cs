@@ -129,7 +129,7 @@ namespace Torlatec.API.Plugin
 
         internal static CompileResult CheckError(CompilerResults cr, Type ClassType)
         {
-            if (cr.Errors.Count > 0 )
+            if (cr.Errors.HasErrors)
             {
                 CompileResult re = new CompileResult();
                 var msg = StringBuilderReuse.Create();
