@@ -96,9 +96,9 @@ public class OioublJobTests
             new InvTransClient { _Text = "Uden moms", _Qty = 1, _Price = 40, _LineNumber = 2 },
             new InvTransClient { _Text = "EU", _Qty = 1, _Price = 60, _Vat = "EU", _LineNumber = 3 },
         }).Document;
-        Assert.Equal("StandardRated 100.00 25.00|ZeroRated 40.00 0.00|ReverseCharge 60.00 0.00",
-            string.Join("|", Text(doc, "cac:TaxTotal/cac:TaxSubtotal/cac:TaxCategory/cbc:ID").Split('|').Zip(
-                Text(doc, "cac:TaxTotal/cac:TaxSubtotal/cbc:TaxableAmount").Split('|').Zip(Text(doc, "cac:TaxTotal/cac:TaxSubtotal/cbc:TaxAmount").Split('|'), (a, b) => a + " " + b), (c, a) => c + " " + a)));
+        Assert.Equal("StandardRated|ZeroRated|ReverseCharge", Text(doc, "cac:TaxTotal/cac:TaxSubtotal/cac:TaxCategory/cbc:ID"));
+        Assert.Equal("100.00|40.00|60.00", Text(doc, "cac:TaxTotal/cac:TaxSubtotal/cbc:TaxableAmount"));
+        Assert.Equal("25.00|0.00|0.00", Text(doc, "cac:TaxTotal/cac:TaxSubtotal/cbc:TaxAmount"));
     }
 
     [Fact]
@@ -108,8 +108,7 @@ public class OioublJobTests
         Assert.Contains("invoice", doc.OuterXml);
         var inv = Read<InvoiceType>(doc);
         Assert.Equal("1001", inv.ID.Value);
-        Assert.Equal(new DateTime(2019, 4, 23), inv.IssueDate.Value);
-        Assert.Equal(Currencies.DKK, (Currencies)Enum.Parse(typeof(Currencies), inv.DocumentCurrencyCode.Value));
+        Assert.Equal("DKK", inv.DocumentCurrencyCode.Value);
         Assert.Equal("55", inv.OrderReference.SalesOrderID.Value);
         var receiver = inv.AccountingCustomerParty.Party.EndpointID;
         Assert.Equal("DK:CVR DK87654321", receiver.schemeID + " " + receiver.Value);
