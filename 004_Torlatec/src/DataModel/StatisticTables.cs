@@ -4,18 +4,16 @@ using Torlatec.Common;
 namespace Torlatec.DataModel
 {
     /// <summary>
-    /// Item sales per employee: a statistic table the server computes. The client only lists it among
-    /// its tables (Global._Tables) and reads no fields of it.
+    /// A statistic table the server computes. The client only lists these among its tables
+    /// (Global._Tables) and reads no fields of them.
     /// </summary>
-    public class EmployeeInvSales : TorlatecBaseEntity
+    public abstract class StatisticTable : TorlatecBaseEntity
     {
-        public const int CLASSID = 271;
-
         int _CompanyId;
 
         public int CompanyId { get { return _CompanyId; } set { if (_CompanyId == 0) _CompanyId = value; } }
-        public Type BaseEntityType() { return typeof(EmployeeInvSales); }
-        public int ClassId() { return CLASSID; }
+        public Type BaseEntityType() { return GetType(); }
+        public abstract int ClassId();
         public int Version(int ClientAPIVersion) { return 1; }
 
         public void saveFields(CustomWriter w, int SaveVersion)
@@ -30,111 +28,18 @@ namespace Torlatec.DataModel
         }
     }
 
-    /// <summary>
-    /// Debtor sales per employee: a statistic table the server computes. The client only lists it among
-    /// its tables (Global._Tables) and reads no fields of it.
-    /// </summary>
-    public class EmployeeDebSales : TorlatecBaseEntity
-    {
-        public const int CLASSID = 272;
+    /// <summary>Item sales per employee.</summary>
+    public class EmployeeInvSales : StatisticTable { public override int ClassId() { return 271; } }
 
-        int _CompanyId;
+    /// <summary>Debtor sales per employee.</summary>
+    public class EmployeeDebSales : StatisticTable { public override int ClassId() { return 272; } }
 
-        public int CompanyId { get { return _CompanyId; } set { if (_CompanyId == 0) _CompanyId = value; } }
-        public Type BaseEntityType() { return typeof(EmployeeDebSales); }
-        public int ClassId() { return CLASSID; }
-        public int Version(int ClientAPIVersion) { return 1; }
+    /// <summary>EU sales of items.</summary>
+    public class EUInvStat : StatisticTable { public override int ClassId() { return 273; } }
 
-        public void saveFields(CustomWriter w, int SaveVersion)
-        {
-        }
+    /// <summary>Inventory sums at a date.</summary>
+    public class InvSumDate : StatisticTable { public override int ClassId() { return 274; } }
 
-        public void loadFields(CustomReader r, int SavedWithVersion)
-        {
-            if (SavedWithVersion != 1)
-                VersionException.Exit(this, SavedWithVersion);
-            _CompanyId = r.CompanyId;
-        }
-    }
-
-    /// <summary>
-    /// EU sales of items: a statistic table the server computes. The client only lists it among
-    /// its tables (Global._Tables) and reads no fields of it.
-    /// </summary>
-    public class EUInvStat : TorlatecBaseEntity
-    {
-        public const int CLASSID = 273;
-
-        int _CompanyId;
-
-        public int CompanyId { get { return _CompanyId; } set { if (_CompanyId == 0) _CompanyId = value; } }
-        public Type BaseEntityType() { return typeof(EUInvStat); }
-        public int ClassId() { return CLASSID; }
-        public int Version(int ClientAPIVersion) { return 1; }
-
-        public void saveFields(CustomWriter w, int SaveVersion)
-        {
-        }
-
-        public void loadFields(CustomReader r, int SavedWithVersion)
-        {
-            if (SavedWithVersion != 1)
-                VersionException.Exit(this, SavedWithVersion);
-            _CompanyId = r.CompanyId;
-        }
-    }
-
-    /// <summary>
-    /// Inventory sums at a date: a statistic table the server computes. The client only lists it among
-    /// its tables (Global._Tables) and reads no fields of it.
-    /// </summary>
-    public class InvSumDate : TorlatecBaseEntity
-    {
-        public const int CLASSID = 274;
-
-        int _CompanyId;
-
-        public int CompanyId { get { return _CompanyId; } set { if (_CompanyId == 0) _CompanyId = value; } }
-        public Type BaseEntityType() { return typeof(InvSumDate); }
-        public int ClassId() { return CLASSID; }
-        public int Version(int ClientAPIVersion) { return 1; }
-
-        public void saveFields(CustomWriter w, int SaveVersion)
-        {
-        }
-
-        public void loadFields(CustomReader r, int SavedWithVersion)
-        {
-            if (SavedWithVersion != 1)
-                VersionException.Exit(this, SavedWithVersion);
-            _CompanyId = r.CompanyId;
-        }
-    }
-
-    /// <summary>
-    /// Stock status of items: a statistic table the server computes. The client only lists it among
-    /// its tables (Global._Tables) and reads no fields of it.
-    /// </summary>
-    public class InvStockStatus : TorlatecBaseEntity
-    {
-        public const int CLASSID = 275;
-
-        int _CompanyId;
-
-        public int CompanyId { get { return _CompanyId; } set { if (_CompanyId == 0) _CompanyId = value; } }
-        public Type BaseEntityType() { return typeof(InvStockStatus); }
-        public int ClassId() { return CLASSID; }
-        public int Version(int ClientAPIVersion) { return 1; }
-
-        public void saveFields(CustomWriter w, int SaveVersion)
-        {
-        }
-
-        public void loadFields(CustomReader r, int SavedWithVersion)
-        {
-            if (SavedWithVersion != 1)
-                VersionException.Exit(this, SavedWithVersion);
-            _CompanyId = r.CompanyId;
-        }
-    }
+    /// <summary>Stock status of items.</summary>
+    public class InvStockStatus : StatisticTable { public override int ClassId() { return 275; } }
 }
