@@ -1,0 +1,203 @@
+using System;
+using System.Linq;
+using Torlatec.API.Service;
+using Torlatec.API.System;
+using Torlatec.ClientTools.DataModel;
+using Torlatec.Common;
+using Torlatec.Common.User;
+using TorlatecServer;
+using Xunit;
+
+// The client keeps its companies, caches and binding in static fields.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Torlatec.Tests
+{
+    /// <summary>
+    /// The ERP server stand-in on a free localhost port; TORLATEC_SERVER points the client at it.
+    /// </summary>
+    public sealed class ServerFixture : IDisposable
+    {
+        public const string User = "anna", Password = "secret";
+        public readonly StandIn Server = StandIn.Start(User, Password);
+
+        public ServerFixture()
+        {
+            Environment.SetEnvironmentVariable("TORLATEC_SERVER", Server.Server);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("TORLATEC_SERVER", null);
+            Server.Dispose();
+        }
+
+        public static Session LogIn()
+        {
+            var s = new Session(new TorlatecConnection(APITarget.Production));
+            Assert.Equal(ErrorCodes.Succeeded, s.LoginAsync(User, Password, LoginType.API, Guid.Empty).Result);
+            return s;
+        }
+
+        public static CompanyClient NewCompany(Session s, string name, bool open = true)
+        {
+            var comp = new CompanyClient { _Name = name };
+            Assert.Equal(ErrorCodes.Succeeded, s.CreateCompany(comp).Result);
+            return open ? (CompanyClient)s.OpenCompany(comp.RowId).Result : comp;
+        }
+    }
+
+    public class ServerJobTests : IClassFixture<ServerFixture>
+    {
+        readonly ServerFixture f;
+
+        public ServerJobTests(ServerFixture f)
+        {
+            this.f = f;
+        }
+
+        static GLAccountClient Account(string no, string name)
+        {
+            return new GLAccountClient { Account = no, Name = name };
+        }
+
+        static string[] Names(GLAccountClient[] rows)
+        {
+            return rows.OrderBy(a => a.Account).Select(a => a.Account + " " + a.Name).ToArray();
+        }
+
+        [Fact]
+        public void ConnectLogInAndLogOut()
+        {
+            var conn = new TorlatecConnection(APITarget.Production);
+            Assert.Equal(f.Server.Server, conn.Server);
+            var s = new Session(conn);
+            Assert.Equal(ErrorCodes.Succeeded, s.LoginAsync(ServerFixture.User, ServerFixture.Password, LoginType.API, Guid.Empty).Result);
+            Assert.True(s.LoggedIn);
+            Assert.Equal(ServerFixture.User, s.LoginId);
+            Assert.Equal(ErrorCodes.Succeeded, s.IsLoggedIn().Result);
+
+            // A copy of the session keeps the cookie, which the server forgets at log out.
+            var copy = new Session(conn);
+            copy.FromArray(s.ToArray());
+            s.LogOut().Wait();
+            Assert.False(s.LoggedIn);
+            Assert.Equal(ErrorCodes.NotLoggedIn, copy.IsLoggedIn().Result);
+        }
+
+        [Fact]
+        public void WrongPasswordAndCallsBeforeLogInAreRefused()
+        {
+            var s = new Session(new TorlatecConnection(APITarget.Production));
+            Assert.Equal(ErrorCodes.InvalidPassword, s.LoginAsync(ServerFixture.User, "wrong", LoginType.API, Guid.Empty).Result);
+            Assert.False(s.LoggedIn);
+
+            Assert.Null(s.GetCompanies().Result);
+            Assert.Equal(ErrorCodes.NotLoggedIn, s.LastError);
+            var api = new QueryAPI(s, null);
+            Assert.Null(api.Query<GLAccountClient>().Result);
+            Assert.Equal(ErrorCodes.NoSessionOrContext, api.LastError);
+        }
+
+        [Fact]
+        public void CompaniesAreCreatedListedAndOpened()
+        {
+            var s = ServerFixture.LogIn();
+            var comp = ServerFixture.NewCompany(s, "Companies A/S", false);
+            Assert.NotEqual(0, comp.RowId);
+            Assert.Contains(s.GetCompanies().Result, c => c.RowId == comp.RowId && c.Name == "Companies A/S");
+
+            var opened = s.OpenCompany(comp.RowId).Result;
+            Assert.Equal("Companies A/S", opened.Name);
+            Assert.Same(opened, s.GetOpenCompany(comp.RowId));
+
+            Assert.Null(s.OpenCompany(987654).Result);
+            Assert.Equal(ErrorCodes.RecordNotFound, s.LastError);
+        }
+
+        [Fact]
+        public void RowsOfACompanyThatIsNotOpenAreRefused()
+        {
+            var s = ServerFixture.LogIn();
+            var comp = ServerFixture.NewCompany(s, "Closed ApS", false);
+            Assert.Equal(ErrorCodes.NoSessionOrContext, new CrudAPI(s, comp).Insert(Account("1000", "Cash")).Result);
+        }
+
+        [Fact]
+        public void RowsAreInsertedReadUpdatedAndDeleted()
+        {
+            var s = ServerFixture.LogIn();
+            var comp = ServerFixture.NewCompany(s, "Crud A/S");
+            var api = new CrudAPI(s, comp);
+            var accounts = new[] { Account("1000", "Cash"), Account("2000", "Bank"), Account("3000", "Sales") };
+            Assert.Equal(ErrorCodes.Succeeded, api.Insert(accounts).Result);
+            Assert.Equal(3, accounts.Select(a => a.RowId).Where(id => id != 0).Distinct().Count());
+            Assert.All(accounts, a => Assert.Equal(comp.RowId, a.CompanyId));
+            Assert.Equal(ErrorCodes.RecordExists, api.Insert(Account("1000", "Again")).Result);
+
+            var read = new GLAccountClient { Account = "2000" };
+            Assert.Equal(ErrorCodes.Succeeded, api.Read(read).Result);
+            Assert.Equal(accounts[1].RowId, read.RowId);
+            Assert.Equal("Bank", read.Name);
+
+            var modified = new GLAccountClient();
+            StreamingManager.Copy(accounts[0], modified);
+            modified.Name = "Cash box";
+            Assert.Equal(ErrorCodes.Succeeded, api.Update(accounts[0], modified).Result);
+            accounts[2].Name = "Revenue";
+            Assert.Equal(ErrorCodes.Succeeded, api.Update(accounts[2]).Result);
+
+            Assert.Equal(ErrorCodes.Succeeded, api.Delete(accounts[1]).Result);
+            Assert.Equal(ErrorCodes.RecordNotFound, api.Read(accounts[1]).Result);
+            Assert.Equal(ErrorCodes.RecordNotFound, api.Delete(accounts[1]).Result);
+            Assert.Equal(new[] { "1000 Cash box", "3000 Revenue" }, Names(api.Query<GLAccountClient>().Result));
+
+            var costs = Account("4000", "Costs");
+            modified.Name = "Petty cash";
+            Assert.Equal(ErrorCodes.Succeeded, api.MultiCrud(new[] { costs }, new[] { modified }, new[] { accounts[2] }).Result);
+            Assert.NotEqual(0, costs.RowId);
+            Assert.Equal(new[] { "1000 Petty cash", "4000 Costs" }, Names(api.Query<GLAccountClient>().Result));
+        }
+
+        [Fact]
+        public void QueryFiltersRows()
+        {
+            var s = ServerFixture.LogIn();
+            var api = new CrudAPI(s, ServerFixture.NewCompany(s, "Query A/S"));
+            Assert.Equal(ErrorCodes.Succeeded, api.Insert(new[] { Account("1000", "Cash"), Account("1100", "Bank"), Account("2000", "Debtors"), Account("3000", "Sales") }).Result);
+
+            PropValuePair[] Where(string input) => new[] { PropValuePair.GenereteWhereElements("Account", typeof(string), input) };
+            Assert.Equal(new[] { "1000 Cash", "1100 Bank", "2000 Debtors" }, Names(api.Query<GLAccountClient>(Where("1000..2000")).Result));
+            Assert.Equal(new[] { "1000 Cash", "3000 Sales" }, Names(api.Query<GLAccountClient>(Where("1000;3000")).Result));
+            Assert.Equal(new[] { "1000 Cash", "1100 Bank" }, Names(api.Query<GLAccountClient>(Where("1*")).Result));
+            Assert.Equal(new[] { "1100 Bank" }, Names(api.Query<GLAccountClient>(new[] { PropValuePair.GenereteWhereElements("Name", typeof(string), "bank") }).Result));
+
+            Assert.Empty(api.Query<GLAccountClient>(Where("9000")).Result);
+            Assert.Equal(ErrorCodes.NoRecords, api.LastError);
+        }
+
+        [Fact]
+        public void QueryGivesDetailsOfTheirMaster()
+        {
+            var s = ServerFixture.LogIn();
+            var api = new CrudAPI(s, ServerFixture.NewCompany(s, "Journal A/S"));
+            var day = new GLDailyJournalClient { Journal = "DAY", Name = "Daily" };
+            var cash = new GLDailyJournalClient { Journal = "CASH", Name = "Cash" };
+            Assert.Equal(ErrorCodes.Succeeded, api.Insert(new[] { day, cash }).Result);
+
+            GLDailyJournalLineClient Line(GLDailyJournalClient journal, string text)
+            {
+                var line = new GLDailyJournalLineClient { Text = text };
+                line.SetMaster(journal);
+                return line;
+            }
+            Assert.Equal(ErrorCodes.Succeeded, api.Insert(new[] { Line(day, "one"), Line(cash, "two"), Line(day, "three") }).Result);
+
+            Assert.Equal(new[] { "one", "three" }, api.Query<GLDailyJournalLineClient>(day).Result.Select(l => l.Text).OrderBy(t => t));
+
+            var md = api.Query(new GLDailyJournalClient(), null, null, new GLDailyJournalLineClient(), null).Result;
+            Assert.Equal(new[] { "CASH: two", "DAY: one,three" }, md.Select(m => ((GLDailyJournalClient)m.Master).Journal + ": "
+                + string.Join(",", m.Details.Cast<GLDailyJournalLineClient>().Select(l => l.Text).OrderBy(t => t))).OrderBy(x => x));
+        }
+    }
+}
