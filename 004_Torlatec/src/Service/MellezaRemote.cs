@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using Torlatec.Common;
 using Torlatec.API.Service;
@@ -17,6 +18,8 @@ namespace Torlatec.Service
     internal class MellezaRemote : ITorlatecService
     {
         readonly MellezaWCFServiceClient client;
+        readonly object firstCallLock = new object();
+        readonly bool[] ready = new bool[5];
 
         internal MellezaRemote(MellezaWCFServiceClient client)
         {
@@ -28,28 +31,44 @@ namespace Torlatec.Service
             return cs.ToByteArrayAndExit();
         }
 
+        /// <summary>
+        /// Mono's WCF client sets up an operation on its first use, and that setup is not thread-safe,
+        /// so the first call of each operation runs alone; later calls go straight through.
+        /// </summary>
+        T Send<T>(int op, Func<T> call)
+        {
+            if (ready[op])
+                return call();
+            lock (firstCallLock)
+            {
+                var result = call();
+                ready[op] = true;
+                return result;
+            }
+        }
+
         public Task<byte[]> Call(Session ses, StreamingManagerReuse cs)
         {
             var Y = Request(cs);
-            return Task.Run(() => client.C1(Y));
+            return Task.Run(() => Send(0, () => client.C1(Y)));
         }
 
         public Task<long> CallLong(Session ses, StreamingManagerReuse cs)
         {
             var Y = Request(cs);
-            return Task.Run(() => client.C2(Y));
+            return Task.Run(() => Send(1, () => client.C2(Y)));
         }
 
         public Task<ErrorCodes> CallErrorCode(Session ses, StreamingManagerReuse cs)
         {
             var Y = Request(cs);
-            return Task.Run(() => client.C3(Y));
+            return Task.Run(() => Send(2, () => client.C3(Y)));
         }
 
         public Task<ErrorCodes> CallErrorCodeAsync(Session ses, StreamingManagerReuse cs)
         {
             var Y = Request(cs);
-            return Task.Run(() => client.C5(Y));
+            return Task.Run(() => Send(4, () => client.C5(Y)));
         }
 
         /// <summary>
@@ -59,22 +78,22 @@ namespace Torlatec.Service
         public void CallVoid(Session ses, StreamingManagerReuse cs)
         {
             var Y = Request(cs);
-            Task.Run(() => client.C4(Y)).ContinueWith(t => { var ignored = t.Exception; }, TaskContinuationOptions.OnlyOnFaulted);
+            Task.Run(() => Send(3, () => { client.C4(Y); return true; })).ContinueWith(t => { var ignored = t.Exception; }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public byte[] CallSync(Session ses, StreamingManagerReuse cs)
         {
-            return client.C1(Request(cs));
+            return Send(0, () => client.C1(Request(cs)));
         }
 
         public long CallSyncLong(Session ses, StreamingManagerReuse cs)
         {
-            return client.C2(Request(cs));
+            return Send(1, () => client.C2(Request(cs)));
         }
 
         public ErrorCodes CallSyncErrorCode(Session ses, StreamingManagerReuse cs)
         {
-            return client.C3(Request(cs));
+            return Send(2, () => client.C3(Request(cs)));
         }
     }
 }

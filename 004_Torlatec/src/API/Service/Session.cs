@@ -638,6 +638,9 @@ public class Session
         {
             if (e.IsFaulted)
                 tcs.TrySetResult(null);
+            else if (e.Result != null && e.Result.Length == 1)
+                // A one-byte reply is an error code and carries no errors.
+                tcs.TrySetResult(Array.Empty<StandardError>());
             else
                 tcs.TrySetResult((StandardError[])StreamingManager.ToArray(typeof(StandardError), unpack(e.Result), 88));
         }, TaskContinuationOptions.None);

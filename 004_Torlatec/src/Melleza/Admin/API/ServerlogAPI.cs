@@ -127,6 +127,12 @@ namespace Melleza.Admin.API
                 else
                 {
                     var buf = unpack(e.Result);
+                    // A one-byte reply is an error code (in _LastError) and ends the download.
+                    if (buf == null)
+                    {
+                        tcs.TrySetResult(null);
+                        return;
+                    }
                     st.write(buf);
                     var ps = buf.Length;
                     if (ps < downloadSize)

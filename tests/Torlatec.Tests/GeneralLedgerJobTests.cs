@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using Torlatec.API.GeneralLedger;
+using Torlatec.API.Service;
+using Torlatec.API.System;
+using Torlatec.ClientTools.DataModel;
+using Torlatec.Common;
+using Torlatec.DataModel;
+using Xunit;
+using Dims = System.Collections.Generic.List<Torlatec.API.GeneralLedger.ReportAPI.DimensionParameter>;
+
+namespace Torlatec.Tests
+{
+    // General ledger jobs J23–J31. The stand-in answers their methods with Succeeded, or with a
+    // one-byte Succeeded reply, which holds no rows.
+    public class GeneralLedgerJobTests : IClassFixture<ServerFixture>
+    {
+        static readonly DateTime From = new DateTime(2024, 1, 1), To = new DateTime(2024, 12, 31);
+        readonly Session s = ServerFixture.LogIn();
+
+        // The calls of a batch go one at a time.
+        static void Ok(params Func<Task<ErrorCodes>>[] calls) => Assert.All(calls, c => Assert.Equal(ErrorCodes.Succeeded, c().Result));
+        static void None<T>(params Func<Task<T[]>>[] calls) => Assert.All(calls, c => Assert.Null(c().Result));
+
+        // A check that fails on the client, before any call.
+        static void Refused(Action call) => Assert.Throws<TorlatecException>(call);
+
+        CrudAPI Company(string name, params TorlatecBaseEntity[] rows)
+        {
+            var api = new CrudAPI(s, ServerFixture.NewCompany(s, name));
+            if (rows.Length > 0)
+                Assert.Equal(ErrorCodes.Succeeded, api.Insert(rows).Result);
+            return api;
+        }
+
+        // A row of another company.
+        T Foreign<T>(T row) where T : TorlatecBaseEntity
+        {
+            Company("Other", row);
+            return row;
+        }
+
+        [Fact]
+        public void J23_JournalsAndPostingFilesArePostedOrSimulated()
+        {
+            var journal = new GLDailyJournalClient { Journal = "DAY" };
+            var sheet = new GLClosingSheetClient { _Name = "Year end" };
+            var crud = Company("Posting", journal, sheet);
+            var debtors = crud.LoadCache(typeof(Debtor)).Result;
+            var api = new PostingAPI(crud);
+            var sent = new List<object>();
+            api.OnCall += (a, m, t, args) => sent.Add(args[1]);
+
+            journal._DateFunction = GLJournalDate.None;
+            Assert.Equal(ErrorCodes.Succeeded, api.CheckDailyJournal(journal, To, true, new GLTransClient(), 0).Result.Err);
+            Assert.Equal(DateTime.MinValue, sent[0]);
+            Assert.False(debtors.IsUpdated);
+
+            journal._DateFunction = GLJournalDate.Today;
+            Assert.Equal(ErrorCodes.Succeeded, api.PostDailyJournal(journal, To, "posted", 0).Result.Err);
+            Assert.Equal(DateTime.Today, ((DateTime)sent[1]).Date);
+            Assert.True(debtors.IsUpdated);
+
+            var header = new GLPostingHeader { Date = To };
+            var lines = new[] { new GLPostingLine { Account = "1000", Amount = 100 } };
+            Assert.Equal(ErrorCodes.Succeeded, api.CheckJournal(header, lines).Result.Err);
+            Assert.Equal(ErrorCodes.Succeeded, api.PostJournal(header, lines, true).Result.Err);
+            Assert.Equal(ErrorCodes.Succeeded, api.PostClosingSheet(sheet, null, true, To, "close", 0, new GLTransClient()).Result.Err);
+            Refused(() => api.PostDailyJournal(Foreign(new GLDailyJournalClient { Journal = "X" }), To, null, 0));
+        }
+
+        [Fact]
+        public void J24_JournalLinesAreMaintainedAndGenerated()
+        {
+            GLDailyJournalClient day = new GLDailyJournalClient { Journal = "DAY" }, cash = new GLDailyJournalClient { Journal = "CASH" };
+            var sheet = new GLClosingSheetClient { _Name = "Year end" };
+            var bank = new BankStatementClient { _Name = "Bank", _Journal = "DAY" };
+            var api = new PostingAPI(Company("Lines", day, cash, sheet, bank));
+            var line = new BankStatementLineClient { _Date = To };
+            line.SetMaster(bank);
+
+            Ok(() => api.DeleteJournalLines(day), () => api.DeleteJournalLines(sheet, 1), () => api.MoveJournalLines(day, cash),
+                () => api.ImportJournalLines(new BankImportFormatClient(), new MemoryStream(new byte[] { 1, 2, 3 }), true, From, To),
+                () => api.TransferBankStatementToJournal(bank, From, To, true, true, true), () => api.TransferBankStatementToJournal(bank, new[] { line }, false),
+                () => api.GenerateJournalFromDocument("DAY", To, true, true, true), () => api.GenerateJournalFromDocument("DAY", To, false, false, new[] { new VouchersClient() }),
+                () => api.GenerateCurrencyRegulation("DAY", To, true, "T", "1200", "8000", "2200", "8100"),
+                () => api.GenerateDepreciation(new[] { new FamClient() }, "DAY", "D", To));
+            Assert.Equal(0L, api.MaxLineNumber("DAY").Result);
+
+            // A bank statement document that is not saved gives no task.
+            Assert.Null(api.ImportJournalLines(new BankImportFormatClient(), new VouchersClient(), false, From, To));
+            Refused(() => api.DeleteJournalLines(Foreign(new GLDailyJournalClient { Journal = "X" })));
+        }
+
+        [Fact]
+        public void J25_PostedVouchersAreCorrectedCancelledAndDeleted()
+        {
+            var debtor = new DebtorClient { Account = "D1" };
+            var posted = new GLDailyJournalPostedClient();
+            var crud = Company("Vouchers", debtor, posted);
+            var debtors = crud.LoadCache(typeof(Debtor)).Result;
+            var accounts = crud.LoadCache(typeof(GLAccount)).Result;
+            var api = new PostingAPI(crud);
+            var trans = new GLTransClient { _Account = "1000", _Date = To, _Voucher = 7 };
+
+            Ok(() => api.SetNewDimensions(trans, true, 1), () => api.MoveDimensions(1, null, null, null, null, 2, null, null, null, null),
+                () => api.ChangeVoidState(trans), () => api.UpdateTransText(trans, "text", false), () => api.UpdateTransReference(trans, "ref", true),
+                () => api.UpdateTransQty(trans, 2, false), () => api.UpdateTransDate(trans, From), () => api.SetNewDCAccount(trans, debtor),
+                () => api.AddPhysicalVoucher(trans, null, true), () => api.RemoveVat(trans, "no vat"), () => api.AddVat(trans, "S25", "vat"),
+                () => api.InvertSignOnVoucher(trans), () => api.DeletePostedVoucher(trans));
+
+            debtors.IsUpdated = accounts.IsUpdated = false;
+            trans._DCType = GLTransRefType.Debtor;
+            Ok(() => api.CancelVoucher(trans, "wrong", To));
+            Assert.True(debtors.IsUpdated && accounts.IsUpdated);
+
+            // The deleted journal is stamped once the server has answered.
+            var before = DateTime.UtcNow;
+            Ok(() => api.DeletePostedJournal(posted, "mistake"));
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => posted._Comment != null, 5000));
+            Assert.Equal(new object[] { ServerFixture.User, s.User.Uid, "mistake" }, new object[] { posted._DeletedBy, posted._DeletedByUser, posted._Comment });
+            Assert.InRange(posted._Deleted, before, DateTime.UtcNow);
+            Refused(() => api.SetNewDCAccount(trans, Foreign(new DebtorClient { Account = "D1" })));
+        }
+
+        [Fact]
+        public void J26_BalancesBudgetsAndVatSumsAreRequested()
+        {
+            var crud = Company("Balances");
+            var api = new ReportAPI(crud);
+            var dims = new Dims { new ReportAPI.DimensionParameter(1) { InValues = new[] { 1, 2 }, DimDetails = true } };
+            var accounts = new List<int> { 1, 2 };
+
+            // No rows in the reply: no array, and no error.
+            None(() => api.GenerateTotals(From, To, 1, true), () => api.GenerateTotal(accounts, From, To, "DAY", dims, 0, true, true),
+                () => api.GenerateTotalQty(accounts, From, To, "DAY", dims, 0, true), () => api.GenerateBudgetTotals("B", From, To, dims),
+                () => api.GenerateBudgetTotal("B", accounts, From, To), () => api.VatCodeSum(DateTime.MinValue, DateTime.MinValue));
+            Assert.Equal(ErrorCodes.Succeeded, api.LastError);
+            Assert.Null(new PeriodTotalAPI(crud).Generate(From, To).Result);
+            Refused(() => api.SetClosingSheet(Foreign(new GLClosingSheetClient { _Name = "Other" })));
+        }
+
+        [Fact]
+        public void J27_TransactionsAreListed()
+        {
+            var sheet = new GLClosingSheetClient { _Name = "Year end" };
+            var api = new ReportAPI(Company("Ledger", sheet));
+            var type = new GLTransClient();
+            api.SetClosingSheet(sheet);
+
+            None(() => api.GetTransactions(type, "DAY", "1000", "2000", From, To, new Dims { new ReportAPI.DimensionParameter(2) }, true),
+                () => api.GetTransactions(type, "DAY", true, null, null, From, To, 1, null, null, null, null), () => api.GetBank(type, "1100", From, To, true));
+            Assert.Equal(ErrorCodes.Succeeded, api.LastError);
+        }
+
+        [Fact]
+        public void J28_FinancialYearsAreMaintained()
+        {
+            var year = new CompanyFinanceYearClient { _FromDate = From, _ToDate = To };
+            var api = new FinancialYearAPI(Company("Years", year));
+
+            Ok(() => api.RecalcSumtables(year), () => api.CheckSumtables(year), () => api.EraseAllTransactions(null),
+                () => api.GeneratePrimoTransactions(year, "Balance", "P/L", 0, "PRIMO"), () => api.RemovePrimoTransactions(year));
+            Refused(() => api.RecalcSumtables(Foreign(new CompanyFinanceYearClient { _ToDate = To })));
+        }
+
+        [Fact]
+        public void J29_AccountsAndDimensionsAreJoined()
+        {
+            GLAccountClient cash = new GLAccountClient { Account = "1000" }, bank = new GLAccountClient { Account = "1100" };
+            GLDimType1Client dept = new GLDimType1Client { Dimension = "D1" }, dept2 = new GLDimType1Client { Dimension = "D2" };
+            var project = new GLDimType2Client { Dimension = "P1" };
+            var crud = Company("Chart", cash, bank, dept, dept2, project);
+            var api = new MaintableAPI(crud);
+
+            Ok(() => api.JoinTwoAccounts(cash, bank), () => api.JoinTwoDimensions(dept, dept2), () => api.JoinTwoDimensions(dept, null));
+            Refused(() => api.JoinTwoDimensions(dept, project)); // two types of dimension
+            Assert.Null(new StandardGLAccountAPI(crud).Load(new StandardGLAccount()).Result);
+        }
+
+        [Fact]
+        public void J30_BankLinesAreSettledOnlyWhenTheyBalance()
+        {
+            var bank = new BankStatementClient { _Name = "Bank", _AllowedDifInMatch = 0.5 };
+            var api = new BankStatementAPI(Company("Bank", bank));
+            BankStatementLineClient Line(long cents)
+            {
+                var l = new BankStatementLineClient { _Date = To, _AmountCent = cents };
+                l.SetMaster(bank);
+                return l;
+            }
+            GLTransClient Trans(long cents, long cur = 0) => new GLTransClient { _AmountCent = cents, _AmountCurCent = cur };
+            BankStatementAPI.BankSettle Pair(long cents, GLTrans[] trans) => new BankStatementAPI.BankSettle { BankLine = Line(cents), TransLines = trans };
+            var shared = new[] { Trans(6000), Trans(4000) };
+
+            // Within the allowed difference; bank lines that share one list of transactions add up.
+            Ok(() => api.Settle(bank, Line(10000), shared), () => api.Settle(bank, Line(10000), new[] { Trans(9960) }),
+                () => api.Settle(bank, new[] { Pair(7000, shared), Pair(3000, shared) }), () => api.Settle(bank, Trans(10000), new[] { Line(6000), Line(4000) }));
+            Assert.Equal(ErrorCodes.SettlementDoesntMatch, api.Settle(bank, new[] { Pair(7000, shared), Pair(3000, new[] { Trans(3000) }) }).Result);
+            Refused(() => api.Settle(bank, new[] { new BankStatementAPI.TransSettle { TransLine = Trans(10000), BankLines = new[] { Line(6000) } } }));
+
+            // A bank in another currency than the company's is matched on the currency amount.
+            bank._Currency = (byte)Currencies.EUR;
+            Ok(() => api.Settle(bank, Line(10000), new[] { Trans(74600, 10000) }));
+
+            Ok(() => api.RemoveJournalBank(new[] { new BankStatementAPI.BankRemoveJournal { BankLine = Line(100), JournalId = 1, JourRowId = 2 } }),
+                () => api.DeleteLines(bank, From, To), () => api.RemoveSettlements(bank, From, To, 1, 2), () => api.AddBankConnect("F1", 0, 1), () => api.ActivateBankConnect("F1", 1, "KEY"));
+            Assert.Null(api.GetTransactions(new BankStatementLineClient(), bank, From, To, true).Result);
+            Assert.Null(api.ShowBankConnect("F1").Result);
+        }
+
+        [Fact]
+        public void J31_DocumentsAreAttachedApprovedAndMoved()
+        {
+            var doc = new VouchersClient { _Text = "Invoice" };
+            var debtor = new DebtorClient { Account = "D1" };
+            var order = new DebtorOrderClient();
+            var crud = Company("Documents", doc, debtor, order);
+            var api = new DocumentAPI(crud);
+            // The global key holds the row and the company.
+            var key = doc.GetGuid();
+            var found = Document.GetDocument(key);
+            Assert.Equal(new[] { doc.RowId, crud.CompanyId }, new[] { found.RowId, found.CompanyId });
+
+            Ok(() => api.CreateAttachment(doc, true), () => api.CreateAttachment(doc, (DCOrder)order, false), () => api.CreateAttachment(doc, (DCAccount)debtor, false),
+                () => api.CreateAttachment(doc, new ProjectClient(), false), () => api.CreateEnvelope(doc, null), () => api.ReadDocument(new VouchersClient(), key),
+                () => api.DocumentSetApprove(doc, "ok", new EmployeeClient { Number = "E1" }), () => api.DocumentSetReject(key, "no"),
+                () => api.SendEmail2Approver(doc, "E1", "please"), () => api.ChangeApprover(doc, "E2", "yours"), () => api.DocumentMove(doc, crud.CompanyEntity),
+                () => new CompanyAPI(crud).ReadAttachment(new TableAddOnData(), key));
+            Assert.Null(api.GetEnvelopeContent(doc, true).Result);
+            Assert.Null(api.DocumentsInJournals().Result);
+            Assert.Null(api.DocumentsForApproval(new VouchersClient()).Result);
+
+            Ok(() => api.DocumentUpload(new VouchersClient { _Text = "Scan" }, "scan@example.com"));
+            Assert.True(api.NoCompression);
+            // Only an envelope has content to change.
+            Refused(() => api.AppendToEnvelope(doc, new[] { new VouchersClient() }));
+        }
+    }
+}

@@ -1,0 +1,308 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Torlatec.API.Crm;
+using Torlatec.API.DebtorCreditor;
+using Torlatec.API.Inventory;
+using Torlatec.API.Project;
+using Torlatec.API.Service;
+using Torlatec.API.System;
+using Torlatec.ClientTools.DataModel;
+using Torlatec.Common;
+using Torlatec.DataModel;
+using Xunit;
+using DCInvoiceAPI = Torlatec.API.DebtorCreditor.InvoiceAPI;
+using InvPostingAPI = Torlatec.API.Inventory.PostingAPI;
+using InvReportAPI = Torlatec.API.Inventory.ReportAPI;
+using PrInvoiceAPI = Torlatec.API.Project.InvoiceAPI;
+using PrPostingAPI = TorlatecAPI.Project.API.PostingAPI;
+using PrReportAPI = Torlatec.API.Project.ReportAPI;
+
+namespace Torlatec.Tests
+{
+    /// <summary>
+    /// Order, invoice, CRM, inventory and project jobs (J32-J36, J39-J49) against the stand-in.
+    /// </summary>
+    public class OrderInventoryProjectJobTests : IClassFixture<ServerFixture>
+    {
+        const ErrorCodes Ok = ErrorCodes.Succeeded;
+        static readonly DateTime Day = new DateTime(2024, 3, 4);
+
+        public OrderInventoryProjectJobTests(ServerFixture f) { }
+
+        static CrudAPI Open(string name, bool project = false)
+        {
+            var s = ServerFixture.LogIn();
+            var comp = new CompanyClient { _Name = name, Project = project };
+            Assert.Equal(Ok, s.CreateCompany(comp).Result);
+            return new CrudAPI(s, s.OpenCompany(comp.RowId).Result);
+        }
+
+        static T Row<T>(CrudAPI api, T rec) where T : class, TorlatecBaseEntity
+        {
+            Assert.Equal(Ok, api.Insert(rec).Result);
+            return rec;
+        }
+
+        static void AllOk(params Func<Task<ErrorCodes>>[] calls)
+        {
+            foreach (var call in calls)
+                Assert.Equal(Ok, call().Result);
+        }
+
+        static void Refused(Func<object> call)
+        {
+            Assert.Throws<TorlatecException>(() => { call(); });
+        }
+
+        /// <summary>
+        /// These jobs update the caller's objects after the returned task has completed.
+        /// </summary>
+        static void Soon(Func<bool> done)
+        {
+            Assert.True(SpinWait.SpinUntil(done, 5000));
+        }
+
+        static DebtorOrderClient Order(CrudAPI api, DebtorClient debtor, int no)
+        {
+            var order = new DebtorOrderClient { _OrderNumber = no };
+            order.SetMaster(debtor);
+            return Row(api, order);
+        }
+
+        [Fact]
+        public void J32_OrdersArePostedAndOnlyARealPostingDirtiesTheAccountCache()
+        {
+            var api = Open("Post A/S");
+            var order = Order(api, Row(api, new DebtorClient { _Account = "100" }), 1);
+            var cache = api.LoadCache(typeof(Debtor)).Result;
+            var inv = new DCInvoiceAPI(api);
+            var res = inv.PostInvoice(order, null, Day, null, true).Result;
+            Assert.Equal(Ok, res.ledgerRes.Err);
+            Assert.False(cache.IsUpdated);
+            Assert.Equal(Ok, inv.PostInvoice(order, new[] { new DebtorOrderLineClient() }, Day, 7L, false).Result.ledgerRes.Err);
+            Assert.True(cache.IsUpdated);
+            Assert.Equal(Ok, inv.PostInvoicePDF(order, null, Day, 7L, true, CompanyLayoutType.Invoice).Result.ledgerRes.Err);
+            var parms = new DCInvoiceAPI.InvoiceParameters { order = order, Date = Day, SendXML = true, AdditionalOrders = new[] { order } };
+            Assert.Equal(Ok, parms.PostInvoice(inv).Result.ledgerRes.Err);
+            Refused(() => inv.PostInvoice(new DebtorOrderClient { CompanyId = 999999 }, null, Day, null, false));
+        }
+
+        [Fact]
+        public void J33_InvoicesAreSentMarkedAndFetched()
+        {
+            var inv = new DCInvoiceAPI(Open("Send A/S"));
+            var invoice = new DebtorInvoiceClient { _DCAccount = "100", _Date = Day };
+            AllOk(() => inv.SendInvoice(invoice, "a@b.dk", true), () => inv.MarkSendInvoice(invoice));
+            // A one-byte answer is an error code, so no PDF comes back.
+            Assert.Null(inv.GetInvoicePdf(invoice).Result);
+            Assert.Equal(Ok, inv.LastError);
+            Refused(() => inv.SendInvoice(new DebtorInvoiceClient { CompanyId = 999999 }));
+        }
+
+        [Fact]
+        public void J34_InvoiceLookupsAndMaintenance()
+        {
+            var inv = new DCInvoiceAPI(Open("Lookup A/S"));
+            var invoice = new DebtorInvoiceClient { _DCAccount = "100", _Date = Day };
+            Assert.Null(inv.SearchOpenInvoice(GLJournalAccountType.Debtor, 17L).Result);
+            Assert.Null(inv.GetInvoiceLines(invoice, new InvTransClient()).Result);
+            Assert.Equal(Ok, inv.InvoiceAddCost(new CreditorInvoiceClient(), new CreditorOrderCostLine[0]).Result);
+            // Without a reply the message is not read.
+            Assert.Equal(ErrorCodes.Cannot_GetTable, inv.GetMessage(new DebtorMessage(), Language.da, default(DebtorEmailType)).Result);
+            // Costs are added to creditor invoices only.
+            Refused(() => inv.InvoiceAddCost(invoice, new CreditorOrderCostLine[0]));
+        }
+
+        [Fact]
+        public void J35_OrderOperations()
+        {
+            var api = Open("Orders A/S");
+            var debtor = Row(api, new DebtorClient { _Account = "100" });
+            DebtorOrderClient o1 = Order(api, debtor, 1), o2 = Order(api, debtor, 2);
+            var offer = new DebtorOfferClient();
+            offer.SetMaster(debtor);
+            var line = new DebtorOrderLineClient { _Item = "A" };
+            line.SetMaster(o1);
+            Row(api, line);
+            var ord = new OrderAPI(api);
+            AllOk(() => ord.JoinTwoOrders(o1, o2), () => ord.MoveOrderLine(line, o2), () => ord.ConvertOfferToOrder(Row(api, offer), true),
+                () => ord.CreateOrderFromOrder(o1, new DebtorOrderClient(), "100", false, true),
+                () => ord.MarkedOrderLineAgainstInvTrans(line, new InvTransClient { _Item = "A", _Qty = -4, _CostValueCent = 5000 }), () => ord.Approve(o1));
+            Assert.Equal(0, offer._RelatedOrder);
+            Soon(() => o1._Approved && o1._ApprovedDate != DateTime.MinValue);
+            Refused(() => ord.ConvertOfferToOrder(o1));
+            Refused(() => ord.JoinTwoOrders(o1, offer));
+            Refused(() => ord.MarkedOrderLineAgainstInvTrans(line, new InvTransClient { _Item = "B" }));
+        }
+
+        [Fact]
+        public void J36_AccountsAreMergedAndLinked()
+        {
+            var api = Open("Merge A/S");
+            var m = new MaintableAPI(api);
+            var debtor = Row(api, new DebtorClient { _Account = "100" });
+            var creditor = Row(api, new CreditorClient { _Account = "200" });
+            AllOk(() => m.JoinTwoAccounts(Row(api, new DebtorClient { _Account = "101" }), debtor), () => m.SettleAllAfterConversion(),
+                () => m.MergeCreditorWithDebtor(creditor, debtor));
+            Soon(() => debtor._D2CAccount == "200" && creditor._D2CAccount == "100");
+            Refused(() => m.JoinTwoAccounts(debtor, creditor));
+        }
+
+        [Fact]
+        public void J39_CrmCampaignsAndProspects()
+        {
+            var api = Open("Crm A/S");
+            var crm = new CrmAPI(api);
+            var campaign = Row(api, new CrmCampaignClient());
+            AllOk(() => crm.CreateFollowUpMembers(campaign, new CrmFollowUpClient()), () => crm.SendMail(new CompanySMTPClient(), new[] { new CrmCampaignMemberClient { _DCRowId = 5 } }),
+                () => crm.ConvertToDebtor(Row(api, new CrmProspectClient()), new DebtorClient { _Account = "300" }));
+            Refused(() => crm.DeleteMembers(new CrmCampaignClient { CompanyId = 999999 }));
+        }
+
+        [Fact]
+        public void J40_ItemsWarehousesAndLocationsAreMerged()
+        {
+            var inv = new InventoryAPI(Open("Items A/S"));
+            AllOk(() => inv.JoinTwoLocations(new InvLocationClient { _Warehouse = "W1", _Location = "L1" }, new InvWarehouseClient { _Warehouse = "W2" }),
+                () => inv.RecalculateBOMPrices(true, false, true, false, new System.Collections.Generic.List<int> { 1, 2 }));
+            Refused(() => inv.JoinTwoItems(new InvItemClient { CompanyId = 999999 }, new InvItemClient()));
+        }
+
+        [Fact]
+        public void J41_InventoryJournalsArePosted()
+        {
+            var api = Open("Stock A/S");
+            var post = new InvPostingAPI(api);
+            var journal = Row(api, new InvJournalClient { _Journal = "J" });
+            var posted = new InvJournalPostedClient();
+            Assert.Equal(Ok, post.PostJournal(journal, DateTime.MinValue, "t", null, null, 0, true, new GLTransClient(), 0).Result.Err);
+            Assert.Equal(Ok, post.DeletePostedJournal(posted, "wrong").Result);
+            Soon(() => posted._DeletedBy == ServerFixture.User && posted._Comment == "wrong");
+        }
+
+        [Fact]
+        public void J42_ProductionOrders()
+        {
+            var prod = new ProductionAPI(Open("Production A/S"));
+            var order = new ProductionOrderClient();
+            var posted = new ProductionPostedClient { _Item = "A" };
+            Assert.Equal(Ok, prod.ReportAsFinished(order, DateTime.MinValue, "t", null, null, 0, true, null, 0, null).Result.Err);
+            Assert.Equal(Ok, prod.CreateProductionFromProduction(posted, order, 2, StorageRegister.Register).Result);
+            Refused(() => prod.DeletePostedProduction(new ProductionPostedClient { CompanyId = 999999 }, null));
+        }
+
+        [Fact]
+        public void J43_SingleInventoryTransactionsAreChanged()
+        {
+            var tr = new TransactionsAPI(Open("Trans A/S"));
+            var trans = new InvTransClient { _Item = "A", _Date = Day, _LineNumber = 3, _Qty = -1 };
+            var batch = new InvSerieBatchClient { _Item = "A" };
+            var other = new InvTransClient { _Item = "B" };
+            AllOk(() => tr.ChangeVariant(trans, null, "Red", null, null, null), () => tr.AttachSerieBatch(trans, batch, 1));
+            Refused(() => tr.AttachSerieBatch(other, batch, 1));
+            Refused(() => tr.MarkInvTransAgainstInvTrans(trans, other));
+        }
+
+        [Fact]
+        public void J44_InventoryStatisticsAndLookups()
+        {
+            var api = Open("Stat A/S");
+            var rep = new InvReportAPI(api);
+            var trans = new InvTransClient { _Item = "A" };
+            Assert.Null(rep.ItemStatDate(new Statistick(), Day, Day, Row(api, new InvItemClient { _Item = "A" })).Result);
+            Assert.Null(rep.GetInvTrans(trans, Day, Day, "A", "Z").Result);
+            Assert.Equal(0, rep.GetItemFromSerialNumber("S1").Result);
+            Assert.Null(rep.GetSeriaBatchInBOM(trans, new InvSerieBatchClient()).Result);
+            Assert.Equal(Ok, rep.LastError);
+            // GetInvTrans sorts by item (ignoring case), date and line number.
+            var rows = new[] { new InvTransClient { _Item = "b" }, new InvTransClient { _Item = "A", _LineNumber = 2 }, new InvTransClient { _Item = "a", _LineNumber = 1 } };
+            Array.Sort(rows, new InvTransDateSort());
+            Assert.Equal(new[] { "a", "A", "b" }, rows.Select(t => t._Item));
+        }
+
+        [Fact]
+        public void J45_ProjectBudgets()
+        {
+            var api = Open("Budget A/S");
+            var b = new BudgetAPI(api);
+            var projects = new[] { new ProjectClient { _Number = "P1" } };
+            AllOk(() => b.CreateBudget(Day, Day, "E1", null, null, "G", 1, "B", null, false, true, projects),
+                () => new PrReportAPI(api).ProjectBudgetCreate(1, Day, Day, "G", null, "P1", null));
+        }
+
+        [Fact]
+        public void J46_ProjectInvoicing()
+        {
+            var api = Open("PrInvoice A/S");
+            var inv = new PrInvoiceAPI(api);
+            var project = Row(api, new ProjectClient { _Number = "P1" });
+            var order = new DebtorOrderClient { _OrderNumber = 4 };
+            var lines = new[] { new ProjectTransClient { _Project = "P1", _LineNumber = 1, _SendToOrder = 4 }, new ProjectTransClient { _Project = "P1", _LineNumber = 2 } };
+            Assert.Equal(Ok, inv.PostInvoice(project, lines, Day, true, Day, Day, "C", null, null, false, false, CompanyLayoutType.Invoice, null, false, new GLTransClient(), null).Result.ledgerRes.Err);
+            AllOk(() => inv.MarkAsInvoiced(project, lines), () => inv.RegenerateOrderFromProject(order, lines, lines));
+            Assert.Null(inv.GetTransNotOnOrder(order, Day, Day, new ProjectTransClient()).Result);
+            Refused(() => inv.MarkAsInvoiced(new ProjectClient { CompanyId = 999999 }, lines));
+        }
+
+        [Fact]
+        public void J47_ProjectJournalsArePosted()
+        {
+            var post = new PrPostingAPI(Open("PrPost A/S"));
+            var journal = new PrJournal { _Journal = "J" };
+            var posted = new PrJournalPosted();
+            Assert.Equal(Ok, post.CheckJournal(journal, Day, true, new GLTransClient(), 0).Result.Err);
+            Assert.Equal(Ok, post.PostWIP(new[] { new ProjectTransClient { _Project = "P1" } }, true, "S", "T", Day, "c", false, null).Result.Err);
+            Assert.Null(post.GenerateInvoiceBase(new ProjectTransSumClient(), "P1", Day, Day).Result);
+            Assert.Equal(Ok, post.DeletePostedJournal(posted, "wrong").Result);
+            Soon(() => posted._DeletedBy == ServerFixture.User && posted._Comment == "wrong");
+        }
+
+        [Fact]
+        public void J48_ProjectTotals()
+        {
+            var api = Open("PrTotals A/S");
+            var rep = new PrReportAPI(api);
+            Assert.Null(rep.ProjectCatType(new ProjectTotals(), Day, Day, "P1", "P9").Result);
+            Assert.Null(rep.ProjectCategory(new ProjectTotals(), Row(api, new ProjectClient { _Number = "P1" })).Result);
+            Assert.Equal(Ok, rep.LastError);
+        }
+
+        static EmpPayrollCategoryEmployeeClient Rate(Employee e, string cat, string project, string dc, double sales, double cost, DateTime from)
+        {
+            var r = new EmpPayrollCategoryEmployeeClient { _PayrollCategory = cat, _Project = project, _DCAccount = dc, _SalesPrice = sales, _CostPrice = cost, _ValidFrom = from };
+            r.SetMaster(e);
+            return r;
+        }
+
+        [Fact]
+        public void J49_EmployeePricesComeFromTheRateMatrix()
+        {
+            var api = Open("Prices A/S", true);
+            Assert.Equal(Ok, api.Insert(new[] { new EmpPayrollCategoryClient { _Number = "Default" }, new EmpPayrollCategoryClient { _Number = "Normal", _SalesPrice = 500, _Rate = 300 } }).Result);
+            Assert.Equal(Ok, api.Insert(new[] { new ProjectClient { _Number = "P1", _DCAccount = "D1" }, new ProjectClient { _Number = "P2", _SalesPrice = 900 } }).Result);
+            var emp = Row(api, new EmployeeClient { _Number = "E1", _SalesPrice = 100, _CostPrice = 50 });
+            // A generic rate, a default category rate for the project's debtor, and a rate for
+            // project P1 that is valid from the next day.
+            var dc = Rate(emp, "Default", null, "D1", 700, 0, DateTime.MinValue);
+            dc._Dim1 = "X";
+            Assert.Equal(Ok, api.Insert(new[] { Rate(emp, "Normal", null, null, 600, 400, DateTime.MinValue), dc, Rate(emp, "Normal", "P1", null, 800, 350, Day.AddDays(1)) }).Result);
+
+            var prices = new FindPricesEmpl(emp, api);
+            var line = new ProjectJournalLineClient { _Employee = "E1", _PayrollCategory = "Normal", _Project = "P1", _Date = Day };
+            prices.GetEmployeePrice(line).Wait();
+            Assert.Equal(new object[] { 700d, 300d, "X" }, new object[] { line.SalesPrice, line.CostPrice, line.Dimension1 });
+            var budget = new ProjectBudgetLineClient { _Employee = "E1", _PayrollCategory = "Normal", _Project = "P2", _Date = Day };
+            prices.GetEmployeePrice(budget).Wait();
+            Assert.Equal(new[] { 900d, 400d }, new[] { budget.SalesPrice, budget.CostPrice });
+
+            // Time sheets are priced per day; a line that is not invoiceable gets no sales price.
+            TMJournalLineClient Week(bool invoiceable) => new TMJournalLineClient { _Project = "P1", _PayrollCategory = "Normal", _Date = Day, _Day1 = 8, _Day2 = 8, _Invoiceable = invoiceable };
+            var tm = new[] { Week(true), Week(false) };
+            prices.EmployeeChanged(emp).Wait();
+            prices.GetEmployeePrice(tm).Wait();
+            Assert.Equal(new[] { 700d, 300d, 800d, 350d, 0d, 0d }, new[] { tm[0].SalesPriceDay1, tm[0].CostPriceDay1, tm[0].SalesPriceDay2, tm[0].CostPriceDay2, tm[0].SalesPriceDay3, tm[1].SalesPriceDay2 });
+        }
+    }
+}
