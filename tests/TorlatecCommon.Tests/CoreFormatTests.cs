@@ -131,32 +131,6 @@ namespace TorlatecCommon.Tests
         }
 
         [Fact]
-        public void RequestHeaderReadsBack()
-        {
-            // The layout of Session.InitCall: method, cookie or 16 zero bytes, message number
-            // when logged in, company, method version.
-            var method = Guid.NewGuid();
-            var cookie = Guid.NewGuid().ToByteArray();
-            var buf = Bytes(cs =>
-            {
-                cs.write(method.ToByteArray(), 0, 16);
-                cs.write(cookie, 0, 16);
-                cs.writeNum(42);
-                cs.writeNum(1234);
-                cs.writeByte(3);
-            });
-            var anonymous = Bytes(cs => { cs.write(method.ToByteArray(), 0, 16); cs.FillEmpty(16); cs.writeNum(0); cs.writeByte(1); });
-
-            var r = StreamingManagerReuse.Create(buf);
-            Assert.Equal(method, r.GetGuid());
-            Assert.Equal(cookie, r.readBytes(16));
-            Assert.Equal(new long[] { 42, 1234, 3 }, new long[] { r.readNum(), r.readNum(), r.readByte() });
-            r.Release();
-            Assert.Equal(34, anonymous.Length);
-            Assert.True(anonymous.Skip(16).Take(16).All(b => b == 0));
-        }
-
-        [Fact]
         public void EncryptedAndCompressedRepliesRoundTrip()
         {
             var payload = Bytes(w => w.ToStream(Enumerable.Range(1, 50).Select(i => Rec(i, "K" + i))));

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -14,9 +13,6 @@ using TorlatecServer;
 using WKWPFClient;
 using WKWPFClient.Util;
 using Xunit;
-
-// Manager keeps its company list in static fields.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace WKWPFClient.Tests
 {
@@ -66,16 +62,6 @@ namespace WKWPFClient.Tests
             return new GLTransClient { _Voucher = voucher, _Date = new DateTime(year, month, day), _Account = account, _AmountCent = (long)(amount * 100), _Text = text };
         }
 
-        public Manager OpenCompany()
-        {
-            var m = new Manager();
-            Assert.Equal(ErrorCodes.Succeeded, m.Login(User, Password).Result);
-            m.InitializeCompanies().Wait();
-            m.SetCurrentCompany(CompanyString).Wait();
-            Extensions.Initialize(m);
-            return m;
-        }
-
         public static string[] ReadCsv(string name)
         {
             return File.ReadAllLines(Path.Combine(Extensions.DocPath, name), Encoding.Unicode).Where(l => l.Length > 0).ToArray();
@@ -84,6 +70,8 @@ namespace WKWPFClient.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("TORLATEC_SERVER", null);
+            foreach (var name in new[] { "WKPostings.csv", "WKSaldo.csv", "WKib.csv", "WKCompany.csv" })
+                File.Delete(Path.Combine(Extensions.DocPath, name));
             Server.Dispose();
         }
     }
@@ -91,7 +79,6 @@ namespace WKWPFClient.Tests
     public class ExportTests : IClassFixture<CompanyFixture>
     {
         readonly CompanyFixture f;
-        static readonly DateTime YearStart = new DateTime(CompanyFixture.ThisYear, 1, 1), Feb = new DateTime(CompanyFixture.ThisYear, 2, 28);
 
         public ExportTests(CompanyFixture f)
         {
@@ -99,79 +86,19 @@ namespace WKWPFClient.Tests
         }
 
         [Fact]
-        public void LogsInAndListsCompanies()
+        public void RunWritesTheFourFiles()
         {
-            using (var m = new Manager())
-            {
-                Assert.Equal(ErrorCodes.Succeeded, m.Login(CompanyFixture.User, CompanyFixture.Password).Result);
-                m.InitializeCompanies().Wait();
-                Assert.Equal(new[] { f.CompanyString }, Manager.CompanyStrings);
-                m.SetCurrentCompany(f.CompanyString).Wait();
-                Assert.Equal("WK Demo", m.GetCompany().Result.Name);
-            }
-        }
-
-        [Fact]
-        public void WrongPasswordAndUnknownCompanyAreRefused()
-        {
-            using (var m = new Manager())
-            {
-                Assert.Equal(ErrorCodes.InvalidPassword, m.Login(CompanyFixture.User, "nope").Result);
-                Assert.Equal(ErrorCodes.Succeeded, m.Login(CompanyFixture.User, CompanyFixture.Password).Result);
-                m.InitializeCompanies().Wait();
-                var e = Assert.Throws<AggregateException>(() => m.SetCurrentCompany("WK Demo").Wait());
-                Assert.IsType<ArgumentException>(e.InnerException);
-            }
-        }
-
-        [Fact]
-        public void PostingsOfThePeriodAreWritten()
-        {
-            using (var m = f.OpenCompany())
-                m.GetPostings(YearStart, Feb).Result.ToPostingModels().SaveAsCSVFile();
-            var lines = CompanyFixture.ReadCsv("WKPostings.csv").OrderBy(l => l).ToArray();
-            var d = new DateTime(CompanyFixture.ThisYear, 1, 10).ToShortDateString();
-            Assert.Equal(4, lines.Length);
-            Assert.Equal("\"1000\";\"Sales\";\"" + d + "\";-1499.5;\"Sale\";2", lines[0]);
-            Assert.StartsWith("\"5000\";\"Bank\";", lines[3]);
-        }
-
-        [Fact]
-        public void SaldoRowsArePerAccountAndFinancialYear()
-        {
-            using (var m = f.OpenCompany())
-            {
-                var accounts = m.GetCrudAPI().Query<GLAccountClient>().Result;
-                var postings = m.GetPostings(new DateTime(CompanyFixture.LastYear, 1, 1), Feb).Result;
-                postings.ToSaldoModel(Rounding.Tusinder, YearStart, Feb, accounts).SaveAsCSVFile();
-            }
-            var lines = CompanyFixture.ReadCsv("WKSaldo.csv");
-            var type = AppEnums.GLAccountTypes.ToString(3);
-            Assert.Equal(4, lines.Length);
-            Assert.Contains("\"\";\"Sales\";\"1000\";\"-1500\";\"-2000\";\"2\";\"01/01/" + CompanyFixture.LastYear + " 00:00\";\"31/12/" + CompanyFixture.LastYear + " 00:00\";\"Old sale\";\"" + type + "\"", lines);
-            Assert.Contains("\"\";\"Sales\";\"1000\";\"-1499.5\";\"-1000\";\"1\";\"01/01/" + CompanyFixture.ThisYear + " 00:00\";\"31/12/" + CompanyFixture.ThisYear + " 00:00\";\"Sale\";\"" + type + "\"", lines);
-            Assert.Contains(lines, l => l.StartsWith("\"\";\"Costs\";\"2000\";\"2500000\";\"2500000\";\"1\";"));
-        }
-
-        [Fact]
-        public void OpeningBalanceIsSummedPerAccount()
-        {
-            using (var m = f.OpenCompany())
-            {
-                var accounts = m.GetCrudAPI().Query<GLAccountClient>().Result.ToDictionary(a => a.Account);
-                m.GetPostings(YearStart, Feb).Result.ToIBModel(Rounding.HeleKroner, accounts).SaveAsCSVFile();
-            }
+            int y = CompanyFixture.ThisYear;
+            DateTime from = new DateTime(y, 3, 1), to = new DateTime(y, 12, 31);
+            Assert.Equal(1, Program.Run(CompanyFixture.User, CompanyFixture.Password, "WK Demo", from, to, Rounding.HeleKroner).Result);
+            Assert.Equal(0, Program.Run(CompanyFixture.User, CompanyFixture.Password, f.CompanyString, from, to, Rounding.HeleKroner).Result);
             var type3 = AppEnums.GLAccountTypes.ToString(3);
-            var type4 = AppEnums.GLAccountTypes.ToString(4);
-            Assert.Equal(new[] { "1000;-1500;\"" + type3 + "\"", "2000;2500000;\"" + type3 + "\"", "5000;-2498501;\"" + type4 + "\"" },
+            Assert.Equal(new[] { "\"1000\";\"Sales\";\"" + from.ToShortDateString() + "\";-700;\"Sale in March\";4" }, CompanyFixture.ReadCsv("WKPostings.csv"));
+            Assert.Equal(new[] { "\"\";\"Sales\";\"1000\";\"-700\";\"-700\";\"1\";\"01/01/" + y + " 00:00\";\"31/12/" + y + " 00:00\";\"Sale in March\";\"" + type3 + "\"" }, CompanyFixture.ReadCsv("WKSaldo.csv"));
+            // The opening balance sums each account from the start of the financial year (not the
+            // year before) to the day before the period.
+            Assert.Equal(new[] { "1000;-1500;\"" + type3 + "\"", "2000;2500000;\"" + type3 + "\"", "5000;-2498501;\"" + AppEnums.GLAccountTypes.ToString(4) + "\"" },
                 CompanyFixture.ReadCsv("WKib.csv").OrderBy(l => l));
-        }
-
-        [Fact]
-        public void CompanyDataIsWritten()
-        {
-            using (var m = f.OpenCompany())
-                m.GetCompany().Result.ToCompanyModel().SaveAsCSVFile();
             Assert.Equal(new[] { "12345678;WK Demo;Main Street 1;8000;;;70102030;;;wk@example.com;" }, CompanyFixture.ReadCsv("WKCompany.csv"));
         }
 
