@@ -19,7 +19,7 @@ public class PaymentJobTests
     static readonly DateTime Easter = new DateTime(2019, 4, 23);
     // A bank day after the collection deadline and within the 90 days Nets allows.
     static readonly DateTime Due = Common.AdjustToNextBankDay(CountryCode.Denmark, DateTime.Today.AddDays(10));
-    static readonly CompanyClient Dk = Comp(CountryCode.Denmark);
+    static readonly CompanyClient Dk = Comp(CountryCode.Denmark, id: "29403743");
 
     public PaymentJobTests()
     {
@@ -28,8 +28,8 @@ public class PaymentJobTests
         Torlatec.API.Service.IdObject.Init();
     }
 
-    static CompanyClient Comp(CountryCode country, Currencies cur = Currencies.DKK) =>
-        new CompanyClient { _Name = "Firma", _Id = "510101-2340", _CountryId = country, _CurrencyId = cur };
+    static CompanyClient Comp(CountryCode country, Currencies cur = Currencies.DKK, string id = "510101-2340") =>
+        new CompanyClient { _Name = "Firma", _Id = id, _CountryId = country, _CurrencyId = cur };
 
     static DebtorPaymentFormatClient Nets() =>
         new DebtorPaymentFormatClient { _ExportFormat = (byte)DirectDebitPaymentExportFormat.NetsDK, _CredDirectDebitId = "12345", _Journal = "DD", _BankAccount = "5800" };
@@ -70,7 +70,9 @@ public class PaymentJobTests
         Assert.Empty(errors);
 
         var debtors = new SQLCache(new[] { new DebtorClient { _Account = "1001", _PaymentId = "1234-567890" } });
-        var line = Lines(helper.CreatePayments(Dk, trans, Mandates("1001"), debtors, null, fmt).Single().OutputString).Single(l => l.StartsWith("LS042"));
+        var lines = Lines(helper.CreatePayments(Dk, trans, Mandates("1001"), debtors, null, fmt).Single().OutputString);
+        Assert.Equal(new[] { "LS00229403743", "LS99229403743" }, new[] { lines.First(), lines.Last() }.Select(l => l.Substring(0, 13)));
+        var line = lines.Single(l => l.StartsWith("LS042"));
         Assert.Equal("0280", line.Substring(13, 4));
         Assert.Equal("000000000001001", line.Substring(25, 15));
         Assert.Equal(Due.ToString("yyMMdd") + "0000000001255012340000567890", line.Substring(49, 34));
@@ -133,6 +135,8 @@ public class PaymentJobTests
         helper.Register(Dk, mandates, debtors, out var register);
         helper.Unregister(Dk, mandates, debtors, fmt, CancellationReason.None, out var unregister);
         helper.Change(Dk, mandates, debtors, fmt, out var change);
+        Assert.Equal("29403743", Lines(register)[0].Substring(62, 8));
+        Assert.Equal("0000029403743", Lines(register)[1].Substring(23, 13));
         Assert.Equal("51012345000000000001001" + DateTime.Now.ToString("yyMMdd") + "001234567812340000567890", Lines(register)[2].TrimEnd());
         Assert.StartsWith("54012345000000000001001", Lines(unregister)[2]);
         Assert.EndsWith("000000000000999", Lines(change)[2].TrimEnd());

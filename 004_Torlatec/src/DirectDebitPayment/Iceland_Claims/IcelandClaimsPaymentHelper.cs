@@ -18,13 +18,10 @@ namespace Torlatec.DirectDebitPayment.Iceland_Claims
     /// payor's kennitala and writes the batch as a claim file for the bank; GetReturnFiles reads the
     /// bank's payment file and turns each paid claim into ready-made journal lines (capital on the
     /// debtor, default interest and fees on the format's accounts, all against the bank account).
-    /// The claims and the XML sent and received are kept in Claims and XmlLog. Each bank's helper
-    /// sets BankNumber and BankName.
+    /// Each bank's helper sets BankNumber and BankName.
     /// </summary>
     public class IcelandClaimsPaymentHelper : IDirectPaymentHelper
     {
-        const string DIRECTION_OUT = "Out";
-        const string DIRECTION_IN = "In";
         const string CLAIM_LEDGER = "66";
 
         public string BankNumber { get; set; }
@@ -34,9 +31,6 @@ namespace Torlatec.DirectDebitPayment.Iceland_Claims
         public int NextPaymentFileId { get; set; }
         public int NextPaymentRefId { get; set; }
         public DebtorPaymentFormat PaymFormatImport { get; set; }
-
-        public List<IOBSClaimTableClient> Claims { get; } = new List<IOBSClaimTableClient>();
-        public List<IOBSXMLLogClient> XmlLog { get; } = new List<IOBSXMLLogClient>();
 
         List<DirectPaymentError> checkErrors = new List<DirectPaymentError>();
 
@@ -140,7 +134,6 @@ namespace Torlatec.DirectDebitPayment.Iceland_Claims
                     BillNumber = rec.InvoiceAN ?? billNumber,
                     CustomerNumber = rec.Account
                 };
-                Claims.Add(claim);
                 batch.Add(new XElement("Claim",
                     new XElement("Account", claim.Account),
                     new XElement("Claimant", claim.Claimant),
@@ -157,7 +150,6 @@ namespace Torlatec.DirectDebitPayment.Iceland_Claims
 
             var output = new XDeclaration("1.0", "iso-8859-1", null) + Environment.NewLine + batch;
             var fileName = string.Format("{0}_{1}_{2}", BankName, claimant, batchNumber.PadLeft(5, '0'));
-            XmlLog.Add(new IOBSXMLLogClient() { TransactionDate = DateTime.Now, Direction = DIRECTION_OUT, SessionId = fileName, Data = Encoding.GetEncoding("iso-8859-1").GetBytes(output) });
 
             return new List<CreatePaymentsResponse>()
             {
@@ -181,7 +173,6 @@ namespace Torlatec.DirectDebitPayment.Iceland_Claims
                 Errors = new List<DirectPaymentError>(),
                 insertGLJournal = true
             };
-            XmlLog.Add(new IOBSXMLLogClient() { TransactionDate = DateTime.Now, Direction = DIRECTION_IN, SessionId = returnFile._Filename, Data = returnFile._Data });
 
             XDocument doc;
             try

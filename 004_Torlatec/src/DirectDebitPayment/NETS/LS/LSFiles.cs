@@ -26,7 +26,6 @@ namespace Torlatec.DirectDebitPayment.NETS.LS
     internal class LSFiles
     {
         const int RECORDLENGTH = 128;
-        const string DATASUPPLIER_CVR = "12345678";
         const string SUBSYSTEM = "LS1";
         const string DELIVERYTYPE_0601 = "0601";
         const string DELIVERYTYPE_40 = "40";
@@ -77,8 +76,9 @@ namespace Torlatec.DirectDebitPayment.NETS.LS
             }
 
             var creditorNo = processStringNum(8, DirectDebitId);
+            var dataSupplier = company._Id != null ? Common.GetCprOrCvrNumber(company._Id) : null;
             var sb = new StringBuilder();
-            Line(sb, "LS002", processStringNum(8, DATASUPPLIER_CVR), SUBSYSTEM, DELIVERYTYPE_0601, processStringNum(10, DateTime.Now.ToString("MMddHHmmss")), processStringAlpha(19, null), DateTime.Now.ToString("yyMMdd"));
+            Line(sb, "LS002", processStringNum(8, dataSupplier), SUBSYSTEM, DELIVERYTYPE_0601, processStringNum(10, DateTime.Now.ToString("MMddHHmmss")), processStringAlpha(19, null), DateTime.Now.ToString("yyMMdd"));
             Line(sb, "LS012", creditorNo, SECTION_0112);
             long total = 0;
             foreach (var r in records)
@@ -89,7 +89,7 @@ namespace Torlatec.DirectDebitPayment.NETS.LS
                      r.PaymentDate.ToString("yyMMdd"), processStringNum(14, NumberConvert.ToString(ore)), processStringNum(4, r.DebtorRegNum), processStringNum(10, r.DebtorAccNumber), processStringAlpha(45, r.AdviceText));
             }
             Line(sb, "LS092", creditorNo, SECTION_0112, processStringAlpha(14, null), processStringNum(11, NumberConvert.ToString(records.Count)), processStringNum(15, NumberConvert.ToString(total)));
-            Line(sb, "LS992", processStringNum(8, DATASUPPLIER_CVR), SUBSYSTEM, DELIVERYTYPE_0601, processStringAlpha(11, null), processStringNum(11, NumberConvert.ToString(records.Count)), processStringNum(15, NumberConvert.ToString(total)));
+            Line(sb, "LS992", processStringNum(8, dataSupplier), SUBSYSTEM, DELIVERYTYPE_0601, processStringAlpha(11, null), processStringNum(11, NumberConvert.ToString(records.Count)), processStringNum(15, NumberConvert.ToString(total)));
             outputString = sb.ToString();
         }
 
@@ -109,10 +109,11 @@ namespace Torlatec.DirectDebitPayment.NETS.LS
             }
 
             var creditorNo = processStringNum(5, DirectDebitId);
+            var dataSupplier = company._Id != null ? Common.GetCprOrCvrNumber(company._Id) : null;
             var today = DateTime.Now.ToString("yyMMdd");
             var sb = new StringBuilder();
-            Line(sb, "000", processStringAlpha(33, null), DELIVERYTYPE_40, today, processStringAlpha(1, null), processStringAlpha(4, null), processStringAlpha(13, null), processStringNum(8, DATASUPPLIER_CVR));
-            Line(sb, "001", creditorNo, processStringAlpha(15, null), processStringNum(13, DATASUPPLIER_CVR));
+            Line(sb, "000", processStringAlpha(33, null), DELIVERYTYPE_40, today, processStringAlpha(1, null), processStringAlpha(4, null), processStringAlpha(13, null), processStringNum(8, dataSupplier));
+            Line(sb, "001", creditorNo, processStringAlpha(15, null), processStringNum(13, dataSupplier));
             int count = 0;
             foreach (var rec in debtorMandates)
             {
