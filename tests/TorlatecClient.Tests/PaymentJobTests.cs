@@ -190,6 +190,10 @@ public class PaymentJobTests
 
         file._CredDirectDebitId = "99999";
         Assert.Equal(DirectPaymentResults.Error, Common.DirectPaymentHelperInstance(Nets()).GetReturnFiles(api, new DebtorTransDirectDebit[0], Mandates(), file, null, null).Result);
+
+        // The program's entry: a file whose format is not in the cache stays Pending (no server call), and the summary carries the count.
+        Assert.Equal("Total files imported: 0", Common.GetReturnFiles(api, new[] { paid, rejected }, null, Mandates(), new SQLCache(new DebtorPaymentFormatClient[0]), new[] { file }));
+        Assert.Equal(DebtorPaymentStatus.Pending, file._Status);
     }
 
     [Fact]

@@ -29,6 +29,11 @@ namespace Torlatec.ClientTools
             StorageRegister, StorageRegisterPurchage, SupportType, SystemAccounts, TableBaseType, TotalOrLine, TransLogActions, UseAlternative,
             VATCalcMethod, VATMOSSType, VATRateType, VatLedger, VatPeriod, VatZones, ViewBin, WarehouseType, Weekdays;
 
+        /// <summary>
+        /// Document type codes of __DCType; a nested type, so it is not one of the lists above.
+        /// </summary>
+        public enum DocumentType { PackNote = 9 }
+
         readonly string[] keys;
 
         /// <summary>

@@ -102,7 +102,7 @@ namespace Torlatec.ClientTools.DataModel
         /// These overrides make the inherited code treat the row as a pack note backed by
         /// CreditorDeliveryNote.
         /// </summary>
-        public override byte __DCType() { return 9; }
+        public override byte __DCType() { return (byte)AppEnums.DocumentType.PackNote; }
         public override Type BaseEntityType() { return typeof(CreditorDeliveryNote); }
 
         /// <summary>
