@@ -232,7 +232,7 @@ namespace TorlatecServer
 
         /// <summary>
         /// Inserts, updates (pairs or modified records) and deletes in one message; answers the
-        /// inserted and then the updated records.
+        /// inserted and then the updated records, or Succeeded when there are none.
         /// </summary>
         public object MultiCrud(CustomReader r)
         {
@@ -243,7 +243,7 @@ namespace TorlatecServer
             var deletes = ReadList(r, 1);
             var err = inserts.Select(e => Add(e[0], flags)).Concat(updates.Select(Change)).Concat(deletes.Select(e => Remove(e[0])))
                 .FirstOrDefault(x => x != ErrorCodes.Succeeded);
-            if (err != ErrorCodes.Succeeded)
+            if (err != ErrorCodes.Succeeded || inserts.Count + updates.Count == 0)
                 return err;
             return Reply(inserts.Concat(updates).Select(e => e[e.Length - 1]));
         }

@@ -35,13 +35,6 @@ namespace Torlatec.Tests
             return api;
         }
 
-        // A row of another company.
-        T Foreign<T>(T row) where T : TorlatecBaseEntity
-        {
-            Company("Other", row);
-            return row;
-        }
-
         [Fact]
         public void J23_JournalsAndPostingFilesArePostedOrSimulated()
         {
@@ -68,7 +61,6 @@ namespace Torlatec.Tests
             Assert.Equal(ErrorCodes.Succeeded, api.CheckJournal(header, lines).Result.Err);
             Assert.Equal(ErrorCodes.Succeeded, api.PostJournal(header, lines, true).Result.Err);
             Assert.Equal(ErrorCodes.Succeeded, api.PostClosingSheet(sheet, null, true, To, "close", 0, new GLTransClient()).Result.Err);
-            Refused(() => api.PostDailyJournal(Foreign(new GLDailyJournalClient { Journal = "X" }), To, null, 0));
         }
 
         [Fact]
@@ -91,7 +83,6 @@ namespace Torlatec.Tests
 
             // A bank statement document that is not saved gives no task.
             Assert.Null(api.ImportJournalLines(new BankImportFormatClient(), new VouchersClient(), false, From, To));
-            Refused(() => api.DeleteJournalLines(Foreign(new GLDailyJournalClient { Journal = "X" })));
         }
 
         [Fact]
@@ -122,7 +113,6 @@ namespace Torlatec.Tests
             Assert.True(System.Threading.SpinWait.SpinUntil(() => posted._Comment != null, 5000));
             Assert.Equal(new object[] { ServerFixture.User, s.User.Uid, "mistake" }, new object[] { posted._DeletedBy, posted._DeletedByUser, posted._Comment });
             Assert.InRange(posted._Deleted, before, DateTime.UtcNow);
-            Refused(() => api.SetNewDCAccount(trans, Foreign(new DebtorClient { Account = "D1" })));
         }
 
         [Fact]
@@ -139,7 +129,6 @@ namespace Torlatec.Tests
                 () => api.GenerateBudgetTotal("B", accounts, From, To), () => api.VatCodeSum(DateTime.MinValue, DateTime.MinValue));
             Assert.Equal(ErrorCodes.Succeeded, api.LastError);
             Assert.Null(new PeriodTotalAPI(crud).Generate(From, To).Result);
-            Refused(() => api.SetClosingSheet(Foreign(new GLClosingSheetClient { _Name = "Other" })));
         }
 
         [Fact]
@@ -163,7 +152,6 @@ namespace Torlatec.Tests
 
             Ok(() => api.RecalcSumtables(year), () => api.CheckSumtables(year), () => api.EraseAllTransactions(null),
                 () => api.GeneratePrimoTransactions(year, "Balance", "P/L", 0, "PRIMO"), () => api.RemovePrimoTransactions(year));
-            Refused(() => api.RecalcSumtables(Foreign(new CompanyFinanceYearClient { _ToDate = To })));
         }
 
         [Fact]

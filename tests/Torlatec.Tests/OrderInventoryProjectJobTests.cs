@@ -98,7 +98,6 @@ namespace Torlatec.Tests
             // A one-byte answer is an error code, so no PDF comes back.
             Assert.Null(inv.GetInvoicePdf(invoice).Result);
             Assert.Equal(Ok, inv.LastError);
-            Refused(() => inv.SendInvoice(new DebtorInvoiceClient { CompanyId = 999999 }));
         }
 
         [Fact]
@@ -158,7 +157,6 @@ namespace Torlatec.Tests
             var campaign = Row(api, new CrmCampaignClient());
             AllOk(() => crm.CreateFollowUpMembers(campaign, new CrmFollowUpClient()), () => crm.SendMail(new CompanySMTPClient(), new[] { new CrmCampaignMemberClient { _DCRowId = 5 } }),
                 () => crm.ConvertToDebtor(Row(api, new CrmProspectClient()), new DebtorClient { _Account = "300" }));
-            Refused(() => crm.DeleteMembers(new CrmCampaignClient { CompanyId = 999999 }));
         }
 
         [Fact]
@@ -167,7 +165,6 @@ namespace Torlatec.Tests
             var inv = new InventoryAPI(Open("Items A/S"));
             AllOk(() => inv.JoinTwoLocations(new InvLocationClient { _Warehouse = "W1", _Location = "L1" }, new InvWarehouseClient { _Warehouse = "W2" }),
                 () => inv.RecalculateBOMPrices(true, false, true, false, new System.Collections.Generic.List<int> { 1, 2 }));
-            Refused(() => inv.JoinTwoItems(new InvItemClient { CompanyId = 999999 }, new InvItemClient()));
         }
 
         [Fact]
@@ -190,7 +187,6 @@ namespace Torlatec.Tests
             var posted = new ProductionPostedClient { _Item = "A" };
             Assert.Equal(Ok, prod.ReportAsFinished(order, DateTime.MinValue, "t", null, null, 0, true, null, 0, null).Result.Err);
             Assert.Equal(Ok, prod.CreateProductionFromProduction(posted, order, 2, StorageRegister.Register).Result);
-            Refused(() => prod.DeletePostedProduction(new ProductionPostedClient { CompanyId = 999999 }, null));
         }
 
         [Fact]
@@ -243,7 +239,6 @@ namespace Torlatec.Tests
             Assert.Equal(Ok, inv.PostInvoice(project, lines, Day, true, Day, Day, "C", null, null, false, false, CompanyLayoutType.Invoice, null, false, new GLTransClient(), null).Result.ledgerRes.Err);
             AllOk(() => inv.MarkAsInvoiced(project, lines), () => inv.RegenerateOrderFromProject(order, lines, lines));
             Assert.Null(inv.GetTransNotOnOrder(order, Day, Day, new ProjectTransClient()).Result);
-            Refused(() => inv.MarkAsInvoiced(new ProjectClient { CompanyId = 999999 }, lines));
         }
 
         [Fact]

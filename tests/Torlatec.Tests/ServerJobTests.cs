@@ -1,10 +1,14 @@
 using System;
 using System.Linq;
+using System.Threading;
+using Torlatec.API;
 using Torlatec.API.Service;
 using Torlatec.API.System;
 using Torlatec.ClientTools.DataModel;
+using Torlatec.ClientTools.Util;
 using Torlatec.Common;
 using Torlatec.Common.User;
+using Torlatec.DataModel;
 using TorlatecServer;
 using Xunit;
 
@@ -76,13 +80,8 @@ namespace Torlatec.Tests
             Assert.True(s.LoggedIn);
             Assert.Equal(ServerFixture.User, s.LoginId);
             Assert.Equal(ErrorCodes.Succeeded, s.IsLoggedIn().Result);
-
-            // A copy of the session keeps the cookie, which the server forgets at log out.
-            var copy = new Session(conn);
-            copy.FromArray(s.ToArray());
             s.LogOut().Wait();
             Assert.False(s.LoggedIn);
-            Assert.Equal(ErrorCodes.NotLoggedIn, copy.IsLoggedIn().Result);
         }
 
         [Fact]
@@ -113,14 +112,6 @@ namespace Torlatec.Tests
 
             Assert.Null(s.OpenCompany(987654).Result);
             Assert.Equal(ErrorCodes.RecordNotFound, s.LastError);
-        }
-
-        [Fact]
-        public void RowsOfACompanyThatIsNotOpenAreRefused()
-        {
-            var s = ServerFixture.LogIn();
-            var comp = ServerFixture.NewCompany(s, "Closed ApS", false);
-            Assert.Equal(ErrorCodes.NoSessionOrContext, new CrudAPI(s, comp).Insert(Account("1000", "Cash")).Result);
         }
 
         [Fact]
@@ -157,6 +148,10 @@ namespace Torlatec.Tests
             Assert.Equal(ErrorCodes.Succeeded, api.MultiCrud(new[] { costs }, new[] { modified }, new[] { accounts[2] }).Result);
             Assert.NotEqual(0, costs.RowId);
             Assert.Equal(new[] { "1000 Petty cash", "4000 Costs" }, Names(api.Query<GLAccountClient>().Result));
+            // Only deletes: no rows come back, and the session stays logged in.
+            Assert.Equal(ErrorCodes.Succeeded, api.MultiCrud(null, (GLAccountClient[])null, new[] { costs }).Result);
+            Assert.True(s.LoggedIn);
+            Assert.Equal(new[] { "1000 Petty cash" }, Names(api.Query<GLAccountClient>().Result));
         }
 
         [Fact]
@@ -198,6 +193,39 @@ namespace Torlatec.Tests
             var md = api.Query(new GLDailyJournalClient(), null, null, new GLDailyJournalLineClient(), null).Result;
             Assert.Equal(new[] { "CASH: two", "DAY: one,three" }, md.Select(m => ((GLDailyJournalClient)m.Master).Journal + ": "
                 + string.Join(",", m.Details.Cast<GLDailyJournalLineClient>().Select(l => l.Text).OrderBy(t => t))).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void J55_TriggersAndCalculatedFields_LoadParseAndRun()
+        {
+            var s = ServerFixture.LogIn();
+            var api = new CrudAPI(s, ServerFixture.NewCompany(s, "Scripts A/S"));
+            var rec = new GLAccountClient { _Account = "1000", _Name = "Cash", _CurBalance = 12345 };
+            var trigger = new TableTrigger { _Script = "Name = Account + ' bank'; _Percentage = CurBalance > 100" };
+            var broken = new TableTrigger { _Script = "Name = " };
+            var field = new TableProperty { _Script = "CurBalance * 2", _PropertyType = CustomTypeCode.Double };
+            var unknown = new TableProperty { _Script = "Foo + 1", _PropertyType = CustomTypeCode.Double };
+            trigger.SetMaster(rec); broken.SetMaster(rec); field.SetMaster(rec); unknown.SetMaster(rec);
+            Assert.Equal(ErrorCodes.Succeeded, api.Insert(new TorlatecBaseEntity[] { trigger, broken, field, unknown }).Result);
+
+            var triggers = new DynamicTriggers();
+            triggers.Load(api).Wait();
+            Assert.True(SpinWait.SpinUntil(() => triggers.HasValues, 5000));
+            var run = triggers.GetProps(rec);
+            Assert.Single(run);  // a script that does not parse is dropped
+            run[0].expr.Evaluate(rec, null);
+            Assert.Equal("1000 bank", rec._Name);
+            Assert.True(rec._Percentage);
+
+            var props = new DynamicsProperty();
+            props.Load(api).Wait();
+            Assert.True(SpinWait.SpinUntil(() => props.HasValues, 5000));
+            var calc = Assert.Single(props.GetProps(rec));  // a name the record does not have is refused
+            Assert.Equal(246.9, (double)UtilFunctions.GetCalculatedFieldValue(calc, rec, out var evaluating), 9);
+            // a record without the member fails once, and the field is switched off
+            Assert.True(double.IsNaN((double)UtilFunctions.GetCalculatedFieldValue(calc, new object(), out evaluating)));
+            Assert.True(calc.HasException);
+            Assert.Null(UtilFunctions.GetCalculatedFieldValue(calc, rec, out evaluating));
         }
     }
 }

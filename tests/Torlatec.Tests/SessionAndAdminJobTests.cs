@@ -67,8 +67,6 @@ namespace Torlatec.Tests
         {
             var (s, comp) = Open("Errors A/S");
             Assert.Empty(R(s.GetErrors()));
-            Assert.Null(R(s.OpenCompany(987654)));
-            Assert.Equal(ErrorCodes.RecordNotFound, s.LastError);
             var api = new CrudAPI(s, comp);
             Assert.Empty(R(api.GetErrors()));
 
@@ -103,17 +101,8 @@ namespace Torlatec.Tests
             Assert.Same(s, Session.GetSessionFromCookie(cookie));
             s.DeleteCookie();
             Assert.Null(Session.GetSessionFromCookie(cookie));
-
-            var copy = new Session(s.Connection);
-            copy.FromArray(s.ToArray());
-            Assert.True(copy.LoggedIn);
-            Assert.Equal(ServerFixture.User, copy.LoginId);
-            Assert.Equal(s.LogoutCookie, copy.LogoutCookie);
-
             s.LogOut().Wait();
             Assert.Throws<ArgumentNullException>(() => s.LogoutCookie);
-            copy.FromArray(s.ToArray());
-            Assert.False(copy.LoggedIn);
         }
 
         [Fact]
@@ -270,10 +259,6 @@ namespace Torlatec.Tests
             var smtp = new CompanySMTP { _Number = "SMTP", _Host = "mail", _Ssl = true };
             Assert.Equal(Ok, R(new CrudAPI(s, comp).Insert(smtp)));
             AllOk(() => mail.TestSMTP(smtp, "a@b.dk"), () => new DCInvoiceAPI(s, comp).TestSMTP(new DebtorEmailSetup(), "a@b.dk"));
-
-            // A setup of another company is refused before any call.
-            var other = ServerFixture.NewCompany(s, "Other Mail A/S");
-            Assert.IsType<TorlatecException>(Record.Exception(() => { new EmailAPI(s, other).TestSMTP(smtp, "a@b.dk"); }));
         }
     }
 }

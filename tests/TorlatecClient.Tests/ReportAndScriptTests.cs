@@ -1,18 +1,11 @@
-using System;
 using System.Linq;
-using System.Threading;
-using System.Threading.Tasks;
-using Torlatec.API;
 using Torlatec.API.GeneralLedger;
 using Torlatec.API.Plugin;
 using Torlatec.API.Service;
-using Torlatec.API.System;
 using Torlatec.ClientTools;
 using Torlatec.ClientTools.DataModel;
-using Torlatec.ClientTools.Util;
 using Torlatec.Common;
 using Torlatec.DataModel;
-using Torlatec.Service;
 using Xunit;
 using ValueType = Torlatec.Script.ValueType;
 
@@ -35,35 +28,6 @@ namespace TorlatecClient.Tests
         }
 
         public static void Init() { }
-    }
-
-    /// <summary>
-    /// Answers every byte call with Reply, as the server would; the request is dropped.
-    /// </summary>
-    sealed class ReplyService : ITorlatecService
-    {
-        public byte[] Reply;
-        public Task<byte[]> Call(Session ses, StreamingManagerReuse cs) { cs.Release(); return Task.FromResult(Reply); }
-        public byte[] CallSync(Session ses, StreamingManagerReuse cs) => Call(ses, cs).Result;
-        public Task<long> CallLong(Session ses, StreamingManagerReuse cs) => throw new NotSupportedException();
-        public Task<ErrorCodes> CallErrorCode(Session ses, StreamingManagerReuse cs) => throw new NotSupportedException();
-        public Task<ErrorCodes> CallErrorCodeAsync(Session ses, StreamingManagerReuse cs) => throw new NotSupportedException();
-        public void CallVoid(Session ses, StreamingManagerReuse cs) => throw new NotSupportedException();
-        public long CallSyncLong(Session ses, StreamingManagerReuse cs) => throw new NotSupportedException();
-        public ErrorCodes CallSyncErrorCode(Session ses, StreamingManagerReuse cs) => throw new NotSupportedException();
-
-        /// <summary>
-        /// A query reply: the records and the control byte, raw after 4 zero bytes or deflated.
-        /// </summary>
-        public static byte[] Records(bool compress, params TorlatecStreamableEntity[] recs)
-        {
-            var w = StreamingManagerReuse.Create();
-            if (!compress)
-                w.FillEmpty(4);
-            w.ToStream(recs);
-            w.writeByte0();
-            return compress ? Compression.CompressAndRelease(w) : w.ToByteArrayAndExit();
-        }
     }
 
     public class ReportAndScriptTests
@@ -103,53 +67,6 @@ namespace TorlatecClient.Tests
                 h["2000"].SumOfDimensions.Select(b => (b.Dimensions?[0] ?? 0) + ":" + (b._Debit - b._Credit)).OrderBy(s => s));
             // a missing sum is 0, and a division by 0 gives 0
             Assert.Equal(0, h["2100"].SumAll());
-        }
-
-        [Fact]
-        public void J55_TriggersAndCalculatedFields_LoadParseAndRun()
-        {
-            Client.Init();
-            // the connection's own WCF client is never called; keep it off the built-in hosts
-            Environment.SetEnvironmentVariable("TORLATEC_SERVER", "localhost");
-            var service = new ReplyService();
-            var session = new Session(new TorlatecConnection(service));
-            // a saved logged-in session (Session.ToArray layout): internal key 0, compressed replies
-            var st = StreamingManagerReuse.Create();
-            st.writeNum(0); st.writeNum(0); st.writeByte(1); st.writeByte(1);
-            st.write(new byte[16], 0, 16); st.ToStream(new User());
-            StreamingManager.writeSmallDateTime(DateTime.Now, st); st.writeNum(0); st.writeNum(0); st.writeByte0();
-            session.FromArray(st.ToByteArrayAndExit());
-            session.NoCheck = true;
-            // a company as it arrives from the server
-            var api = new QueryAPI(session, (Company)StreamingManager.Clone(new CompanyClient()));
-            var rec = new GLAccountClient { _Account = "1000", _Name = "Cash", _CurBalance = 12345 };
-
-            var trigger = new TableTrigger { _Script = "Name = Account + ' bank'; _Percentage = CurBalance > 100" };
-            var broken = new TableTrigger { _Script = "Name = " };
-            trigger.SetMaster(rec); broken.SetMaster(rec);
-            service.Reply = ReplyService.Records(false, trigger, broken);  // raw: 4 zero bytes, then the records
-            var triggers = new DynamicTriggers();
-            triggers.Load(api).Wait();
-            Assert.True(SpinWait.SpinUntil(() => triggers.HasValues, 5000));
-            var run = triggers.GetProps(rec);
-            Assert.Single(run);  // a script that does not parse is dropped
-            run[0].expr.Evaluate(rec, null);
-            Assert.Equal("1000 bank", rec._Name);
-            Assert.True(rec._Percentage);
-
-            var field = new TableProperty { _Script = "CurBalance * 2", _PropertyType = CustomTypeCode.Double };
-            var unknown = new TableProperty { _Script = "Foo + 1", _PropertyType = CustomTypeCode.Double };
-            field.SetMaster(rec); unknown.SetMaster(rec);
-            service.Reply = ReplyService.Records(true, field, unknown);  // deflated
-            var props = new DynamicsProperty();
-            props.Load(api).Wait();
-            Assert.True(SpinWait.SpinUntil(() => props.HasValues, 5000));
-            var calc = Assert.Single(props.GetProps(rec));  // a name the record does not have is refused
-            Assert.Equal(246.9, (double)UtilFunctions.GetCalculatedFieldValue(calc, rec, out var evaluating), 9);
-            // a record without the member fails once, and the field is switched off
-            Assert.True(double.IsNaN((double)UtilFunctions.GetCalculatedFieldValue(calc, new object(), out evaluating)));
-            Assert.True(calc.HasException);
-            Assert.Null(UtilFunctions.GetCalculatedFieldValue(calc, rec, out evaluating));
         }
 
         [Fact]
