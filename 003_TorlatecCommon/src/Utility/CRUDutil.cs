@@ -12,14 +12,12 @@ namespace Torlatec.Common.Utility
     {
         public int Uid;
         public UpdateList Next;
-        static UniLinkedList<UpdateList> GlobalList;
+        static UniLinkedList<UpdateList> GlobalList = new UniLinkedList<UpdateList>();
 
         public abstract int CompanyId { get; }
         public abstract long Ident { get; }
         public void SummitList()
         {
-            if (GlobalList == null)
-                GlobalList = new UniLinkedList<UpdateList>();
             // The node is built outside the lock so that the locked section holds only the append.
             var node = new UniLinkedListNode<UpdateList>(this);
             lock (GlobalList)
