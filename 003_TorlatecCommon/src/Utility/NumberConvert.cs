@@ -37,11 +37,12 @@ namespace Torlatec.Common.Utility
         /// </summary>
         public static System.Text.StringBuilder Join(this System.Text.StringBuilder sb, string separator, IEnumerable<string> values)
         {
+            int start = sb.Length;
             foreach (var v in values)
                 sb.Append(v).Append(separator);
-            // With an empty sequence nothing was appended, so this subtracts from whatever the
-            // builder already held.
-            sb.Length -= separator.Length;
+            // With an empty sequence nothing was appended, so nothing is cut off.
+            if (sb.Length > start)
+                sb.Length -= separator.Length;
             return sb;
         }
 
@@ -133,7 +134,7 @@ namespace Torlatec.Common.Utility
             // header is the digit count. If Len is not larger than it, no zeros are added and the
             // number is not truncated.
             int header = Buffersize - Result;
-            sb.Append('0', Len - header);
+            sb.Append('0', Math.Max(0, Len - header));
             while (Result < Buffersize)
                 sb.Append((char)Buffer[Result++]);
 
@@ -549,7 +550,7 @@ namespace Torlatec.Common.Utility
             if (H_val == 0)
                 return Negative ? -Val : Val; // no need to do the costly devide
 
-            decimals = H_decimals; // value H is most important to detect decimals.
+            H_decimals = decimals; // value H is most important to detect decimals.
             double v;
             // When both parts are large, the scaled product could lose precision, so the fraction
             // is added separately and rounded to its own digit count.
@@ -733,20 +734,22 @@ namespace Torlatec.Common.Utility
         /// </summary>
         public static string FormatAmount(double d)
         {
-            var s = ToString(ToLong(d * 100));
+            long n = ToLong(d * 100);
+            var s = ToString(n < 0 ? -n : n);
+            string sign = n < 0 ? "-" : "";
             if (s.Length > 2)
             {
-                return s.Insert(s.Length - 2, ".");
+                return sign + s.Insert(s.Length - 2, ".");
             }
 
-            // A two-character string is "0." plus both digits. A negative one digit value, such as
-            // "-5", also takes this branch and yields "0.-5".
+            // A two-character string is "0." plus both digits. The sign is kept apart from the
+            // digits and placed in front.
             if (s.Length > 1)
             {
-                return "0." + s;
+                return sign + "0." + s;
             }
 
-            return "0.0" + s;
+            return sign + "0.0" + s;
         }
     }
 
@@ -781,7 +784,7 @@ namespace Torlatec.Common.Utility
         public override bool Equals(object obj)
         {
             if (!(obj is IntNoZero))
-                return true;
+                return false;
             int val = ((IntNoZero)obj).integerVal;
             return val == integerVal;
         }
