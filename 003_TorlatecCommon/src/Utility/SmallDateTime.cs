@@ -24,7 +24,7 @@ namespace Torlatec.Common.Utility
                 return Tick1 - Tick2;
             var r = Tick2 - Tick1;
             if (r < 100000000) // 100 mill ms ==> 1.157 days, so we know that Tick2 has passed Tick1
-                return r;
+                return -r;
             return int.MaxValue - r;
         }
 
