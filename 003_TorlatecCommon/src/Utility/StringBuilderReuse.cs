@@ -230,7 +230,7 @@ namespace Torlatec.Common.Utility
             if (Val == null)
                 return this;
             // Copies at most MaxLen chars. A zero or negative MaxLen appends nothing.
-            var Len = Math.Min(Val.Length, MaxLen);
+            var Len = Math.Max(0, Math.Min(Val.Length, MaxLen));
             switch (Len)
             {
                 case 0: return this;
@@ -641,6 +641,25 @@ namespace Torlatec.Common.Utility
             return this;
         }
 
+        int CountOccurrences(string Val)
+        {
+            int Len = Val.Length;
+            int EndPos = (this.pos >> 1);
+            int cnt = 0;
+            for (int i = 0; i <= EndPos - Len; i++)
+            {
+                int y = 0;
+                while (y < Len && this[i + y] == Val[y])
+                    y++;
+                if (y == Len)
+                {
+                    cnt++;
+                    i += Len - 1;
+                }
+            }
+            return cnt;
+        }
+
         public StringBuilderReuse Replace(char OldVal, char NewVal)
         {
             var EndPos = (this.pos >> 1);
@@ -673,7 +692,7 @@ namespace Torlatec.Common.Utility
             var EndPos = (this.pos >> 1);
             // Space is reserved once, before the buffer is pinned. Growing inside the fixed block
             // would move the array away from cp.
-            SecureSize((NewVal.Length * sizeof(char) * 8));
+            SecureSize(Math.Max((NewVal.Length * sizeof(char) * 8), CountOccurrences(OldVal) * (NewVal.Length - OldLen) * sizeof(char)));
             unsafe
             {
                 fixed (byte* ptr = buf)
@@ -732,7 +751,7 @@ namespace Torlatec.Common.Utility
             var first = OldVal[0];
 
             var EndPos = (this.pos >> 1);
-            SecureSize((NewVal.pos << 2));
+            SecureSize(Math.Max((NewVal.pos << 2), (CountOccurrences(OldVal) * (NewVal.Length - OldLen)) << 1));
             unsafe
             {
                 fixed (byte* ptr = buf)
