@@ -64,7 +64,9 @@ namespace Torlatec.API.Crm
             // must check the returned value.
             task.ContinueWith((res) =>
             {
-                if (res.IsFaulted)
+                if (res.IsCanceled)
+                    tcs.TrySetCanceled();
+                else if (res.IsFaulted)
                 {
                     _LastError = ErrorCodes.ConnectionError;
                     tcs.TrySetResult(ErrorCodes.ConnectionError);
@@ -98,7 +100,7 @@ namespace Torlatec.API.Crm
                         result = _LastError;
                     tcs.TrySetResult(result);
                 }
-            }, TaskContinuationOptions.None);
+            }, TaskContinuationOptions.None).ContinueWith(t => { if (t.IsFaulted) tcs.TrySetException(t.Exception.InnerExceptions); });
             // Handlers receive the raw call task, which completes before the cache updates above
             // have run.
             if (hasEventHandler)
