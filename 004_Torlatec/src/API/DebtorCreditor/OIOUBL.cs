@@ -1062,7 +1062,7 @@ public static CreationResult GenerateOioXML(
                 */
                 if (itemdiscountPct != 0 && itemdiscountAmount != 0)
                 {
-                    itemdiscountAmount = (row._Price - itemdiscountAmount ) * itemdiscountPct;
+                    itemdiscountAmount = itemdiscountAmount + (row._Price - itemdiscountAmount ) * itemdiscountPct;
                     itemdiscountPct = 0;
                 }
                 else if (itemdiscountPct != 0)
@@ -1203,13 +1203,13 @@ public static CreationResult GenerateOioXML(
             foreach(var key in groupByTaxCategory)
             {
                 // A group whose category is the same instance as one of the header VAT categories
-                // takes the header tax amount for that slot, while its taxable amount is still the
+                // takes the header tax amounts of every slot sharing that category, while its taxable amount is still the
                 // sum of its lines. Other groups use the summed line tax.
                 if ((object)key.TaxCat == (object)tCat1)
                 {
                     invoiceDoc.TaxTotal.SubTotals.Add(new TaxSubTotal(
                         convertAmount(key.TaxableAmountTotal, invoiceDoc.CreditNote),
-                        convertAmount(taxAmount1, invoiceDoc.CreditNote),
+                        convertAmount(taxAmount1 + ((object)tCat2 == (object)tCat1 ? taxAmount2 : 0) + ((object)tCat3 == (object)tCat1 ? taxAmount3 : 0), invoiceDoc.CreditNote),
                         currency_iso,
                         tCat1));
                 }
@@ -1217,7 +1217,7 @@ public static CreationResult GenerateOioXML(
                 {
                     invoiceDoc.TaxTotal.SubTotals.Add(new TaxSubTotal(
                         convertAmount(key.TaxableAmountTotal, invoiceDoc.CreditNote),
-                        convertAmount(taxAmount2, invoiceDoc.CreditNote),
+                        convertAmount(taxAmount2 + ((object)tCat3 == (object)tCat2 ? taxAmount3 : 0), invoiceDoc.CreditNote),
                         currency_iso,
                         tCat2));
                 }
@@ -1722,7 +1722,7 @@ public static CreationResult GenerateOioXML(
             var creditorCVRNumClean = creditorCVRNumber ?? string.Empty;
             creditorCVRNumber = Regex.Replace(creditorCVRNumClean, "[^0-9.]", "");
 
-            if (creditor == null)
+            if (creditor == null && creditorCVRNumber != string.Empty)
                 creditor = creditors.Where(s => Regex.Replace(s._LegalIdent ?? string.Empty, "[^0-9.]", "") == creditorCVRNumber).FirstOrDefault();
 
             if (creditor == null)
@@ -1743,7 +1743,7 @@ public static CreationResult GenerateOioXML(
             // characters.
             var clearedOrderNumber = creditNoteXml.OrderReference != null
                 ? creditNoteXml.OrderReference?.SalesOrderID?.Value != "0"
-                    ? Regex.Replace(creditNoteXml.OrderReference?.SalesOrderID?.Value, "[^0-9.]", "")
+                    ? Regex.Replace(creditNoteXml.OrderReference?.SalesOrderID?.Value ?? string.Empty, "[^0-9.]", "")
                     : string.Empty
                 : string.Empty;
             var contactPersonID = creditNoteXml.AccountingSupplierParty?.Party?.Contact != null && !string.IsNullOrWhiteSpace(creditNoteXml.AccountingSupplierParty?.Party?.Contact?.ID?.Value) && creditNoteXml.AccountingSupplierParty?.Party?.Contact?.ID?.Value.Length >= 3
@@ -1788,7 +1788,7 @@ public static CreationResult GenerateOioXML(
                 creditorOrder._DeliveryCountry = creditor._DeliveryCountry;
             }
 
-            if (creditNoteXml.AccountingCustomerParty != null && string.IsNullOrWhiteSpace(creditorOrder._DeliveryAddress1 + creditorOrder._DeliveryZipCode + creditorOrder._DeliveryZipCode))
+            if (creditNoteXml.AccountingCustomerParty != null && creditNoteXml.AccountingCustomerParty.Party?.PostalAddress != null && string.IsNullOrWhiteSpace(creditorOrder._DeliveryAddress1 + creditorOrder._DeliveryZipCode + creditorOrder._DeliveryZipCode))
             {
                 var adress = creditNoteXml.AccountingCustomerParty?.Party?.PostalAddress;
                 creditorOrder._DeliveryName = creditNoteXml.AccountingCustomerParty?.Party?.PartyName != null && creditNoteXml.AccountingCustomerParty?.Party?.PartyName.Length > 0 ? creditNoteXml.AccountingCustomerParty?.Party?.PartyName[0]?.Name?.Value : string.Empty;
@@ -2113,7 +2113,7 @@ public static CreationResult GenerateOioXML(
                 0 : (Currencies)Enum.Parse(typeof(Currencies), invoiceXml.DocumentCurrencyCode?.Value);
             var clearedOrderNumber = invoiceXml.OrderReference != null ?
                 invoiceXml.OrderReference?.SalesOrderID?.Value != "0" ?
-                Regex.Replace(invoiceXml.OrderReference?.SalesOrderID?.Value, "[^0-9.]", "") : string.Empty : string.Empty;
+                Regex.Replace(invoiceXml.OrderReference?.SalesOrderID?.Value ?? string.Empty, "[^0-9.]", "") : string.Empty : string.Empty;
             var contactPersonID =
                 invoiceXml.AccountingSupplierParty?.Party?.Contact != null && !string.IsNullOrWhiteSpace(invoiceXml.AccountingSupplierParty?.Party?.Contact?.ID?.Value) && invoiceXml.AccountingSupplierParty?.Party?.Contact?.ID?.Value.Length >= 3
                 ? invoiceXml.AccountingSupplierParty?.Party?.Contact?.ID?.Value : clearedOrderNumber;
@@ -2145,7 +2145,7 @@ public static CreationResult GenerateOioXML(
             // The cash discount amount is the payment-terms amount times the settlement percent.
             // Example: 1000 at 2% gives 20.
             var cashDiscount = invoiceXml.PaymentTerms != null && invoiceXml.PaymentTerms.Length != 0 && invoiceXml.PaymentTerms[0]?.SettlementDiscountPercent != null ? invoiceXml.PaymentTerms[0]?.Amount?.Value * (invoiceXml.PaymentTerms[0]?.SettlementDiscountPercent.Value / (decimal)100) : 0;
-            creditorOrder.CashDiscount = (double)cashDiscount.Value;
+            creditorOrder.CashDiscount = (double)(cashDiscount ?? 0);
             if (invoiceXml.Delivery != null)
             {
                 var deliveryLocation = invoiceXml.Delivery[0]?.DeliveryLocation;
@@ -2277,7 +2277,7 @@ public static CreationResult GenerateOioXML(
             // When payment terms name a payment means id, only that means is used; otherwise the
             // first usable one wins.
             var paymientwayID = invoiceXml.PaymentTerms == null || invoiceXml.PaymentTerms.Length == 0 ? string.Empty : invoiceXml.PaymentTerms[0]?.PaymentMeansID?.Value;
-            PaymentMeansType[] paymentMeans = invoiceXml.PaymentMeans;
+            PaymentMeansType[] paymentMeans = invoiceXml.PaymentMeans ?? new PaymentMeansType[0];
             foreach (var paymientMean in paymentMeans)
             {
                 var paymentMeanID = paymientMean.ID?.Value;
