@@ -25,12 +25,11 @@ namespace Torlatec.API
 
         public bool HasValues { get { return props != null && props.Length > 0; } }
 
-        public Task Load(QueryAPI api)
+        public async Task Load(QueryAPI api)
         {
             Comp = api.CompanyEntity;
             var task = api.Query<TableTrigger>();
-            task.ContinueWith((t) => { if (!t.IsFaulted) props = t.Result; });
-            return task;
+            props = await task;
         }
 
         public static List<TableTrigger> GetProps(QueryAPI api, TorlatecBaseEntity rec)
