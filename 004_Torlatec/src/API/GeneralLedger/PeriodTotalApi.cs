@@ -49,7 +49,7 @@ namespace Torlatec.API.GeneralLedger
             TaskCompletionSource<GLPeriodSum[]> tcs = new TaskCompletionSource<GLPeriodSum[]>(TaskCreationOptions.RunContinuationsAsynchronously);
             Call(reuse).ContinueWith(e =>
             {
-                if (e.IsFaulted)
+                if (e.IsFaulted || e.IsCanceled)
                 {
                     _LastError = ErrorCodes.DatabaseException;
                     // A failed call completes with null rather than faulting; callers check for
@@ -57,7 +57,16 @@ namespace Torlatec.API.GeneralLedger
                     tcs.TrySetResult(null);
                 }
                 else
-                    tcs.TrySetResult((GLPeriodSum[])StreamingManager.ToArray(typeof(GLPeriodSum), unpack(e.Result), 88, base.CompanyId));
+                {
+                    try
+                    {
+                        tcs.TrySetResult((GLPeriodSum[])StreamingManager.ToArray(typeof(GLPeriodSum), unpack(e.Result), 88, base.CompanyId));
+                    }
+                    catch (Exception ex)
+                    {
+                        tcs.TrySetException(ex);
+                    }
+                }
             }, TaskContinuationOptions.None);
             return tcs.Task;
         }
