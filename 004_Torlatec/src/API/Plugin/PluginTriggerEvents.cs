@@ -59,11 +59,12 @@ namespace Torlatec.API.Plugin
             var refAssemblies = AppDomain.CurrentDomain.GetAssemblies();
             foreach (var asm in refAssemblies)
             {
-                // Dynamic and in-memory assemblies have no file location and are skipped through
-                // the empty catch.
+                // Dynamic and in-memory assemblies have no file location and are skipped, through
+                // the empty catch or the empty-location check.
                 try
                 {
-                    options.ReferencedAssemblies.Add(asm.Location);
+                    if (!string.IsNullOrEmpty(asm.Location))
+                        options.ReferencedAssemblies.Add(asm.Location);
                 }
                 catch { }
             }
@@ -104,7 +105,7 @@ namespace Torlatec.API.Plugin
                 var cr = compile(source, TorlatecAPIDirectoryPath);
                 // A failed compile is not cached, so the same broken source is compiled again on
                 // every call.
-                if (cr.Errors.Count == 0)
+                if (!cr.Errors.HasErrors)
                 {
                     asm = cr.CompiledAssembly;
                     updateCache(source, asm);
