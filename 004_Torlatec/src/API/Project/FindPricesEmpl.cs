@@ -415,8 +415,9 @@ namespace Torlatec.API.Project
                     continue;
 
                 // When the project is null, projectNr is null too, so the first valid rate without
-                // a project is returned here before the DC account checks run.
-                if (rate._Project == projectNr)
+                // a project is returned here before the DC account checks run, unless continueSearch
+                // rules out a generic rate.
+                if (rate._Project == projectNr && (rate._Project != null || rate._DCAccount != null || !continueSearch))
                     return rate;
 
                 if (rate._Project != null)
@@ -424,7 +425,7 @@ namespace Torlatec.API.Project
 
                 // A DC account match replaces a generic rate found earlier, but never an earlier
                 // DC account match, so the first DC account match in array order is kept.
-                if (rate._DCAccount == projectDCAcc)
+                if (rate._DCAccount == projectDCAcc && (rate._DCAccount != null || !continueSearch))
                     result = (result == null || result._DCAccount == null) ? rate : result;
                 else if (rate._DCAccount == null && result == null && !continueSearch)
                     result = rate;
