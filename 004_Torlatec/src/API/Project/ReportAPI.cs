@@ -47,8 +47,21 @@ namespace Torlatec.API.Project
                     return;
                 }
 
-                var arr = (ProjectTotals[])UnpackCompression(record, e.Result);
-                lst.TrySetResult(arr);
+                if (e.IsCanceled)
+                {
+                    lst.TrySetCanceled();
+                    return;
+                }
+
+                try
+                {
+                    var arr = (ProjectTotals[])UnpackCompression(record, e.Result);
+                    lst.TrySetResult(arr);
+                }
+                catch (Exception ex)
+                {
+                    lst.TrySetException(ex);
+                }
             }, TaskContinuationOptions.None);
             return lst.Task;
         }
