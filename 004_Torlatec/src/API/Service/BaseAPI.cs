@@ -53,11 +53,11 @@ namespace Torlatec.API.Service
                     __LastError = ErrorCodes.NoLogin;
                     return;
                 }
-                // NoLogin only sets takecare to 1 and returns, so __LastError keeps its previous
-                // value.
+                // NoLogin sets takecare to 1 and records NoLogin in __LastError.
                 if (value == ErrorCodes.NoLogin)
                 {
                     session.takecare = 1;  // we have not taken the strem, so take it next time !!
+                    __LastError = ErrorCodes.NoLogin;
                     return;
                 }
 
