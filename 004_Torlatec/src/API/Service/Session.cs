@@ -842,9 +842,8 @@ public class Session
                         MyUserTables.Add(oh);
                     }
 
-                    // This throws when MyUserTables is null while the company already has tables,
-                    // because Count is read on a null list.
-                    var changeUserFields = Comp.UserTables == null || MyUserTables.Count != Comp.UserTables.Count || CntUserFields != Comp.CountUserFields;
+                    // A reply without user tables counts as zero tables.
+                    var changeUserFields = Comp.UserTables == null || (MyUserTables?.Count ?? 0) != Comp.UserTables.Count || CntUserFields != Comp.CountUserFields;
 
                     int cnt = (int)rc.readNum();
                     if (cnt > 0)
