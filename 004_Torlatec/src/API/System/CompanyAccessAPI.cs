@@ -172,12 +172,20 @@ namespace Torlatec.API.System
                     _LastError = ErrorCodes.OperationFailedDueToNetwork;
                     tcs.TrySetResult(null);
                 }
-                else
+                else if (r.IsCanceled)
+                {
+                    tcs.TrySetCanceled();
+                }
+                else try
                 {
                     // The cast works because ToArray builds the array with ObjectType's element
                     // type.
                     var arr = (CompanyUserAccess[])StreamingManager.ToArray(ObjectType.GetType(), unpack(r.Result), 88, CompanyId);
                     tcs.TrySetResult(arr);
+                }
+                catch (Exception ex)
+                {
+                    tcs.TrySetException(ex);
                 }
             }, TaskContinuationOptions.None);
             return tcs.Task;
