@@ -582,8 +582,8 @@ namespace Torlatec.API.System
             Type type = null;
             foreach (var rec in records)
             {
-                // Only records from another company or not yet loaded (0) are examined; records of
-                // the logon company are streamed as they are.
+                // Only records from another company are examined; records of the logon company and
+                // records not yet loaded (0) are streamed as they are.
                 if (checkCompany > 0 && rec.CompanyId != LogOnCompanyId && rec.CompanyId != 0)
                 {
                     // 0 = no check, 1= check normal rec, 2= check child master
@@ -600,7 +600,7 @@ namespace Torlatec.API.System
                             }
                         }
                     }
-                    else if (rec.CompanyId == 0)
+                    else
                     {
                         CheckCompany(rec);
                         return 0;
