@@ -266,7 +266,7 @@ namespace Torlatec.API.System
                     }
                     if (valx != null)
                     {
-                        int res = valy != null ? valx.CompareTo(valy) : 1;
+                        int res = valy != null ? valx.CompareTo(valy) : -1;
                         if (res != 0)
                         {
                             if (p.Ascending)
@@ -444,11 +444,11 @@ namespace Torlatec.API.System
                         {
                             throw new TorlatecException("Use method 'PropValuePair.GenereteWhereElements()' instead of 'PropValuePair.GenereteWhere()'", ex);
                         }
-                        // A string with a single '=' (no second '=' from the character two past it
+                        // A string with a single '=' (no second '=' from the character after it
                         // onward) is turned away, and the caller is directed to the element-based
                         // builder instead.
                         var indx = p.Arg.IndexOf('=');
-                        if (indx > 0 && p.Arg.IndexOf('=', indx + 2) < 0)
+                        if (indx > 0 && p.Arg.IndexOf('=', indx + 1) < 0)
                             throw new TorlatecException("Use method 'PropValuePair.GenereteWhereElements()' instead of 'PropValuePair.GenereteWhere()'");
                     }
                 }
@@ -749,10 +749,10 @@ namespace Torlatec.API.System
             _checkWarning = false;
             if (ts != null && SetCache)
             {
+                CompanyEntity.UpdateCache(ts);
+
                 if (newLoadType)
                     ts = (T[])Company.CopyArray(orgType, ts);
-
-                CompanyEntity.UpdateCache(ts);
             }
 
             return ts;
