@@ -408,7 +408,7 @@ namespace Torlatec.ClientTools.Controls
 
         /// <summary>
         /// Maps a user field type to the CLR type used to parse filter input; unknown codes fall
-        /// back to string, and Money maps to int.
+        /// back to string, and Money maps to double.
         /// </summary>
         public Type getPropertyTypeFromCustomType(CustomTypeCode cs)
         {
@@ -434,7 +434,7 @@ namespace Torlatec.ClientTools.Controls
                     retrnType = typeof(int);
                     break;
                 case CustomTypeCode.Money:
-                    retrnType = typeof(int);
+                    retrnType = typeof(double);
                     break;
                 case CustomTypeCode.Single:
                     retrnType = typeof(float);
