@@ -140,7 +140,7 @@ namespace Torlatec.ClientTools.DataModel
                     var totQtyUpper = Math.Floor(totQty);
                     if (totQtyUpper != totQty)
                         totQtyUpper += 1;
-                    return totQtyUpper * _Qty;
+                    return totQtyUpper * NumberConvert.ToDouble(_UnitSize);
                 }
                 return 1;
             }
