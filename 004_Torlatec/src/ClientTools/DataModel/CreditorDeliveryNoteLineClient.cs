@@ -45,6 +45,7 @@ namespace Torlatec.ClientTools.DataModel
             set
             {
                 _Item = value;
+                _itm = null;
                 // Raised on every assignment, even when the value is unchanged, unlike the
                 // key-compared setters below.
                 NotifyPropertyChanged("Item");
@@ -281,7 +282,7 @@ namespace Torlatec.ClientTools.DataModel
         public double? DiscountPct { get { return ClientHelper.DoubleTestNull(this._DiscountPct); } }
 
         [Display(Name = "Discount", ResourceType = typeof(DCOrderText))]
-        public double? Discount { get { return ClientHelper.DoubleTestNull(this._DiscountPct); } }
+        public double? Discount { get { return ClientHelper.DoubleTestNull(this._Discount); } }
 
         [Display(Name = "QtyPrice", ResourceType = typeof(InvTransText))]
         [Price]
