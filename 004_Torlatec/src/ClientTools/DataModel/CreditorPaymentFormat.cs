@@ -106,7 +106,7 @@ namespace Torlatec.ClientTools.DataModel
                 if (idx != _PaymentAction)
                 {
                     _PaymentAction = idx;
-                    NotifyPropertyChanged("PaymentAction");
+                    NotifyPropertyChanged("NoneBankDayAction");
                 }
             }
         }
