@@ -948,7 +948,7 @@ namespace Torlatec.ClientTools.DataModel
                 DClient._Address3 = _DeliveryAddress3;
                 DClient._City = _DeliveryCity;
                 DClient._ZipCode = _DeliveryZipCode;
-                if (DClient._DeliveryCountry != CountryCode.Unknown)
+                if (_DeliveryCountry != CountryCode.Unknown)
                     DClient._Country = _DeliveryCountry;
             }
         }
