@@ -66,7 +66,7 @@ namespace Torlatec.ClientTools.DataModel
         /// </summary>
         protected internal void setPriceOnRatio(double marginratio)
         {
-            if (marginratio >= 0 && marginratio < 100)
+            if (marginratio >= 0 && marginratio < 100 && _DiscountPct != 100)
             {
                 var costCurrency = _costpriceCur();
                 var marginCurrency = costCurrency * marginratio / (100 - marginratio);
