@@ -27,7 +27,7 @@ namespace Torlatec.ClientTools.DataModel
         public string Item
         {
             get { return _Item; }
-            set { _Item = value; NotifyPropertyChanged("Item"); }
+            set { _Item = value; _itm = null; NotifyPropertyChanged("Item"); }
         }
         [Display(Name = "ItemName", ResourceType = typeof(InvTransText))]
         [NoSQL]
