@@ -86,14 +86,14 @@ namespace Torlatec.ClientTools.DataModel
                     var amount = _Total;
                     var invNr = _InvoiceNumber;
                     // A link is built only for a nonzero total and a positive invoice number; the
-                    // amount is formatted with the current culture and the comment text is
-                    // inserted without URL encoding.
+                    // amount is formatted with the invariant culture and the comment text is
+                    // URL encoded.
                     if (amount != 0 && invNr > 0)
                     {
                         // Example: phone 12345678, amount 500, invoice 42 gives
                         // phone=12345678&amount=500&comment= followed by the localized "Invoice"
                         // text and 42, then &lock=1.
-                        return "https://mobilepay.dk/erhverv/betalingslink/betalingslink-svar?phone=" + _mobileNumber + "&amount=" + amount + "&comment=" + Torlatec.ClientTools.Localization.lookup("Invoice") + invNr + "&lock=1";
+                        return "https://mobilepay.dk/erhverv/betalingslink/betalingslink-svar?phone=" + _mobileNumber + "&amount=" + amount.ToString(System.Globalization.CultureInfo.InvariantCulture) + "&comment=" + Uri.EscapeDataString(Torlatec.ClientTools.Localization.lookup("Invoice") + invNr) + "&lock=1";
                     }
                 }
                 return null;
