@@ -38,11 +38,10 @@ namespace Torlatec.ClientTools.DataModel
                 // receive no change event from this setter.
                 NotifyPropertyChanged("OfferNumber");
                 NotifyPropertyChanged("Name");
-                // The key lookup needs the string form of the number. The row id updates only when
-                // the offer is found.
+                // The key lookup needs the string form of the number. The row id is cleared when
+                // the offer is not found.
                 var rec = ClientHelper.GetRef(CompanyId, typeof(Torlatec.DataModel.DebtorOffer), NumberConvert.ToString(value));
-                if (rec != null)
-                    _OrderRowId = ((IRowId)rec).RowId;
+                _OrderRowId = rec != null ? ((IRowId)rec).RowId : 0;
             }
         }
 
