@@ -51,8 +51,8 @@ namespace Torlatec.ClientTools.DataModel
                 var res = Cmp(_x._DebGroup, _y._DebGroup);
                 if (res != 0) return res;
             }
-            if (_x._FromDate == DateTime.MinValue && _y._ToDate != DateTime.MinValue) return -1;
-            if (_x._FromDate != DateTime.MinValue && _y._ToDate == DateTime.MinValue) return 1;
+            if (_x._FromDate == DateTime.MinValue && _y._FromDate != DateTime.MinValue) return -1;
+            if (_x._FromDate != DateTime.MinValue && _y._FromDate == DateTime.MinValue) return 1;
             { 
                 var res = System.DateTime.Compare(_x._FromDate, _y._FromDate);
                 if (res != 0) return res;
