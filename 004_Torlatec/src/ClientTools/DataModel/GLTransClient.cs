@@ -323,10 +323,12 @@ namespace Torlatec.ClientTools.DataModel
                     var session = Torlatec.API.Service.Session.GlobalSession;
                     if (session == null)
                         return null;
-                    // The cache is assigned to the company before Load runs, so if loading throws,
-                    // the company keeps a cache that is empty or only partly filled.
-                    Comp.GLPosted = new IRowIdCache<GLDailyJournalPostedClient>();
-                    Comp.GLPosted.Load(new Torlatec.API.System.QueryAPI(session, Comp));
+                    // The cache is assigned to the company only after Load completes, so if loading
+                    // throws, the company keeps no cache and a later call can try again.
+                    var cache = new IRowIdCache<GLDailyJournalPostedClient>();
+                    cache.Load(new Torlatec.API.System.QueryAPI(session, Comp)).GetAwaiter().GetResult();
+                    Comp.GLPosted = cache;
+                    return cache.Get(_JournalPostedId);
                 }
                 return Comp.GLPosted.Get(_JournalPostedId);
             }
