@@ -134,7 +134,7 @@ namespace Torlatec.ClientTools.DataModel
 
         [Display(Name = "Credit", ResourceType = typeof(GLDailyJournalText))]
         [NoSQL]
-        public double Credit { get { return _Amount < 0 ? _Amount : 0d; } }
+        public double Credit { get { return _Amount < 0 ? -_Amount : 0d; } }
 
         [Reporting]
         public GLVatClient VatRef { get { return ClientHelper.GetRefClient<GLVatClient>(_CompanyId, typeof(GLVat), _Vat); } }
