@@ -59,7 +59,7 @@ namespace Torlatec.ClientTools.DataModel
         [Display(Name = "Seðilgjald (pappírslaust)")]
         public double NoticeAndPaymentFeePaperless { get { return _NoticeAndPaymentFeePaperless; } set { _NoticeAndPaymentFeePaperless = value; NotifyPropertyChanged("NoticeAndPaymentFeePaperless"); } }
         [Display(Name = "Tilvísunardagur gjalda")]
-        public DateTime ChargesReferenceDate { get { return this._ReferenceDate; } set { this._ReferenceDate = value; NotifyPropertyChanged("ReferenceDate"); } }
+        public DateTime ChargesReferenceDate { get { return this._ReferenceDate; } set { this._ReferenceDate = value; NotifyPropertyChanged("ChargesReferenceDate"); } }
         /// <summary>
         /// Day counts are short, so they hold at most 32767. Assigning an int needs an explicit
         /// cast, and in an unchecked context that cast keeps only the low 16 bits.
@@ -97,9 +97,9 @@ namespace Torlatec.ClientTools.DataModel
         public DateTime DiscountReferenceDate { get { return _DiscountReferenceDate; } set { _DiscountReferenceDate = value; NotifyPropertyChanged("DiscountReferenceDate"); } }
         [Display(Name = "Fyrri afsláttur dagar")]
         public short DiscountFirstDays { get { return _DiscountFirstDays; } set { _DiscountFirstDays = value; NotifyPropertyChanged("DiscountFirstDays"); } }
-        [Display(Name = "Fyrri afsláttur dagar")]
+        [Display(Name = "Fyrri afsláttur fjárhæð")]
         public double DiscountFirstAmount { get { return _DiscountFirstAmount; } set { _DiscountFirstAmount = value; NotifyPropertyChanged("DiscountFirstAmount"); } }
-        [Display(Name = "Fyrri afsláttur dagar")]
+        [Display(Name = "Seinni afsláttur dagar")]
         public short DiscountSecondDays { get { return _DiscountSecondDays; } set { _DiscountSecondDays = value; NotifyPropertyChanged("DiscountSecondDays"); } }
         [Display(Name = "Seinni afsláttur fjárhæð")]
         public double DiscountSecondAmount { get { return _DiscountSecondAmount; } set { _DiscountSecondAmount = value; NotifyPropertyChanged("DiscountSecondAmount"); } }
