@@ -31,7 +31,7 @@ namespace Torlatec.ClientTools.DataModel
         public override bool IsValid(object rec)
         {
             var catType = ((PrCategory)rec)._CatType;
-            return catType != CategoryType.Revenue && catType != 0;
+            return catType != CategoryType.Revenue && catType != CategoryType.OnAccountInvoicing && catType != 0;
         }
     }
     public class PrCategoryRegulationFilter : Torlatec.Common.SQLCacheFilter
