@@ -17,7 +17,7 @@ namespace Torlatec.ClientTools.DataModel
     {
         InvItem _itemRec;
         /// <summary>
-        /// The first lookup that finds an item is kept and reused on later reads. A null result is
+        /// The first lookup that finds an item is kept and reused on later reads until Item is set. A null result is
         /// not kept, so the lookup runs again on the next read until it succeeds.
         /// </summary>
         InvItem itemRec { get { return _itemRec ?? (_itemRec = ClientHelper.GetRef(CompanyId, typeof(InvItem), _Item) as InvItem); } }
@@ -87,6 +87,7 @@ namespace Torlatec.ClientTools.DataModel
             set
             {
                 _Item = value;
+                _itemRec = null;
                 NotifyPropertyChanged("Item");
                 // ItemName is read through the item record, so views bound to it are told to read
                 // it again when the item changes. Unit is raised here too so the unit column
