@@ -47,11 +47,13 @@ namespace Torlatec.ClientTools.DataModel
                 NotifyPropertyChanged("OrderNumber");
                 // Name derives from the order, so bound grids must refresh it too.
                 NotifyPropertyChanged("Name");
-                // The row id is only replaced when a matching order exists. Otherwise the previous
-                // _OrderRowId stays as it was.
+                // The row id is taken from the matching order. When no order matches, the row id
+                // is cleared.
                 var rec = ClientHelper.GetRef(CompanyId, typeof(Torlatec.DataModel.ProductionOrder), value);
                 if (rec != null)
                     _OrderRowId = ((IRowId)rec).RowId;
+                else
+                    _OrderRowId = 0;
             }
         }
 
