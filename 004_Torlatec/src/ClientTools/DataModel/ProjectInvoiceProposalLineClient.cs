@@ -29,7 +29,7 @@ namespace Torlatec.ClientTools.DataModel
         /// <summary>
         /// Gets the master table
         /// </summary>
-        public Type GetMaster() { return typeof(ProjectInvoiceProposalLineClient); }
+        public Type GetMaster() { return typeof(ProjectInvoiceProposalClient); }
 
         public override Type RefMaster() { return typeof(ProjectInvoiceProposal); }
 
