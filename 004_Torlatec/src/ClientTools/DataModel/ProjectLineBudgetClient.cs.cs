@@ -422,7 +422,7 @@ namespace Torlatec.ClientTools.DataModel
             // This is the margin for the whole line, not per unit. Qty 3, sales price 10 and cost
             // price 8 give 6.
             get { return Math.Round(_Qty * (_SalesPrice - _CostPrice), 2); }
-            set { SalesPrice = Math.Round(value + _CostPrice, 2); }
+            set { SalesPrice = Math.Round((_Qty != 0 ? value / _Qty : value) + _CostPrice, 2); }
         }
 
         [Display(Name = "MarginRatio", ResourceType = typeof(DCInvoiceText))]
