@@ -289,6 +289,7 @@ namespace Torlatec.ClientTools.DataModel
                 // ItemName.
                 if (_Item == value) return;
                 _Item = value;
+                _itemRec = null;
                 NotifyPropertyChanged("Item");
                 NotifyPropertyChanged("ItemName");
                 NotifyPropertyChanged("Text");
