@@ -105,7 +105,7 @@ namespace Torlatec.ClientTools.DataModel
 
         [AppEnum(EnumName = "InvReservationType")]
         [Display(Name = "Reservation", ResourceType = typeof(DCOrderText))]
-        public string MoveType { get { return AppEnums.OrderType.ToString((int)_MoveType); } }
+        public string MoveType { get { return AppEnums.InvReservationType.ToString((int)_MoveType); } }
 
         /// <summary>
         /// Purchase orders and a production header (OrderLineRowId 0) bring stock in. Production
