@@ -22,7 +22,7 @@ namespace Torlatec.ClientTools.DataModel
 #if !SILVERLIGHT
         [Display(Name = "Date", ResourceType = typeof(EmployeeText)), Key]
 #endif
-        public DateTime Date { get { return _Date; } set { _Date = value; NotifyPropertyChanged("Dates"); NotifyPropertyChanged("Week"); NotifyPropertyChanged("Month"); } }
+        public DateTime Date { get { return _Date; } set { _Date = value; NotifyPropertyChanged("Date"); NotifyPropertyChanged("WeekMonday"); NotifyPropertyChanged("FirstDayOfMonth"); } }
 #if !SILVERLIGHT
         [Display(Name = "Hours", ResourceType = typeof(EmployeeText))]
 #endif
