@@ -19,14 +19,16 @@ namespace Torlatec.ClientTools.Util
         }
 
         /// <summary>
-        /// Returns 1 only when this date is later and 0 otherwise, so earlier and equal dates both
-        /// compare as 0; obj must be an EmptyDateTime or the cast throws.
+        /// Returns 1 when this date is later, -1 when it is earlier and 0 when the dates are equal;
+        /// obj must be an EmptyDateTime or the cast throws.
         /// </summary>
         public int CompareTo(object obj)
         {
             DateTime dateTimeToCompare = ((EmptyDateTime)obj).date;
             if (date.Ticks > dateTimeToCompare.Ticks)
                 return 1;
+            else if (date.Ticks < dateTimeToCompare.Ticks)
+                return -1;
             else
                 return 0;
         }
@@ -35,6 +37,8 @@ namespace Torlatec.ClientTools.Util
         {
             if (date.Ticks > other.date.Ticks)
                 return 1;
+            else if (date.Ticks < other.date.Ticks)
+                return -1;
             else
                 return 0;
         }
