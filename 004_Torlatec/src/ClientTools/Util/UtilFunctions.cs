@@ -226,7 +226,7 @@ namespace Torlatec.ClientTools.Util
                     filter = "Word XML Document (.xml)|*.xml";
                     break;
                 case FileextensionsTypes.EPUB:
-                    filter = "Electronic Publication (.enub)|*.enub";
+                    filter = "Electronic Publication (.epub)|*.epub";
                     break;
                 case FileextensionsTypes.CSV:
                     filter = "Comma Sepearated Values (.csv)|*.csv";
@@ -601,7 +601,7 @@ namespace Torlatec.ClientTools.Util
                     if (!string.IsNullOrEmpty(dimDisplayName))
                         validDimPropertyInfoList.Add(dimPropInfo);
                 }
-                else if (index >= 5)
+                if (index >= 5)
                 {
                     index = 0;
                 }
@@ -884,7 +884,7 @@ namespace Torlatec.ClientTools.Util
                             list.Add(dimensionDisplayName);
                     }
                 }
-                else if (index >= 5)
+                if (index >= 5)
                 {
                     index = 0; // allow next start
                 }
