@@ -390,6 +390,7 @@ namespace Torlatec.DataModel
             // A multi-line record carries a list of marks that ends at the first journal-posted id
             // read as zero. On save this writes only that terminating zero, so saved marks always
             // load back as an empty list.
+            MultiMark = null;
             if (_MultiLine)
             {
                 int id;
