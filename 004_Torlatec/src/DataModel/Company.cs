@@ -386,7 +386,7 @@ namespace Torlatec.DataModel
                                     api = new CrudAPI(Session.GlobalSession, this);
                                 // Runs synchronously inside the continuation, so the awaited task
                                 // completes only after the whole batch was read.
-                                api.Read(list).GetAwaiter().GetResult();
+                                return api.Read(list).GetAwaiter().GetResult();
                             });
                             this.DelayTask = task;
                         }
@@ -394,8 +394,9 @@ namespace Torlatec.DataModel
                     if (task != null)
                     {
                         await task.ConfigureAwait(false);
-                        // A batched read reports no error code, so err is treated as success here.
-                        err = 0;
+                        // A batched read reports its error code as the result of the shared task.
+                        var readTask = task as Task<ErrorCodes>;
+                        err = readTask != null ? readTask.Result : (ErrorCodes)0;
                     }
                     else
                     {
@@ -590,6 +591,7 @@ namespace Torlatec.DataModel
         public Task<SQLCache> LoadCache(Type ObjectType, QueryAPI api, bool force)
         {
             TableCache tableCache;
+            TableCache baseCache;
             TaskCompletionSource<SQLCache> tcs;
             TorlatecBaseEntity Rec;
 
@@ -637,8 +639,9 @@ namespace Torlatec.DataModel
                             ObjectType = Rec.BaseEntityType();
                             continue;
                         }
-                        else if (StandardTableCache.TryGetValue(Rec.BaseEntityType(), out tableCache))
+                        else if (StandardTableCache.TryGetValue(Rec.BaseEntityType(), out baseCache))
                         {
+                            tableCache = baseCache;
                             tcs = tableCache.tcs;
                             if (tcs != null)
                                 return tcs.Task;
@@ -747,7 +750,7 @@ namespace Torlatec.DataModel
             api.UpdateCacheOnQuery = origUpdateOnQuery;
             task.ContinueWith(t =>
             {
-                var result = t.Result;
+                var result = t.Status == TaskStatus.RanToCompletion ? t.Result : null;
                 if (result != null)
                 {
                     Type cacheType;
@@ -903,9 +906,13 @@ namespace Torlatec.DataModel
                 else
                 {
                     rec = Activator.CreateInstance(UserType) as TableDataWithKey;
-                    // This return leaves the pending source in the slot uncompleted.
+                    // The pending source is cleared from the slot and completed before this return.
                     if (rec == null)
+                    {
+                        Interlocked.CompareExchange(ref tableCache.tcs, null, tcs);
+                        tcs.TrySetResult(tableCache.cache);
                         return null;
+                    }
                 }
             }
 
