@@ -491,7 +491,7 @@ namespace Torlatec.DataModel
 
         public System.Type GetMaster()
         {
-            return typeof(TableHeaderShare);
+            return typeof(TableHeader);
         }
 
         public void SetMaster(TorlatecBaseEntity MasterEntity)
@@ -521,7 +521,7 @@ namespace Torlatec.DataModel
 
         public System.Type GetMaster()
         {
-            return typeof(PartnerDLLShare);
+            return typeof(PartnerDLL);
         }
 
         public void SetMaster(TorlatecBaseEntity MasterEntity)
@@ -756,9 +756,10 @@ namespace Torlatec.DataModel
             _Language = (Language)r.readByte();
             _Body = r.readString(_this._Body);
             _SmtpPsw = r.readString(_this._SmtpPsw);
-            // The attachment flags are read whatever the version, although saveFields writes them
-            // only from version 2.
-            AttachmentFlags = r.readByte();
+            // The attachment flags are read only from version 2, as saveFields writes them only
+            // from version 2.
+            if (SavedWithVersion >= 2)
+                AttachmentFlags = r.readByte();
         }
         #endregion
 
