@@ -109,15 +109,18 @@ namespace Torlatec.DataModel
 
         public void saveFields(CustomWriter w, int SaveVersion)
         {
-            // Every value is written on every save. The order must match loadFields: row number,
-            // code, name, account, amount, currency, flags.
+            // Amount, currency and flags are written only for version 2 or later. The order must
+            // match loadFields: row number, code, name, account, amount, currency, flags.
             StreamingManager.writeShortId(_RowNo, w);
             Streaming.writeString(_Code, w);
             Streaming.writeString(_Name, w);
             Streaming.writeString(_Account, w);
-            Streaming.writeMoney(_Amount, w);
-            w.write((byte)_Currency);
-            w.write(_Flags);
+            if (SaveVersion >= 2)
+            {
+                Streaming.writeMoney(_Amount, w);
+                w.write((byte)_Currency);
+                w.write(_Flags);
+            }
         }
 
         public void loadFields(CustomReader r, int SavedWithVersion)
