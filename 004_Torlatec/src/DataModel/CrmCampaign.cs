@@ -113,9 +113,10 @@ namespace Torlatec.DataModel
             var packed = userFields?.PackFieldsInStreamingManager(UserFieldDef());
             if (packed != null)
             {
-                // The packed buffer is written here even when SaveVersion is 1. This branch does
-                // not check the version.
-                w.writeBytes(packed);
+                // The packed buffer is written only for SaveVersion 2 and above, and is released
+                // in either case.
+                if (SaveVersion >= 2)
+                    w.writeBytes(packed);
                 packed.Release();
                 return;
             }
@@ -152,9 +153,10 @@ namespace Torlatec.DataModel
                 bool sameValue;
                 // sameValue reports whether the incoming bytes equal the ones already held.
                 _CustomFields = Streaming.readBytes(_CustomFields, r, out sameValue);
-                // A cached unpacked row is dropped when its bytes changed or on internal-use
-                // reads, so the next access unpacks again from _CustomFields.
-                if (r.InternalUse || !sameValue)
+                // A cached unpacked row is dropped when its bytes changed, on internal-use
+                // reads, or whenever a row is cached, so the next access unpacks again from
+                // _CustomFields.
+                if (r.InternalUse || !sameValue || userFields != null)
                     userFields = null;
             }
         }
