@@ -116,6 +116,7 @@ namespace Torlatec.DataModel
             {
                 _Account = NumberConvert.ToString(cc.RowId);
                 _DCType = CrmCampaignMemberType.Contact;
+                _RowId = 0;
                 return;
             }
             // A campaign member supplies its own type, campaign and account, and the row id is
@@ -281,7 +282,7 @@ namespace Torlatec.DataModel
             _CustomFields = Streaming.readBytes(_CustomFields, r, out var hasValue);
             // Dropping the unpacked row makes later reads unpack the bytes just loaded instead of
             // showing stale values.
-            if (r.InternalUse || !hasValue)
+            if (r.InternalUse || !hasValue || _CustomFields != null)
                 userFields = null;
         }
         #endregion
