@@ -79,7 +79,7 @@ namespace Torlatec.DataModel
 
         public new System.Type GetMaster()
         {
-            return typeof(GLOffsetAccountTemplate);
+            return typeof(CreditorOrderCost);
         }
 
         /// <summary>
@@ -109,8 +109,8 @@ namespace Torlatec.DataModel
 
         public new System.Type BaseEntityType() { return typeof(CreditorOrderCostLine); }
         /// <summary>
-        /// API below 77 gives version 1, 77 to 84 gives 2, 85 and up gives 3. saveFields always
-        /// writes the currency and item, whatever the version.
+        /// API below 77 gives version 1, 77 to 84 gives 2, 85 and up gives 3. saveFields writes
+        /// the currency from version 2 and the item from version 3.
         /// </summary>
         public int Version(int ClientAPIVersion)
         {
@@ -127,8 +127,10 @@ namespace Torlatec.DataModel
             Streaming.writeMoney(_Amount, w);
             Streaming.writeNum(_Flags, w);
             w.write(_CostGroup);
-            w.write((byte)_Currency);
-            w.write(_Item);
+            if (SaveVersion >= 2)
+                w.write((byte)_Currency);
+            if (SaveVersion >= 3)
+                w.write(_Item);
         }
 
         public void loadFields(CustomReader r, int SavedWithVersion)
@@ -323,12 +325,9 @@ namespace Torlatec.DataModel
             _BankAccount = Streaming.ReadKeyStr(r, typeof(GLAccount));
             if (SavedWithVersion >= 2)
                 _Journal = Streaming.ReadKeyStr(r, typeof(GLDailyJournal));
-            // Version 4 streams carry an extra string before the direct debit id; it is skipped so
-            // the remaining fields stay aligned.
+            // Version 4 and later streams carry the direct debit id right after the journal.
             if (SavedWithVersion >= 4)
             {
-                if (SavedWithVersion == 4)
-                    r.SkipString();
                 _CredDirectDebitId = Streaming.readString(r, p._CredDirectDebitId, 25);
             }
 
