@@ -45,7 +45,7 @@ namespace Torlatec.DataModel
         /// unchanged, so the first line in a stream writes all of them; it leaves out the quantity,
         /// variant and optional-value bits, which are set separately.
         /// </summary>
-        const long LMAll = 266406143L;
+        const long LMAll = 266406143L | LMDiscountPct | LMLocation;
         const long LMNote = 268435456L;
         const long LMSerieBatchLst = 536870912L;
         const long LMExpectedDate = 2147483648L;
@@ -190,6 +190,8 @@ namespace Torlatec.DataModel
             }
             else
                 macheMask = LMAll;
+            if (cr == null || _Variant1 != cr._Variant1 || _Variant2 != cr._Variant2 || _Variant3 != cr._Variant3 || _Variant4 != cr._Variant4 || _Variant5 != cr._Variant5)
+                macheMask |= LMVariants;
 
             // A zero quantity writes nothing and reads back as 0. A whole number such as 12.0 goes
             // out as a compact integer; a value such as 12.5 needs the full double.
@@ -270,8 +272,8 @@ namespace Torlatec.DataModel
                 else
                     Streaming.writeString(null,w);
             }
-            // LMVariants is not in LMAll and is never set above, so this block only runs if the
-            // mask is extended elsewhere.
+            // LMVariants is not in LMAll; it is set above when there is no previous line or a
+            // variant differs from it.
             if ((macheMask & LMVariants) != 0)
             {
                 int n;
@@ -283,7 +285,11 @@ namespace Torlatec.DataModel
                 else if (_Variant2 != null) n = 2;
                 else if (_Variant1 != null) n = 1;
                 else n = 0;
-                w.write((byte)n);
+                // Layout 1 stores exactly two variants with no count byte.
+                if (SaveVersion >= 2)
+                    w.write((byte)n);
+                else
+                    n = 2;
                 if (n >= 1)
                 {
                     Streaming.writeString(_Variant1, w);
@@ -336,9 +342,10 @@ namespace Torlatec.DataModel
             if ((macheMask & LMSerieBatchLst) != 0)
             {
                 var lst = InvoiceSerieBatchLst;
-                // The list is streamed as objects and then again as a count followed by each
-                // _Number; the reader skips the object part for layouts below 10.
-                w.ToStream(lst, false);
+                // The list is streamed as objects only for layouts 10 and up, then as a count
+                // followed by each _Number, matching the reader.
+                if (SaveVersion >= 10)
+                    w.ToStream(lst, false);
 
                 StreamingManager.writeNum(lst.Count(), w);
                 foreach (var rec in lst)
@@ -389,6 +396,7 @@ namespace Torlatec.DataModel
             _DateOnOrder = DateTime.MinValue;
             _Week = 0;
             _Discount = 0d;
+            _AmountEntered = 0d;
             _Note = null;
             _Remaining = 0d;
             _UserItemNumber = null;
@@ -424,8 +432,7 @@ namespace Torlatec.DataModel
                     _DiscountPct = Streaming.readMoney16Null(r);
                 else
                     _DiscountPct = header._DiscountPct;
-                // Entered amount has no reset above, so when the bit is clear it keeps its current
-                // value.
+                // Entered amount is reset above, so when the bit is clear it reads as no value.
                 if ((macheMask & LMAmountEntered) != 0)
                     _AmountEntered = Streaming.readMoneyNull(r);
                 if ((macheMask & LMDiscount) != 0)
