@@ -154,8 +154,8 @@ namespace Torlatec.DataModel
             // same condition.
             if (SaveVersion >= 7)
                 Streaming.writeNum(_PriceGroup, w);
-            // All later strings are written whatever SaveVersion is, while loadFields reads some
-            // of them only from versions 3, 4, 5, 8 and 9 on.
+            // Later fields are written under the same version conditions that loadFields reads
+            // them with.
             Streaming.writeString(_SummeryAccount, w);
             Streaming.writeString(_RevenueAccount, w);
             Streaming.writeString(_RevenueAccount1, w);
@@ -175,14 +175,22 @@ namespace Torlatec.DataModel
             Streaming.writeString(_VatOpr3, w);
             Streaming.writeString(_VatOpr4, w);
             Streaming.writeString(_PriceList, w);
-            Streaming.writeString(_AutoNumber, w);
-            Streaming.writeString(_LayoutGroup, w);
-            Streaming.writeString(_ItemNameGroup, w);
-            Streaming.writeString(_CurrencyAdjustment, w);
-            Streaming.writeString(_DiscountAccount, w);
-            Streaming.writeString(_DiscountAccountOffset, w);
-            Streaming.writeString(_InvoiceSerie, w);
-            Streaming.writeMoney(_PaymentFee, w);
+            if (SaveVersion >= 3)
+                Streaming.writeString(_AutoNumber, w);
+            if (SaveVersion >= 4) {
+                Streaming.writeString(_LayoutGroup, w);
+                Streaming.writeString(_ItemNameGroup, w);
+            }
+            if (SaveVersion >= 5)
+                Streaming.writeString(_CurrencyAdjustment, w);
+            if (SaveVersion >= 8) {
+                Streaming.writeString(_DiscountAccount, w);
+                Streaming.writeString(_DiscountAccountOffset, w);
+            }
+            if (SaveVersion >= 9)
+                Streaming.writeString(_InvoiceSerie, w);
+            if (SaveVersion >= 6)
+                Streaming.writeMoney(_PaymentFee, w);
             
             // The writer's company replaces the entity's own, so later user-field lookups use the
             // target company.
@@ -190,7 +198,7 @@ namespace Torlatec.DataModel
 
             // Live user fields win over the raw bytes. A null pack still writes one zero byte so
             // the reader stays aligned.
-            if (userFields != null) {
+            if (userFields != null && SaveVersion >= 7) {
                 StreamingManagerReuse BArr = userFields.PackFieldsInStreamingManager(UserFieldDef());
                 if (BArr != null) {
                     w.writeBytes(BArr);
