@@ -511,12 +511,12 @@ namespace Torlatec.DataModel
 
             if ((useCF & CF_NoEndDiscountAmount) != 0) Streaming.writeMoneyNotNull(_NoEndDiscountAmount, w);
 
-            // VAT percentages are stored as integers in half-percent steps: 25 becomes 5000 and
-            // 12.5 becomes 2500. The reader divides by 200 for version 15 and later, and by 100
-            // for older data.
-            if ((useCF & CF_VatPct) != 0) w.writeNum(NumberConvert.ToLong(_VatPct * 200d));
-            if ((useCF & CF_VatPct2) != 0) w.writeNum(NumberConvert.ToLong(_VatPct2 * 200d));
-            if ((useCF & CF_VatPct3) != 0) w.writeNum(NumberConvert.ToLong(_VatPct3 * 200d));
+            // VAT percentages are stored as integers scaled by 200 from version 15, so 25 becomes
+            // 5000 and 12.5 becomes 2500, and scaled by 100 for older versions. The reader divides
+            // by 200 for version 15 and later, and by 100 for older data.
+            if ((useCF & CF_VatPct) != 0) w.writeNum(NumberConvert.ToLong(_VatPct * (SaveVersion >= 15 ? 200d : 100d)));
+            if ((useCF & CF_VatPct2) != 0) w.writeNum(NumberConvert.ToLong(_VatPct2 * (SaveVersion >= 15 ? 200d : 100d)));
+            if ((useCF & CF_VatPct3) != 0) w.writeNum(NumberConvert.ToLong(_VatPct3 * (SaveVersion >= 15 ? 200d : 100d)));
             if ((useCF & CF_EndDiscountPct) != 0) Streaming.writeMoney(_EndDiscountPct, w);
             if ((useCF & CF_CashDiscount) != 0) Streaming.writeMoney(_CashDiscount, w);
 
@@ -608,6 +608,9 @@ namespace Torlatec.DataModel
             _Requisition = null;
             _CustomsNo = null;
             _InvoiceAN = null;
+            _PackNote = 0;
+            _ReferenceNumber = null;
+            _NoEndDiscountAmount = 0d;
             _Offer = 0;
             _Prospect = 0;
             _VatBase = 0d;
