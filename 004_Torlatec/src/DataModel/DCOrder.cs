@@ -991,6 +991,12 @@ namespace Torlatec.DataModel
             _SubscriptionEnded = DateTime.MinValue;
             _CashDiscountDate = DateTime.MinValue;
             _DueDate = DateTime.MinValue;
+            _Currency = 0;
+            _ExchangeRate = 0;
+            _Prospect = 0;
+            _PackNotePrinted = DateTime.MinValue;
+            _ConfirmPrinted = DateTime.MinValue;
+            _ApprovedDate = DateTime.MinValue;
 
             _OrderNumber = (int)r.readNum();
             int Set3 = 0;
