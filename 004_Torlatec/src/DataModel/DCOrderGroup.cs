@@ -266,7 +266,7 @@ namespace Torlatec.DataModel
             _CompanyId = w.CompanyId;
             // A field row that has already been built wins over the raw bytes and is repacked from
             // the current definitions; a null pack is written as a single zero byte.
-            if (userFields != null)
+            if (userFields != null && SaveVersion >= 3)
             {
                 var manager = userFields.PackFieldsInStreamingManager(UserFieldDef());
                 if (manager != null)
