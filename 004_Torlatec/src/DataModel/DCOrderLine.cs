@@ -467,7 +467,12 @@ namespace Torlatec.DataModel
                 else if (_Variant1 != null)
                     variants = 1;
 
-                w.writeByte((byte)variants);
+                // Streams before version 14 carry no count byte and always hold exactly two
+                // variant values.
+                if (SaveVersion >= 14)
+                    w.writeByte((byte)variants);
+                else
+                    variants = 2;
                 if (variants >= 1)
                 {
                     Streaming.writeString(_Variant1, w);
