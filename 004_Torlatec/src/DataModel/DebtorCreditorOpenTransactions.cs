@@ -194,20 +194,23 @@ namespace Torlatec.DataModel
             w.writeByte((byte)_PaymentMethod);
             Streaming.writeString(_PaymentFormat, w);
             Streaming.writeString(_Payment, w);
-            // A single zero byte stands in for the VAT block when all four VAT amounts are zero,
-            // and the VAT codes are then not written.
-            if (_VatOfCashDiscount == 0 && _VatAmount == 0 && _VatAmount2 == 0 && _VatAmount3 == 0)
-                w.writeByte0();
-            else
+            // From version 11, a single zero byte stands in for the VAT block when all four VAT
+            // amounts are zero, and the VAT codes are then not written.
+            if (SaveVersion >= 11)
             {
-                w.writeByte(1);
-                Streaming.writeMoney(_VatOfCashDiscount, w);
-                Streaming.writeMoney(_VatAmount, w);
-                Streaming.writeMoney(_VatAmount2, w);
-                Streaming.writeMoney(_VatAmount3, w);
-                Streaming.writeString(_Vat, w);
-                Streaming.writeString(_Vat2, w);
-                Streaming.writeString(_Vat3, w);
+                if (_VatOfCashDiscount == 0 && _VatAmount == 0 && _VatAmount2 == 0 && _VatAmount3 == 0)
+                    w.writeByte0();
+                else
+                {
+                    w.writeByte(1);
+                    Streaming.writeMoney(_VatOfCashDiscount, w);
+                    Streaming.writeMoney(_VatAmount, w);
+                    Streaming.writeMoney(_VatAmount2, w);
+                    Streaming.writeMoney(_VatAmount3, w);
+                    Streaming.writeString(_Vat, w);
+                    Streaming.writeString(_Vat2, w);
+                    Streaming.writeString(_Vat3, w);
+                }
             }
             // A marker byte says whether a nested history record follows. It is only written when
             // the record has an account.
