@@ -259,7 +259,11 @@ namespace Torlatec.DataModel
                     Streaming.writeMoney(_AmountOpenCur, w);
             }
             if ((mask & TransDiffAccount) != 0)
+            {
+                if (SaveVersion < 9)
+                    w.writeByte(__DCType());
                 Streaming.writeString(_Account, w);
+            }
             if ((mask & TransDiffTransType) != 0)
                 Streaming.writeString(_TransType, w);
             if ((mask & TransDiffNumberSerie) != 0)
