@@ -91,7 +91,7 @@ namespace Torlatec.DataModel
             CompanyId = org.CompanyId;
             recordType = org.recordType;
             pe = org.pe;
-            if (CopyLst)
+            if (CopyLst && org.WhereElements != null)
                 WhereElements = new List<PropValuePair>(org.WhereElements);
         }
 
@@ -349,11 +349,11 @@ namespace Torlatec.DataModel
                     var ShouldFixSecondaryValue = false;
                     if (nd.Opr == CompareOperator.Equal)
                     {
-                        // Equality on a date becomes a range. Here it turns into ">= value", and
-                        // below the matching "<= end of that day" is added.
+                        // Equality on a date becomes a range. Here it turns into ">= value" (or
+                        // "< value" with IsNot), and below the matching end-of-day bound is added.
                         if ((FieldType != null && FieldType.PropertyType == typeof(DateTime)) || (def != null && (CustomTypeCode)def.FieldTypeInternal() == CustomTypeCode.Date))
                         {
-                            nd.Opr = CompareOperator.GreaterThanEqual;
+                            nd.Opr = nd.IsNot ? CompareOperator.LessThan : CompareOperator.GreaterThanEqual;
                             ShouldFixSecondaryValue = true;
                         }
                     }
