@@ -72,8 +72,8 @@ namespace Torlatec.DataModel
         public int Version(int ClientAPIVersion) { if (ClientAPIVersion < 76)  return 3; if (ClientAPIVersion < 81) return 4; return 5; }
         public int ClassId() { return 98; }
         /// <summary>
-        /// Every field is always written, whatever SaveVersion is; loadFields reads the category
-        /// fields only from version 4 on and the later three only from version 5 on.
+        /// The category field is written only from version 4 on and the later three only from
+        /// version 5 on, matching what loadFields reads.
         /// </summary>
         public void saveFields(CustomWriter w, int SaveVersion)
         {
@@ -93,10 +93,14 @@ namespace Torlatec.DataModel
             Streaming.writeString(_Dim3, w);
             Streaming.writeString(_Dim4, w);
             Streaming.writeString(_Dim5, w);
-            Streaming.writeString(_PrCategory, w);
-            Streaming.writeString(_InternalProject, w);
-            w.write((byte)_InternalType);
-            Streaming.writeMoney(_Factor, w);
+            if (SaveVersion >= 4)
+                Streaming.writeString(_PrCategory, w);
+            if (SaveVersion >= 5)
+            {
+                Streaming.writeString(_InternalProject, w);
+                w.write((byte)_InternalType);
+                Streaming.writeMoney(_Factor, w);
+            }
         }
         public void loadFields(CustomReader r, int SavedWithVersion)
         {
@@ -164,10 +168,19 @@ namespace Torlatec.DataModel
                 tcs = ltcs;
                 var query = qapi.Query<EmpPayrollCategoryEmployeeClient>(this);
                 // When the query finishes it caches the rates and clears tcs before completing the
-                // task, so callers resumed by it already see the cache. res.Result rethrows if the
-                // query failed, so tcs is not cleared and the task never completes.
+                // task, so callers resumed by it already see the cache. If the query fails or is
+                // cancelled, tcs is cleared and the task is faulted or cancelled.
                 query.ContinueWith((res) =>
                 {
+                    if (res.IsFaulted || res.IsCanceled)
+                    {
+                        tcs = null;
+                        if (res.IsFaulted)
+                            ltcs.TrySetException(res.Exception.InnerExceptions);
+                        else
+                            ltcs.TrySetCanceled();
+                        return;
+                    }
                     var result = res.Result;
                     Rates = result;
                     tcs = null;
