@@ -63,12 +63,16 @@ namespace Torlatec.DataModel
             Streaming.writeString(_Dim3, w);
             Streaming.writeString(_Dim4, w);
             Streaming.writeString(_Dim5, w);
-            // The row id, project, category and debtor account are always written, but loadFields
-            // reads them only for version 3 or higher.
-            StreamingManager.writeNum(_RowId, w);
-            Streaming.writeString(_Project, w);
-            Streaming.writeString(_PrCategory, w);
-            Streaming.writeString(_DCAccount, w);
+            // The row id, project and category are written from version 3 and the debtor account
+            // from version 4, matching the reads in loadFields.
+            if (SaveVersion >= 3)
+            {
+                StreamingManager.writeNum(_RowId, w);
+                Streaming.writeString(_Project, w);
+                Streaming.writeString(_PrCategory, w);
+                if (SaveVersion >= 4)
+                    Streaming.writeString(_DCAccount, w);
+            }
             w.write(_Flags);
             Streaming.writeMoney(_Rate, w);
             Streaming.writeMoney(_SalesPrice, w);
