@@ -288,9 +288,9 @@ namespace Torlatec.DataModel
         _MandatoryTax = VatOptions.NoVat;
 
       _CompanyId = w.CompanyId;
-      // Parsed user fields take precedence over the raw _CustomFields bytes. Note this branch
-      // writes whatever version is requested, while raw bytes are only written from version 8 on.
-      if (userFields != null)
+      // Parsed user fields take precedence over the raw _CustomFields bytes. Either form is only
+      // written from version 8 on.
+      if (SaveVersion >= 8 && userFields != null)
       {
         var sm = userFields.PackFieldsInStreamingManager(UserFieldDef());
         if (sm != null)
