@@ -91,7 +91,8 @@ namespace Torlatec.DataModel
             w.clientParm = this;
             // Presence mask 2047 sets every bit from 1 to 1024, so this writer always writes every
             // field. The field order here must match loadFields exactly.
-            w.writeNum(2047);
+            if (SaveVersion == 2)
+                w.writeNum(2047);
             w.writeNum(_RowId);
 
             w.writeNum(_ReferenceId);
