@@ -324,7 +324,7 @@ namespace Torlatec.DataModel
 
             // The flags from here on do not depend on Prev. They are set each time the value is
             // present, and the reader clears or defaults the field when the bit is missing.
-            if (JournalId != 0)
+            if (JournalId != 0 && SaveVersion >= 6)
                 mask |= 1L << 30;
 
             if (_Flags != 0)
@@ -358,10 +358,10 @@ namespace Torlatec.DataModel
 
             // Bit 31 and bit 32 lie outside the three-byte mask, so they are only meaningful when
             // SaveVersion is 6 or higher.
-            if (_AssetPostType != 0)
+            if (_AssetPostType != 0 && SaveVersion >= 6)
                 mask |= 1L << 31;
 
-            if (userFields != null || _CustomFields != null)
+            if ((userFields != null || _CustomFields != null) && SaveVersion >= 6)
                 mask |= 1L << 32;
 
             if (SaveVersion >= 6)
@@ -620,10 +620,11 @@ namespace Torlatec.DataModel
             else
                 _JournalPostedId = T._JournalPostedId;
 
-            // If bit 15 is clear, _Flags keeps whatever value this instance already held rather
-            // than being reset.
+            // If bit 15 is clear, _Flags is reset to zero.
             if ((mask & (1L << 15)) != 0)
                 _Flags = StreamingManager.readShortId(r);
+            else
+                _Flags = 0;
 
             if ((mask & (1L << 19)) != 0)
                 _AmountBaseCent = r.readNum();
