@@ -53,9 +53,10 @@ namespace Torlatec.DataModel
                 flags = pCode;
             else
                 flags = 0;
-            // The flags byte is written for every version, although loadFields reads it back only
-            // for version 3 and above.
-            w.writeByte((byte)flags);
+            // The flags byte is written only for version 3 and above, where loadFields reads it
+            // back.
+            if (SaveVersion >= 3)
+                w.writeByte((byte)flags);
             // Each field must be written in the same order in which loadFields tests the bits
             // (code, account, offset account), or the reader loses its place.
             if ((flags & pCode) != 0)
