@@ -201,17 +201,18 @@ namespace Torlatec.DataModel
             Streaming.writeString(_OffsetAccount, w);
             Streaming.writeString(_AccountRate2, w);
             Streaming.writeString(_OffsetAccountRate2, w);
-            // Rates are stored as whole counts of half-hundredths. For example, 12.5 is written as
-            // 2500.
-            w.writeNum(NumberConvert.ToLong(_Rate * 200d));
-            w.writeNum(NumberConvert.ToLong(_Rate2 * 200d));
+            // From version 8 on, rates are stored as whole counts of half-hundredths, before that as
+            // hundredths. For example, 12.5 is written as 2500 from version 8 on.
+            double rateScale = SaveVersion >= 8 ? 200d : 100d;
+            w.writeNum(NumberConvert.ToLong(_Rate * rateScale));
+            w.writeNum(NumberConvert.ToLong(_Rate2 * rateScale));
             // A single zero byte stands for "no date". In that case the after-date rates are left
             // out, and loadFields checks the date before reading them.
             if (_Date != DateTime.MinValue)
             {
                 Streaming.writeSmallDate(_Date, w);
-                w.writeNum(NumberConvert.ToLong(_RateAfterDate * 200d));
-                w.writeNum(NumberConvert.ToLong(_Rate2AfterDate * 200d));
+                w.writeNum(NumberConvert.ToLong(_RateAfterDate * rateScale));
+                w.writeNum(NumberConvert.ToLong(_Rate2AfterDate * rateScale));
             }
             else
                 w.writeByte0();
@@ -227,23 +228,30 @@ namespace Torlatec.DataModel
 
             Streaming.writeString(_Rate1Vat, w);
             Streaming.writeString(_Rate2Vat, w);
-            // These fields are written in every version, but loadFields before version 8 skips
-            // this region with a single readNum.
-            w.writeByte(_Box);
-            w.writeByte((byte)_VatCountry);
-            w.writeByte((byte)_BusinessCountry);
-            w.writeByte((byte)_ShipmentCountry);
-            w.writeByte(_MOSSType);
-            w.writeByte(_RateType);
-            w.write(_Id);
-            Streaming.writeString(_OffsetVatOperation, w);
-            Streaming.writeString(_UnrealizedAccount, w);
+            // These fields are written from version 8 on. Before that a single number stands in
+            // their place, which loadFields skips with a single readNum.
+            if (SaveVersion >= 8)
+            {
+                w.writeByte(_Box);
+                w.writeByte((byte)_VatCountry);
+                w.writeByte((byte)_BusinessCountry);
+                w.writeByte((byte)_ShipmentCountry);
+                w.writeByte(_MOSSType);
+                w.writeByte(_RateType);
+                w.write(_Id);
+            }
+            else
+                w.writeNum(0);
+            if (SaveVersion >= 4)
+                Streaming.writeString(_OffsetVatOperation, w);
+            if (SaveVersion >= 5)
+                Streaming.writeString(_UnrealizedAccount, w);
             // The writer's company is taken here so that UserFieldDef inside
             // PackFieldsInStreamingManager looks up the right company's field definitions.
             _CompanyId = w.CompanyId;
             // Unpacked user fields take priority over the raw bytes. When they pack to nothing,
             // one zero byte stands in their place.
-            if (userFields != null)
+            if (userFields != null && SaveVersion >= 6)
             {
                 var sm = userFields.PackFieldsInStreamingManager(UserFieldDef());
                 if (sm != null)
