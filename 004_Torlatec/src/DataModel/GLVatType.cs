@@ -170,9 +170,9 @@ namespace Torlatec.DataModel
         public SByte _Position6 { get { return (SByte)(_Positions >> 40); } set { _Positions = (_Positions & ~((Int64)0xFF << 40)) | ((((Int64)value) & 0xFF) << 40); } }
         /// <summary>
         /// Position 7 reads bits 56 and up, and position 8 reads bits 48 to 55. The setter for 7
-        /// masks only 4 bits, so values above 7 or below 0 lose their high bits when set.
+        /// stores the full byte at bit 56.
         /// </summary>
-        public SByte _Position7 { get { return (SByte)(_Positions >> 56); } set { _Positions = (_Positions & ~((Int64)0xF << 56)) | ((((Int64)value) & 0xF) << 56); } }
+        public SByte _Position7 { get { return (SByte)(_Positions >> 56); } set { _Positions = (_Positions & ~((Int64)0xFF << 56)) | ((((Int64)value) & 0xFF) << 56); } }
         public SByte _Position8 { get { return (SByte)(_Positions >> 48); } set { _Positions = (_Positions & ~((Int64)0xFF << 48)) | ((((Int64)value) & 0xFF) << 48); } }
         public SByte _Position9 { get { return (SByte)(_PositionsB); } set { _PositionsB = (_PositionsB & ~(Int64)0xFF) | (((Int64)value) & 0xFF); } }
         public SByte _Position10 { get { return (SByte)(_PositionsB >> 8); } set { _PositionsB = (_PositionsB & ~(Int64)(0xFF << 8)) | ((((Int64)value) & 0xFF) << 8); } }
@@ -182,9 +182,9 @@ namespace Torlatec.DataModel
         public SByte _Position14 { get { return (SByte)(_PositionsB >> 40); } set { _PositionsB = (_PositionsB & ~((Int64)0xFF << 40)) | ((((Int64)value) & 0xFF) << 40); } }
         public SByte _Position15 { get { return (SByte)(_PositionsB >> 48); } set { _PositionsB = (_PositionsB & ~((Int64)0xFF << 48)) | ((((Int64)value) & 0xFF) << 48); } }
         /// <summary>
-        /// Like position 7, the setter keeps only 4 bits at bit 56.
+        /// Like position 7, the setter keeps the full byte at bit 56.
         /// </summary>
-        public SByte _Position16 { get { return (SByte)(_PositionsB >> 56); } set { _PositionsB = (_PositionsB & ~((Int64)0xF << 56)) | ((((Int64)value) & 0xF) << 56); } }
+        public SByte _Position16 { get { return (SByte)(_PositionsB >> 56); } set { _PositionsB = (_PositionsB & ~((Int64)0xFF << 56)) | ((((Int64)value) & 0xFF) << 56); } }
         /// <summary>
         /// _ModelBoxId shares the low byte of _PositionsB with _Position9, so setting one changes
         /// the other.
