@@ -52,7 +52,7 @@ namespace Torlatec.DataModel
         {
             // For the first row in a stream this is null, so every inherited field is written in
             // full.
-            var master = ((Torlatec.Common.CustomReader)w).clientParm as InvBOM;
+            var master = w.clientParm as InvBOM;
             int saveFlags;
             // From layout 4 on, a presence mask decides which optional fields follow. Older
             // layouts always write the fixed set below.
@@ -117,16 +117,19 @@ namespace Torlatec.DataModel
             Streaming.writeString(_ItemPart, w);
             if ((saveFlags & 8) != 0)
             {
-                // Writes only as many variants as the highest one set. Example: only Variant3 set
-                // gives count 3, and Variant1 and Variant2 are written as empty.
+                // From layout 6, writes only as many variants as the highest one set. Example: only
+                // Variant3 set gives count 3, and Variant1 and Variant2 are written as empty. Older
+                // layouts always write exactly two variants and no count.
                 int no;
-                if (_Variant5 != null) no = 5;
+                if (SaveVersion < 6) no = 2;
+                else if (_Variant5 != null) no = 5;
                 else if (_Variant4 != null) no = 4;
                 else if (_Variant3 != null) no = 3;
                 else if (_Variant2 != null) no = 2;
                 else if (_Variant1 != null) no = 1;
                 else no = 0;
-                w.writeByte((byte)no);
+                if (SaveVersion >= 6)
+                    w.writeByte((byte)no);
                 if (no >= 1)
                 {
                     Streaming.writeString(_Variant1, w);
@@ -313,11 +316,11 @@ namespace Torlatec.DataModel
                 AttachmentFlags = 0;
             if ((readFlags & 32) != 0)
             {
-                bool isModified;
-                _CustomFields = Streaming.readBytes(_CustomFields, r, out isModified);
+                bool unchanged;
+                _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
                 // Parsed user fields are kept only when the byte data is unchanged and the reader
                 // is not internal. Otherwise they are dropped and re-parsed lazily from the bytes.
-                if (r.InternalUse || !isModified)
+                if (r.InternalUse || !unchanged)
                     userFields = null;
             }
             else
