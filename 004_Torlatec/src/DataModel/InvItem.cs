@@ -409,16 +409,31 @@ namespace Torlatec.DataModel
             if ((buildBits & (1 << 29)) != 0) Streaming.writeMoneyNotNull(_SalesQty, w);
 
             if ((buildBits & 2048) != 0)
-                StreamingManager.writeDouble(_Weight * 1000d, w);
+            {
+                if (SaveVersion >= 10)
+                    StreamingManager.writeDouble(_Weight * 1000d, w);
+                else
+                    w.writeNum(NumberConvert.ToLong(_Weight * 1000d));
+            }
             if ((buildBits & 4096) != 0)
-                StreamingManager.writeDouble(_Volume * 100d, w);
+            {
+                if (SaveVersion >= 10)
+                    StreamingManager.writeDouble(_Volume * 100d, w);
+                else
+                    Streaming.writeMoney(_Volume, w);
+            }
 
             if ((buildBits & 8192) != 0) Streaming.writeMoneyNotNull(_MinStockLevel, w);
             if ((buildBits & 0x4000) != 0) Streaming.writeMoneyNotNull(_MaxStockLevel, w);
             if ((buildBits & 0x8000) != 0) Streaming.writeMoneyNotNull(_PurchaseQty, w);
             if ((buildBits & (1L << 49)) != 0) Streaming.writeMoneyNotNull(_PurchaseMin, w);
             if ((buildBits & 256) != 0)
-                StreamingManager.writeDouble(_Cartons * 1000d, w);
+            {
+                if (SaveVersion >= 10)
+                    StreamingManager.writeDouble(_Cartons * 1000d, w);
+                else
+                    w.writeNum(NumberConvert.ToLong(_Cartons * 1000d));
+            }
             if ((buildBits & (1L << 48)) != 0) Streaming.writeSmallDate(_LastCounted, w);
             if ((buildBits & (1L << 50)) != 0) w.writeByte((byte)_DeliveryTime);
             if ((buildBits & (1 << 9)) != 0) w.writeByte((byte)_Unit);
@@ -672,9 +687,9 @@ namespace Torlatec.DataModel
                 if ((buildBits & (1L << 47)) != 0) _DutyGroup = Streaming.ReadKeyStr(r, typeof(InvDutyGroup)); else _DutyGroup = o._DutyGroup;
             }
 
-            bool newArray;
-            _CustomFields = Streaming.readBytes(stable._CustomFields, r, out newArray);
-            if (!r.InternalUse & newArray)
+            bool unchanged;
+            _CustomFields = Streaming.readBytes(stable._CustomFields, r, out unchanged);
+            if (!r.InternalUse & unchanged)
                 this.userFields = stable.userFields;
             else
                 userFields = null;
