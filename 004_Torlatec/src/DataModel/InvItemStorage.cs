@@ -67,7 +67,7 @@ namespace Torlatec.DataModel
       // the item only once; loadFields depends on the reader tracking the same sequence.
       var lastItem = w.clientParm as InvItemStorage;
       w.clientParm = this;
-      if (lastItem != null && lastItem._Item == _Item) keys = 0; else keys = StreamingSave.Key_Item;
+      if (SaveVersion >= 5 && lastItem != null && lastItem._Item == _Item) keys = 0; else keys = StreamingSave.Key_Item;
       // Location is only written under a warehouse; a location without a warehouse is dropped.
       if (_Warehouse != null)
       {
@@ -110,13 +110,15 @@ namespace Torlatec.DataModel
         int numVar;
         // Writes variants up to the last non-null one, so nulls before it are written and trailing
         // nulls are skipped; for example, only _Variant2 set gives a count of 2.
-        if (_Variant5 != null) numVar = 5;
+        if (SaveVersion < 4) numVar = 2;
+        else if (_Variant5 != null) numVar = 5;
         else if (_Variant4 != null) numVar = 4;
         else if (_Variant3 != null) numVar = 3;
         else if (_Variant2 != null) numVar = 2;
         else if (_Variant1 != null) numVar = 1;
         else numVar = 0;
-        w.writeByte((byte)numVar);
+        if (SaveVersion >= 4)
+          w.writeByte((byte)numVar);
         if (numVar >= 1)
         {
           Streaming.writeString(_Variant1, w);
