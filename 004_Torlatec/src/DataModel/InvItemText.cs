@@ -101,14 +101,16 @@ namespace Torlatec.DataModel
       Streaming.writeString(_Item, w);
 
       int numVar;
-      if (_Variant5 != null) numVar = 5;
+      if (SaveVersion < 5) numVar = 2;
+      else if (_Variant5 != null) numVar = 5;
       else if (_Variant4 != null) numVar = 4;
       else if (_Variant3 != null) numVar = 3;
       else if (_Variant2 != null) numVar = 2;
       else if (_Variant1 != null) numVar = 1;
       else numVar = 0;
-      // Variant count byte; variants after the last non-null one are not written.
-      w.write((byte)numVar);
+      // Variant count byte from version 5; variants after the last non-null one are not written.
+      if (SaveVersion >= 5)
+        w.write((byte)numVar);
       if (numVar >= 1)
       {
         Streaming.writeString(_Variant1, w);
@@ -138,7 +140,7 @@ namespace Torlatec.DataModel
       _CompanyId = w.CompanyId;
       // When user fields were unpacked, they are packed against the current definition and written
       // in place of the raw bytes.
-      var userFields = this.userFields?.PackFieldsInStreamingManager(UserFieldDef());
+      var userFields = SaveVersion >= 6 ? this.userFields?.PackFieldsInStreamingManager(UserFieldDef()) : null;
             if (userFields != null)
             {
                 Streaming.writeString(_Note, w);
@@ -192,10 +194,10 @@ namespace Torlatec.DataModel
       if (SavedWithVersion >= 6)
       {
         _Note = Streaming.readStringClientOrg(r, _Note, 4000);
-        _CustomFields = Streaming.readBytes(_CustomFields, r, out bool changed);
-        // The unpacked row is dropped for internal reads or when the raw bytes did not change;
+        _CustomFields = Streaming.readBytes(_CustomFields, r, out bool unchanged);
+        // The unpacked row is dropped for internal reads or when the raw bytes changed;
         // otherwise it is kept.
-        if (r.InternalUse || !changed)
+        if (r.InternalUse || !unchanged)
           this.userFields = null;
       }
     }
