@@ -410,8 +410,12 @@ namespace Torlatec.DataModel
                 else
                     variants = 0; // no variants, just VariantBits, item has variantgroup set up.
 
-                // The count byte lets the reader know how many variant keys follow.
-                w.writeByte((byte)variants);
+                // The count byte lets the reader know how many variant keys follow. Streams older
+                // than version 7 carry no count byte and always hold exactly two variant keys.
+                if (SaveVersion >= 7)
+                    w.writeByte((byte)variants);
+                else
+                    variants = 2;
                 if (variants >= 1)
                 {
                     Streaming.writeString(_Variant1, w);
