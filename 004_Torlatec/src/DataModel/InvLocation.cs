@@ -124,9 +124,9 @@ namespace Torlatec.DataModel
             // CompanyId is refreshed from the writer before the field definitions are looked up
             // for packing.
             _CompanyId = w.CompanyId;
-            // An unpacked row is packed and written whatever the SaveVersion. Otherwise the raw
-            // bytes are written only from format 3.
-            var bytes = userFields?.PackFieldsInStreamingManager(UserFieldDef());
+            // User fields are written only from format 3, either as the packed unpacked row or as
+            // the raw bytes.
+            var bytes = SaveVersion >= 3 ? userFields?.PackFieldsInStreamingManager(UserFieldDef()) : null;
             if (bytes != null)
             {
                 w.writeBytes(bytes);
