@@ -149,9 +149,9 @@ namespace Torlatec.DataModel
             if (SaveVersion >= 4)
                 w.writeByte(AttachmentFlags);
             w.write(_LinkToPricelist);
-            // The exchange rate is written only for a nonzero currency. The reader additionally
-            // requires format 5 before reading it.
-            if (_Currency != 0)
+            // The exchange rate is written only for a nonzero currency and from format 5, as the
+            // reader expects.
+            if (_Currency != 0 && SaveVersion >= 5)
                 StreamingManager.writeDouble(_ExchangeRate, w);
         }
 
@@ -222,8 +222,8 @@ namespace Torlatec.DataModel
 
         /// <summary>
         /// Concurrent callers share the pending task. Prices that are already loaded are returned
-        /// as a completed task without querying. The task completes only in the continuation, so a
-        /// faulted query leaves tcs set.
+        /// as a completed task without querying. The task completes only in the continuation; a
+        /// faulted or cancelled query clears tcs so a later call queries again.
         /// </summary>
         public Task<IEnumerable<InvPriceListLineClient>> LoadPrices(QueryAPI qapi)
         {
@@ -240,6 +240,15 @@ namespace Torlatec.DataModel
                 // the query reuses it.
                 this.tcs = ret;
                 qapi.Query<InvPriceListLineClient>(this).ContinueWith(e => {
+                    if (e.IsFaulted || e.IsCanceled)
+                    {
+                        tcs = null;
+                        if (e.IsFaulted)
+                            ret.TrySetException(e.Exception.InnerExceptions);
+                        else
+                            ret.TrySetCanceled();
+                        return;
+                    }
                     var arr = e.Result;
                     if (arr != null)
                         for (int i = 0; i < arr.Length; i++)
