@@ -284,10 +284,13 @@ namespace Torlatec.DataModel
                 w.writeNotNullStr(_DiscountGroup);
             if ((savemask & 4096) != 0)
                 w.write((byte)_Unit);
-            // Price is sent in hundredths rounded to 3 decimals, so 12.345678 is written as
-            // 1234.568 and read back as 12.34568.
+            // From layout 7 price is sent in hundredths rounded to 3 decimals, so 12.345678 is
+            // written as 1234.568 and read back as 12.34568; older layouts use the money encoding.
             if ((savemask & 4) != 0)
-                StreamingManager.writeDouble(Math.Round(_Price * 100D, 3), w);
+                if (SaveVersion >= 7)
+                    StreamingManager.writeDouble(Math.Round(_Price * 100D, 3), w);
+                else
+                    Streaming.writeMoney(_Price, w);
             if ((savemask & 8) != 0)
                 Streaming.writeMoney(_Pct, w);
             if ((savemask & 16) != 0)
