@@ -159,6 +159,8 @@ namespace Torlatec.DataModel
             // Takes the writer's company so the user-field definitions below are looked up for
             // that company.
             _CompanyId = w.CompanyId;
+            if (SaveVersion < 5)
+                return;
             // An unpacked user-field row is packed from the current definitions and released after
             // writing; without one, the raw bytes as loaded are written back unchanged.
             var streamingManager = userFields?.PackFieldsInStreamingManager(UserFieldDef());
@@ -224,7 +226,7 @@ namespace Torlatec.DataModel
             {
                 _QtyMarked = Streaming.readMoney(r) / 100d;
                 if (SavedWithVersion >= 4)
-                    _QtyInitial = Streaming.readMoneyNull(r);
+                    _QtyInitial = Streaming.readMoneyNull(r) / 100d;
             }
         }
 
