@@ -177,6 +177,15 @@ namespace Torlatec.DataModel
                 var t = qapi.Query<InvStandardVariantCombiClient>(this);
                 t.ContinueWith((r) =>
                 {
+                    if (r.IsFaulted || r.IsCanceled)
+                    {
+                        this.tcs = null;
+                        if (r.IsFaulted)
+                            tcs.TrySetException(r.Exception.InnerExceptions);
+                        else
+                            tcs.TrySetCanceled();
+                        return;
+                    }
                     var records = r.Result;
                     _Combinations = records;
                     if (records != null)
