@@ -163,7 +163,10 @@ namespace Torlatec.DataModel
                 Streaming.writeString(_StandardVariant, w);
             // Variants 4 and 5 carry no delta flag and are always written in full when inside the
             // column range.
-            w.write((byte)nextColumnToSave);
+            if (SaveVersion >= 3)
+                w.write((byte)nextColumnToSave);
+            else
+                nextColumnToSave = 2;
             if (nextColumnToSave >= 1 && (flags & 0x2) != 0)
             {
                 Streaming.writeString(_Variant1, w);
