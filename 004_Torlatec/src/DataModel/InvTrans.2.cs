@@ -404,9 +404,9 @@ namespace Torlatec.DataModel
             }
             if ((flags & 16384L) != 0L)
             {
-                // Only the variants up to the highest non-null one are written, with the count
-                // first. For example, if only Variant2 is set, the count is 2 and Variant1 is
-                // written as null.
+                // From format 12, only the variants up to the highest non-null one are written, with
+                // the count first; older formats always get Variant1 and Variant2. For example, if
+                // only Variant2 is set, the count is 2 and Variant1 is written as null.
                 int nVariants;
                 if (_Variant5 != null) nVariants = 5;
                 else if (_Variant4 != null) nVariants = 4;
@@ -414,7 +414,10 @@ namespace Torlatec.DataModel
                 else if (_Variant2 != null) nVariants = 2;
                 else if (_Variant1 != null) nVariants = 1;
                 else nVariants = 0;
-                w.writeByte((byte)(nVariants));
+                if (SaveVersion >= 12)
+                    w.writeByte((byte)(nVariants));
+                else
+                    nVariants = 2;
                 if (nVariants >= 1)
                 {
                     w.write(_Variant1);
@@ -472,10 +475,11 @@ namespace Torlatec.DataModel
                 w.writeNotNullStr(_Note);
             if ((flags & 536870912L) != 0L)
             {
-                // The full batch records are written first, then a count and the number strings.
-                // The reader takes the records only from format 10 onward, but it always reads the
-                // count and strings.
-                w.ToStream(InvoiceSerieBatchLst, false);
+                // From format 10 the full batch records are written first, then a count and the
+                // number strings. The reader takes the records only from format 10 onward, but it
+                // always reads the count and strings.
+                if (SaveVersion >= 10)
+                    w.ToStream(InvoiceSerieBatchLst, false);
                 w.writeNum(InvoiceSerieBatchLst.Count());
                 foreach (var serieBatch in InvoiceSerieBatchLst)
                     w.write(serieBatch._Number);
@@ -1086,12 +1090,11 @@ namespace Torlatec.DataModel
                     if (_DiscountPct != 0d)
                         orderamount = (orderamount * (100d - _DiscountPct)) / 100d;
                     // Without an end discount the result returns here. With one, the code falls
-                    // through, and the computed amount is replaced by 0 or _AmountEntered before
-                    // the end discount is applied.
+                    // through and the end discount is applied to the computed amount.
                     if (_EndDiscountPct == 0)
                         return GLVat.Round(orderamount, (_Flags & 128) != 0);
                 }
-                if (_Currency != 0)
+                else if (_Currency != 0)
                     orderamount = 0d;
                 else
                     orderamount = _AmountEntered;
@@ -1122,7 +1125,7 @@ namespace Torlatec.DataModel
         public object GetUserFieldIdx(int index)
         {
             // Unpacked fields win. Otherwise, touching UserField unpacks _CustomFields.
-            return userFields != null ? userFields[index] : (_CustomFields != null ? UserField[index] : null);
+            return userFields != null ? userFields[index] : (_CustomFields != null ? UserField?[index] : null);
         }
 
         public long GetUserFieldInt64(int index)
@@ -1342,10 +1345,12 @@ namespace Torlatec.DataModel
                 {
                     byte type = __DCType();
                     // A row is built only for these DC types. For any other type, _CustomFields is
-                    // still cleared and null is returned, so the stored user-field bytes are lost.
+                    // kept and null is returned.
                     if (type == 1 || type == 2 || type == 8 || type == 9)
+                    {
                         userFields = new TableFieldDataRow(_CustomFields, _CompanyId, DCOrderLine.OrderLineClassId(type));
-                    _CustomFields = null;
+                        _CustomFields = null;
+                    }
                 }
                 return userFields;
             }
