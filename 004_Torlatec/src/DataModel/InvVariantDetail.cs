@@ -128,9 +128,12 @@ namespace Torlatec.DataModel
             else if (_Variant2 != null) noVariants = 2;
             else if (_Variant1 != null) noVariants = 1;
             else noVariants = 0;
+            if (SaveVersion < 3)
+                noVariants = 2;
             // This count byte is read back only for version 3 and above; version 1 and 2 readers
             // always assume exactly two variants.
-            w.write((byte)noVariants);
+            if (SaveVersion >= 3)
+                w.write((byte)noVariants);
             if (noVariants >= 1)
             {
                 Streaming.writeString(_Variant1, w);
