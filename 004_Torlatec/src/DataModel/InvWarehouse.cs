@@ -126,7 +126,7 @@ namespace Torlatec.DataModel
             // The company is taken from the writer before packing, because UserFieldDef looks up
             // the field definitions by _CompanyId.
             _CompanyId = w.CompanyId;
-            if (userFields != null)
+            if (SaveVersion >= 3 && userFields != null)
             {
                 // A parsed row is repacked against the current field definitions. When packing
                 // yields nothing, a single zero byte is written in place of the field block.
@@ -323,6 +323,15 @@ namespace Torlatec.DataModel
                 var locattype = qapi.CompanyEntity.CreateUserType<InvLocationClient>();
                 qapi.Query<InvLocationClient>(locattype, new InvWarehouse[] { this }, null).ContinueWith((r) =>
                 {
+                    if (r.IsFaulted || r.IsCanceled)
+                    {
+                        this.tcs = null;
+                        if (r.IsFaulted)
+                            tcs.TrySetException(r.Exception.InnerExceptions);
+                        else
+                            tcs.TrySetCanceled();
+                        return;
+                    }
                     var locs = r.Result;
                     if (locs != null)
                         Array.Sort(locs, SQLCache.KeyStrSorter);
@@ -434,8 +443,11 @@ namespace Torlatec.DataModel
                 Streaming.writeMoney((float)Torlatec.Common.Utility.NumberConvert.ToLong(_Qty * 100), w);
             Streaming.writeString(_Item, w);
             Streaming.writeString(_Account, w);
-            Streaming.writeString(_Project, w);
-            Streaming.writeNum(_RelatedOrder, w);
+            if (SaveVersion >= 4)
+            {
+                Streaming.writeString(_Project, w);
+                Streaming.writeNum(_RelatedOrder, w);
+            }
             _CompanyId = w.CompanyId;
             if (userFields != null)
             {
