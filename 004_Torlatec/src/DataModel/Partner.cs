@@ -442,7 +442,7 @@ namespace Torlatec.DataModel
             _CompanyId = r.CompanyId;
             _CountryId = (CountryCode)(byte)r.readNum();
             _Flags = r.readByte();
-            _Phone = Streaming.readString(r, org._Phone, 12);
+            _Phone = Streaming.readString(r, org._Phone, 20);
             _ContactPerson = Streaming.readString(r, org._ContactPerson, 30);
             _ContactEmail = Streaming.readString(r, org._ContactEmail, 40);
             _Description = Streaming.readString(r, org._Description, 500);
