@@ -250,9 +250,9 @@ namespace Torlatec.DataModel
             // the company being saved.
             _CompanyId = w.CompanyId;
             // Live user fields are repacked from the current definitions. An empty pack is written
-            // as a single 0 byte. Without live fields, the raw bytes are passed on only for format
-            // 2 and later.
-            if (userFields != null)
+            // as a single 0 byte. Without live fields, the raw bytes are passed on. Either way the
+            // block is written only for format 2 and later.
+            if (userFields != null && SaveVersion >= 2)
             {
                 var sm = userFields.PackFieldsInStreamingManager(UserFieldDef());
                 if (sm != null)
