@@ -341,13 +341,20 @@ namespace Torlatec.DataModel
             if ((sv & 0x0000000080000000) != 0) w.writeNotNullStr(_ReferenceNumber);
             if ((sv & 0x0000000200000000) != 0) w.writeNotNullStr(_SerieBatch);
             if ((sv & 0x0000000400000000) != 0) w.writeNotNullStr(_EAN);
-            if ((sv & 0x0000000000000400) != 0) StreamingManager.writeDouble(_Qty, w);
+            if ((sv & 0x0000000000000400) != 0)
+            {
+                if (SaveVersion >= 3)
+                    StreamingManager.writeDouble(_Qty, w);
+                else
+                    Streaming.writeMoney(_Qty, w);
+            }
             if ((sv & 0x0000000000001000) != 0) w.writeByte((byte)_Unit);
             if ((sv & 0x0000000000020000) != 0) w.writeNotNullStr(_Task);
             if ((sv & 0x0000000000000200) != 0) Streaming.writeMoney(_DiscountPct, w);
             if ((sv & 0x0000000000000001) != 0) w.writeNotNullStr(_Item);
-            // Writes the position of the highest non-null variant, then variants 1 up to that
-            // position. Lower variants are written even if null, so positions stay aligned.
+            // From version 3, writes the position of the highest non-null variant, then variants 1
+            // up to that position. Versions 1 and 2 write no count and always write Variant1 and
+            // Variant2. Lower variants are written even if null, so positions stay aligned.
             // Example: only _Variant3 set gives count 3 and writes Variant1, Variant2 and
             // Variant3.
             if ((sv & 0x0000000000000002) != 0)
@@ -365,7 +372,10 @@ namespace Torlatec.DataModel
                     hasBits = 1;
                 else
                     hasBits = 0;
-                w.writeByte((byte)hasBits);
+                if (SaveVersion >= 3)
+                    w.writeByte((byte)hasBits);
+                else
+                    hasBits = 2;
 
                 if (hasBits >= 1)
                 {
