@@ -82,7 +82,10 @@ namespace Torlatec.DataModel
                 Torlatec.Common.StreamingManager.writeSmallDateTime(this._Deleted, w);
                 Torlatec.DataModel.Streaming.writeString(this._DeletedBy, w);
             }
-            ((Torlatec.Common.Unistream)(w)).write(((byte)(this._Reference)));
+            if ((SaveVersion >= 2))
+            {
+                ((Torlatec.Common.Unistream)(w)).write(((byte)(this._Reference)));
+            }
             Torlatec.DataModel.Streaming.writeString(this._ReferenceId, w);
             Torlatec.DataModel.Streaming.writeString(this._NumberSerie, w);
         }
@@ -128,8 +131,8 @@ namespace Torlatec.DataModel
                 this._DeletedBy = ((Torlatec.Common.Unistream)(r)).readString();
             }
             // Version 1 streams carry no Reference byte, so _Reference keeps its prior value;
-            // saveFields always writes it, which matches Version returning 2 for client API 81 and
-            // above.
+            // saveFields writes it only when SaveVersion is 2 or above, which matches Version
+            // returning 2 for client API 81 and above.
             if ((SavedWithVersion >= 2))
             {
                 this._Reference = ((Torlatec.DataModel.ProjectPostedJournalType)(((Torlatec.Common.Unistream)(r)).readByte()));
