@@ -113,10 +113,12 @@ namespace Torlatec.DataModel
             else
             {
                 this.tcs = source;
-                // If the query faults, t.Result throws inside the continuation, so tcs stays set
-                // and the returned task never completes.
+                // If the query faults or is cancelled, tcs is cleared and the returned task carries
+                // that outcome, so a later call can issue the query again.
                 qapi.Query<PrStandardCategoryClient>(this).ContinueWith(t =>
                 {
+                    if (t.IsFaulted) { this.tcs = null; source.TrySetException(t.Exception!.InnerExceptions); return; }
+                    if (t.IsCanceled) { this.tcs = null; source.TrySetCanceled(); return; }
                     var categories = t.Result;
                     _Categories = categories;
                     this.tcs = null;
