@@ -242,16 +242,19 @@ namespace Torlatec.DataModel
 
             if ((loadMask & 2) != 0)
             {
-                // Only the variants up to the last non-null one are written. For example, variants
-                // 1 and 3 set gives a count of 3, with variant 2 written as null.
+                // From version 7 on, only the variants up to the last non-null one are written.
+                // For example, variants 1 and 3 set gives a count of 3, with variant 2 written as
+                // null. Older versions always write exactly two variants with no count byte.
                 int varcnt;
-                if (_Variant5 != null) varcnt = 5;
+                if (SaveVersion < 7) varcnt = 2;
+                else if (_Variant5 != null) varcnt = 5;
                 else if (_Variant4 != null) varcnt = 4;
                 else if (_Variant3 != null) varcnt = 3;
                 else if (_Variant2 != null) varcnt = 2;
                 else if (_Variant1 != null) varcnt = 1;
                 else varcnt = 0;
-                w.write((byte)varcnt);
+                if (SaveVersion >= 7)
+                    w.write((byte)varcnt);
                 if (varcnt >= 1)
                 {
                     Streaming.writeString(_Variant1, w);
@@ -290,7 +293,10 @@ namespace Torlatec.DataModel
             // readNum at the same positions.
             if (SaveVersion < 6)
                 w.writeByte0(); // OLD CODE for integer
-            StreamingManager.writeDouble(_Qty, w);
+            if (SaveVersion >= 7)
+                StreamingManager.writeDouble(_Qty, w);
+            else
+                Streaming.writeMoney(_Qty, w);
             if (SaveVersion >= 2)
             {
                 if (SaveVersion < 6)
