@@ -83,7 +83,8 @@ namespace Torlatec.DataModel
         {
             // The bit byte 0x7F sets bit 16, meaning an anchor budget; 0x6F clears it. Every key
             // bit is set, so each record is written in full.
-            w.write((byte)(_AnchorBudget ? 0x7F : 0x6f));
+            if (SaveVersion >= 3)
+                w.write((byte)(_AnchorBudget ? 0x7F : 0x6f));
 
             StreamingManager.writeMoney(_Qty, w);
             StreamingManager.writeMoney(_Sales, w);
@@ -94,9 +95,11 @@ namespace Torlatec.DataModel
             Streaming.writeString(_Project, w);
             Streaming.writeString(_PrCategory, w);
             w.write((byte)_CatType);
-            Streaming.writeString(_Employee, w);
-            Streaming.writeString(_PayrollCategory, w);
-            Streaming.writeSmallDate(_Date, w);
+            if (SaveVersion >= 3) {
+                Streaming.writeString(_Employee, w);
+                Streaming.writeString(_PayrollCategory, w);
+                Streaming.writeSmallDate(_Date, w);
+            }
         }
         public void loadFields(CustomReader r, int SavedWithVersion)
         {
