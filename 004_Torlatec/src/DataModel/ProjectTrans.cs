@@ -209,8 +209,9 @@ namespace Torlatec.DataModel
                 }
                 else
                 {
-                    // Task is written only from version 4 on, and in this path only when non-null.
-                    if ((_Task != null) && (SaveVersion >= 4)) { fieldsBlock |=  0x0000000000020000; };
+                    // Task is written only from version 4 on, and in this path only when it changed.
+                    if ((_Task != old._Task) && (SaveVersion >= 4)) { fieldsBlock |=  0x0000000000020000; };
+                    if (_WorkSpace != old._WorkSpace) { fieldsBlock |= 0x0000020000000000; } ;
                     if (Streaming.HasValue(_Voucher)) { fieldsBlock |=  0x0000000000100000; };
                     if (Streaming.HasValue(_JournalPostedId)) { fieldsBlock |=  0x0000000000200000; };
                     if (Streaming.HasValue(_PrJournalPostedId)) { fieldsBlock |=  0x0000000020000000; };
@@ -256,7 +257,10 @@ namespace Torlatec.DataModel
             if (SaveVersion >= 3)
                 w.writeNum(fieldsBlock);
             else
+            {
+                fieldsBlock &= 0xFFFFFFFF;
                 w.write((UInt32) fieldsBlock);
+            }
             // The line number is always written and is the record's identity for Equals and
             // GetHashCode.
             w.writeNum(_LineNumber);
@@ -274,7 +278,7 @@ namespace Torlatec.DataModel
             if ((fieldsBlock & 0x0000004000000000) != 0) { w.writeNotNullStr(_ReferenceNumber); };
             if ((fieldsBlock & 0x0000008000000000) != 0) { Streaming.writeNum(_SendToOrder, w); };
             if ((fieldsBlock & 0x0000010000000000) != 0) { Streaming.writeNum(_InvoicedOn, w); };
-            if ((fieldsBlock & 0x0000000000000400) != 0) { StreamingManager.writeDouble(_Qty, w); };
+            if ((fieldsBlock & 0x0000000000000400) != 0) { if (SaveVersion >= 5) StreamingManager.writeDouble(_Qty, w); else Streaming.writeMoneyNotNull(_Qty, w); };
             if ((fieldsBlock & 0x0000000000008000) != 0) { w.writeByte(_Flags); };
             if ((fieldsBlock & 0x0000000000001000) != 0) { Streaming.writeNum(_Unit, w); };
             if ((fieldsBlock & 0x0000000000020000) != 0) { Streaming.writeString(_Task, w); };
@@ -381,7 +385,7 @@ namespace Torlatec.DataModel
             _CompanyId = w.CompanyId;
             // A live user field row takes precedence over the raw bytes; the packed buffer is
             // released after writing.
-            var pack = userFields?.PackFieldsInStreamingManager(UserFieldDef());
+            var pack = (fieldsBlock & 0x0000010000000000) != 0 ? userFields?.PackFieldsInStreamingManager(UserFieldDef()) : null;
             if (pack != null)
             {
                 w.writeBytes(pack);
