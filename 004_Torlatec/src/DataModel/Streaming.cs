@@ -56,9 +56,8 @@ namespace Torlatec.DataModel
 
         unsafe static string LookupStr(int len, CustomReader r, Type tableType)
         {
-            // Keys longer than 1000 characters are not read here and give null; their bytes are
-            // left in the stream unread, so the reader position no longer matches the record
-            // layout.
+            // Keys longer than 1000 characters are not decoded here and give null; their bytes are
+            // skipped, so the reader position still matches the record layout.
             if (len <= 1000)
             {
                 // The buffer lives on the stack, and the 1000 limit above bounds its size to 2000
@@ -99,6 +98,8 @@ namespace Torlatec.DataModel
                     return idKey.KeyStr;
                 return new string(chr, 0, len);
             }
+            for (int i = 0; i < len; i++)
+                r.readByte();
             return null;
         }
         public static string ReadKeyStr<T>(this CustomReader r, out T Row) where T : class
@@ -165,6 +166,8 @@ namespace Torlatec.DataModel
                 Row = null;
                 return new string(chr, 0, len);
             }
+            for (int i = 0; i < len; i++)
+                r.readByte();
             Row = null;
             return null;
         }
@@ -390,13 +393,6 @@ namespace Torlatec.DataModel
             if (offset < 0 || len > buf.Length - offset)
                 throw new System.IO.EndOfStreamException();
             r.seek(len, System.IO.SeekOrigin.Current);
-            // Unless the first payload byte is 0x10, the data is skipped and null is returned with
-            // IsEqual false.
-            if (buf[offset] != 0x10)
-            {
-                IsEqual = false;
-                return null;
-            }
 
             // When the bytes match the original array, that same instance is returned so callers
             // can detect no change by reference.
@@ -426,7 +422,7 @@ namespace Torlatec.DataModel
 
         public unsafe static byte[] readBytes(byte[] Org, CustomReader r)
         {
-            // Like the overload above, but without the 0x10 check and without reporting equality.
+            // Like the overload above, but without reporting equality.
             int len = (int)r.readNum();
             if (len <= 0)
             { return null; }
