@@ -349,7 +349,8 @@ namespace Torlatec.DataModel
 				_UpdatedBy = (int)r.readNum();
 				_UpdatedAt = StreamingManager.readSmallDateTime(r);
 			}
-			AttachmentFlags = r.readByte();
+			if (SavedWithVersion >= 8)
+				AttachmentFlags = r.readByte();
 			if (SavedWithVersion >= 9 && r.readBoolean())
 			{
 				_ADClientId = r.GetGuid();
@@ -496,7 +497,8 @@ namespace Torlatec.DataModel
 			_Line = r.readByte();
 			_CompanyId = r.CompanyId;
 			_Amount = StreamingManager.readMoney(r);
-			_Product = (SubscriptionProduct)r.readByte();
+			if (SavedWithVersion >= 2)
+				_Product = (SubscriptionProduct)r.readByte();
 			_Text = r.readString(100);
 			_Flags = r.readByte();
 		}
