@@ -104,10 +104,19 @@ namespace Torlatec.DataModel
             else
             {
                 this.tcs = source;
-                // A faulted query makes t.Result throw, which leaves tcs set so IsLoading stays
-                // true.
+                // A faulted or cancelled query clears tcs and passes its outcome to the returned
+                // task.
                 qapi.Query<TMEmpCalendarLineClient>(this).ContinueWith(t =>
                 {
+                    if (t.IsFaulted || t.IsCanceled)
+                    {
+                        this.tcs = null;
+                        if (t.IsFaulted)
+                            source.TrySetException(t.Exception!.InnerExceptions);
+                        else
+                            source.TrySetCanceled();
+                        return;
+                    }
                     var lines = t.Result;
                     _CalendarLines = lines;
                     this.tcs = null;
