@@ -235,6 +235,8 @@ namespace Torlatec.DataModel
                     else
                         saveMask |= (int)(WageType.Project | WageType.Task);
                 }
+                if (_Task != null)
+                    saveMask |= (int)WageType.Task;
                 if (_PayrollCategory != null)
                     saveMask |= (int)WageType.EmpPayrollCategory;
                 if (_WorkSpace != null)
