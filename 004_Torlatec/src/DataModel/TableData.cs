@@ -725,7 +725,7 @@ namespace Torlatec.DataModel
             // When a record was already read in this stream, the table number and master
             // resolution are taken from it instead of being looked up again.
             var table = r.clientParm as TableData;
-            if (table != null)
+            if (table != null && (flags & Check.TableNo) == 0)
             {
                 _TableNo = table._TableNo;
                 _MasterType = table._MasterType;
