@@ -515,6 +515,7 @@ namespace Torlatec.DataModel
                         else w.writeByte0();
                         break;
                     default:
+                        w.writeByte0();
                         break;
                 }
             }
