@@ -248,7 +248,8 @@ namespace Torlatec.DataModel
             {
                 w.writeNum(_Flags);
                 w.write(_AutoNumber);
-                w.writeNum(_SharedFromCompanyId);
+                if (SaveVersion >= 6)
+                    w.writeNum(_SharedFromCompanyId);
             }
             else
                 w.write((byte)_Flags);
