@@ -263,7 +263,7 @@ namespace Torlatec.DataModel
             w.writeByte(_Role);
             StreamingManager.writeSmallDateTime(_Created, w);
             // From version 7 on, nationality and attachment flags take one byte each; older
-            // streams store nationality as a number, which loadFields reads back as a single byte.
+            // streams store nationality as a number, which loadFields reads back as a number.
             if (SaveVersion >= 7)
             {
                 w.writeByte((byte)_Nationality);
@@ -318,8 +318,13 @@ namespace Torlatec.DataModel
             _Role = r.readByte();
             _Created = StreamingManager.readSmallDateTime(r);
             _CompanyId = r.CompanyId;
-            _Nationality = (CountryCode)r.readByte();
-            AttachmentFlags = r.readByte();
+            if (SavedWithVersion >= 7)
+            {
+                _Nationality = (CountryCode)r.readByte();
+                AttachmentFlags = r.readByte();
+            }
+            else
+                _Nationality = (CountryCode)r.readNum();
             _CountryCode = Streaming.readNum16Null(r);
             _Phone = Streaming.readNum64Null(r);
             _Pid = Streaming.readNum32Null(r);
