@@ -93,6 +93,8 @@ namespace Torlatec.DataModel
             _Flags = CopyFrom._Flags;
             _LayoutType = CopyFrom._LayoutType;
             _SubId = CopyFrom._SubId;
+            _ExtraLayout = CopyFrom._ExtraLayout;
+            _SubName = CopyFrom._SubName;
             _Layout = CopyFrom._Layout;
             _Data = CopyFrom._Data;
         }
