@@ -82,18 +82,20 @@ namespace Torlatec.DirectDebitPayment
             return Regex.Replace(cprOrCprNumber, @"\D", "");
         }
 
+        private static readonly Random idRandom = new Random();
+
         /// <summary>
         /// Builds a string of random digits of the requested length. A zero or negative length
-        /// gives an empty string. Each digit is '0' + Next(9), so it lies in the range 0 to 8. A
-        /// new Random is seeded from the clock on every call, so two calls in the same clock tick
-        /// return the same digits.
+        /// gives an empty string. Each digit is '0' + Next(10), so it lies in the range 0 to 9. One
+        /// shared Random serves every call, so calls in quick succession give different digits.
         /// </summary>
         public static string GetUniqueIdNumber(int noOfDigits)
         {
-            var rand = new Random();
+            var rand = idRandom;
             StringBuilderReuse sb = StringBuilderReuse.Create();
-            while (--noOfDigits >= 0)
-                sb.Append((char)('0' + rand.Next(9)));
+            lock (rand)
+                while (--noOfDigits >= 0)
+                    sb.Append((char)('0' + rand.Next(10)));
             return sb.ToStringAndRelease();
         }
 
@@ -103,9 +105,10 @@ namespace Torlatec.DirectDebitPayment
         /// </summary>
         public static StringBuilder GetUniqueIdNumber(StringBuilder builder, int noOfDigits)
         {
-            var rand = new Random();
-            while (--noOfDigits >= 0)
-                builder.Append((char)('0' + rand.Next(9)));
+            var rand = idRandom;
+            lock (rand)
+                while (--noOfDigits >= 0)
+                    builder.Append((char)('0' + rand.Next(10)));
             return builder;
         }
 
@@ -115,9 +118,10 @@ namespace Torlatec.DirectDebitPayment
         /// </summary>
         public static StringBuilderReuse GetUniqueIdNumber(StringBuilderReuse builder, int noOfDigits)
         {
-            var rand = new Random();
-            while (--noOfDigits >= 0)
-                builder.Append((char)('0' + rand.Next(9)));
+            var rand = idRandom;
+            lock (rand)
+                while (--noOfDigits >= 0)
+                    builder.Append((char)('0' + rand.Next(10)));
             return builder;
         }
 
@@ -209,13 +213,14 @@ namespace Torlatec.DirectDebitPayment
                 }
 
                 // Groups of size one are transactions that share their account and date with
-                // nothing else. GroupBy buffers the whole source when enumeration starts, so
-                // changing MergeDataId inside the loop below does not change which records are
-                // treated as single.
-                var unMerge = lstDebtorTransDirectDebit.GroupBy(s => s.MergeDataId).Where(grp => grp.Count() == 1).SelectMany(x => x);
+                // nothing else. The groups are collected into a list first, so changing
+                // MergeDataId in the loops below does not change which records are treated as
+                // single.
+                var unMerge = lstDebtorTransDirectDebit.GroupBy(s => s.MergeDataId).Where(grp => grp.Count() == 1).SelectMany(x => x).ToList();
+                foreach (var rec in unMerge)
+                    rec.MergeDataId = MERGEID_SINGLEPAYMENT;
                 foreach (var rec in unMerge)
                 {
-                    rec.MergeDataId = MERGEID_SINGLEPAYMENT;
                     // A single negative amount (a disbursement) is attached to a merged positive
                     // group of the same account where one exists. It takes that group's ID and
                     // payment date, so the two are netted in one payment. If no such group exists,
@@ -224,8 +229,7 @@ namespace Torlatec.DirectDebitPayment
                     {
                         // The "!= MERGEID_SINGLEPAYMENT" test restricts the partner to a
                         // transaction that is part of a real merge group. Single positives were
-                        // already set to "-" earlier in this loop or are about to be, so they are
-                        // not chosen.
+                        // all set to "-" before this loop, so they are not chosen.
                         var disbursement = lstDebtorTransDirectDebit.FirstOrDefault(s => s.Account == rec.Account && s.PaymentAmount > 0 && s.MergeDataId != MERGEID_SINGLEPAYMENT);
                         if (disbursement != null)
                         {
