@@ -600,7 +600,7 @@ namespace Torlatec.DirectDebitPayment.NETS.BS
 
         /// <summary>
         /// Walks back from endMthDate, counting only bank days and including endMthDate itself,
-        /// then moves forward to a bank day and adds 17:30.
+        /// then moves back to a bank day and adds 17:30.
         /// </summary>
         private DateTime FindDeadlineNextMonth(Company company, DateTime endMthDate, bool extendDeadLine = false)
         {
@@ -619,9 +619,9 @@ namespace Torlatec.DirectDebitPayment.NETS.BS
                 tempDate = tempDate.AddDays(-1);
             }
 
-            // If stepping back landed on a non-bank day, the deadline moves forward to the next
+            // If stepping back landed on a non-bank day, the deadline moves back to the previous
             // bank day.
-            tempDate = Common.AdjustToNextBankDay(company._CountryId, tempDate);
+            tempDate = Common.AdjustToNextBankDay(company._CountryId, tempDate, false);
 
             var deadlineTime = extendDeadLine ? new TimeSpan(DEADLINE_TIMEOFDAY_EXTENDED, DEADLINE_TIMEOFDAY_EXTENDED_MIN, 00) 
                                                : new TimeSpan(DEADLINE_TIMEOFDAY, DEADLINE_TIMEOFDAY_MIN, 00);
