@@ -1367,10 +1367,12 @@ namespace Torlatec.DirectDebitPayment.NETS.LS
                                             dmClient._Status = MandateStatus.Registered;
                                             dmClient._AltMandateId = debFirstMatched._Account;
                                             dmClient._ActivationDate = rec.CreationDate;
+                                            dmClient._CancellationDate = DateTime.MinValue;
                                             dmClient._StatusInfo = $"({Common.GetTimeStamp()}) Mandat er registreret hos Nets og oprettet i Torlatec\n{dmClient._StatusInfo}";
                                             lstUpdateMandateDebtor.Add(dmClient);
 
                                             debFirstMatched._PaymentFormat = returnFile._Format;
+                                            debFirstMatched._DirectDebitActive = true;
                                             lstUpdateMandateDebtor.Add(debFirstMatched);
                                             mandateStatusRegistered.Add(debFirstMatched._Account);
                                             mandateStatusAccepted.Add(debFirstMatched._Account);
