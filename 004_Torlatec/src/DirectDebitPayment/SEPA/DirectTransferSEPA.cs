@@ -59,9 +59,8 @@ namespace Torlatec.DirectDebitPayment.SEPA
         public virtual void AllowedCharactersRegEx()
         {
             // A negated class: every character outside it is removed or replaced. Inside the
-            // brackets " -?" is a range from space to '?', so it keeps all characters in that
-            // span, not just space, '-' and '?'.
-            allowedCharactersRegEx = @"[^a-zA-Z0-9 -?:().,'+/]";
+            // brackets the '-' is escaped, so it keeps only space, '-' and '?' there, not a range.
+            allowedCharactersRegEx = @"[^a-zA-Z0-9 \-?:().,'+/]";
         }
 
         public virtual void ReplaceCharactersRegEx()
@@ -295,9 +294,9 @@ namespace Torlatec.DirectDebitPayment.SEPA
 
         public override void AllowedCharactersRegEx()
         {
-            // Adds German umlauts and ß to the kept characters. The same space-to-'?' range
-            // applies as in the base.
-            allowedCharactersRegEx = @"[^a-zA-Z0-9äöüÄÖÜß -?:().,'+/]";
+            // Adds German umlauts and ß to the kept characters. The '-' is escaped as in the
+            // base.
+            allowedCharactersRegEx = @"[^a-zA-Z0-9äöüÄÖÜß \-?:().,'+/]";
         }
 
         public override void ReplaceCharactersRegEx()
