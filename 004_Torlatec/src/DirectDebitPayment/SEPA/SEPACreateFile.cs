@@ -67,11 +67,11 @@ namespace Torlatec.DirectDebitPayment.SEPA
 
             try
             {
-                // Batch booking groups by collection date; otherwise groups are split at each
+                // Batch booking groups by collection date and scheme; otherwise groups are split at each
                 // change of debtor account.
                 if (bankSpecific.BatchBooking())
                 {
-                    foreach (var rec in transactions.OrderBy(x => x.PaymentDate))
+                    foreach (var rec in transactions.OrderBy(x => x.PaymentDate).ThenBy(x => debMandateCache.Get(x.Account)?._Scheme))
                     {
                         noOfTotalTxs++;
 
@@ -80,14 +80,13 @@ namespace Torlatec.DirectDebitPayment.SEPA
                         var debtor = (DebtorClient)debtorCache.Get(rec.Account);
                         var mandate = debMandateCache.Get(debtor.Account);
 
-                        // The date has moved on, so the group for previousDate is closed before
+                        // The date or the scheme has changed, so the open group is closed before
                         // this record is added. Only the date part is compared, so times on the
                         // same day stay in one group.
-                        if (previousDate != DateTime.MinValue && previousDate.Date != rec.PaymentDate.Date)
+                        if (previousDate != DateTime.MinValue && (previousDate.Date != rec.PaymentDate.Date || previousDirDebScheme != mandate.DirectDebitScheme.ToString()))
                         {
                             // The scheme taken from the last record of the group is used for the
-                            // whole PmtInf, so mixed Core and B2B mandates on one date share one
-                            // value.
+                            // whole PmtInf; every record in the group has that same scheme.
                             CreateCreditorInfo(bankSpecific.CompanyBIC(), bankSpecific.CompanyIBAN(), bankSpecific.CreditorAddress(), bankSpecific.CreditorCountry(),
                                                bankSpecific.CreditorName(), bankSpecific.IdentificationId(DirectDebitId), SEPA, bankSpecific.CtrlSum(ctrlSum),
                                                bankSpecific.CtrlSumSpecified(), bankSpecific.NbOfTxsSpecified(), previousDate,
