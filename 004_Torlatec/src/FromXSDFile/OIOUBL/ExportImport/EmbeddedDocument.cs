@@ -182,6 +182,8 @@ namespace FromXSDFile.OIOUBL.ExportImport
                             if (AttachmentList.Count >= MAXIMUM_NUMBER_OF_ATTACHMENTS)
                                 break;
                         }
+                        else
+                            totalBytes -= attachment._Data.Length;
                     }
                 }
             }
@@ -225,6 +227,8 @@ namespace FromXSDFile.OIOUBL.ExportImport
                         if (EmbeddedDocList.Count >= MAXIMUM_NUMBER_OF_ATTACHMENTS)
                             break;
                     }
+                    else
+                        totalBytes -= attachment._Data.Length;
                 }
             }
 
