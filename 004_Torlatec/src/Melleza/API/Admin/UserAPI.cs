@@ -111,16 +111,23 @@ namespace Melleza.API.Admin
                     tcs.TrySetException(e.Exception);
                     return;
                 }
-                var data = e.Result;
-                // The reply is only unpacked when the session is logged in. Otherwise the raw
-                // bytes are parsed directly.
-                if (session._LoggendIn)
-                    data = unpack(data);
+                try
+                {
+                    var data = e.Result;
+                    // The reply is only unpacked when the session is logged in. Otherwise the raw
+                    // bytes are parsed directly.
+                    if (session._LoggendIn)
+                        data = unpack(data);
                  
-                // ObjectType only supplies the runtime element type, so a subclass can be read in
-                // its place.
-                var arr = (UserLoginInfo[])StreamingManager.ToArray(ObjectType.GetType(), data, 88, CompanyId);
-                tcs.TrySetResult(arr);
+                    // ObjectType only supplies the runtime element type, so a subclass can be read in
+                    // its place.
+                    var arr = (UserLoginInfo[])StreamingManager.ToArray(ObjectType.GetType(), data, 88, CompanyId);
+                    tcs.TrySetResult(arr);
+                }
+                catch (Exception ex)
+                {
+                    tcs.TrySetException(ex);
+                }
             }, TaskContinuationOptions.None);
             return tcs.Task;
         }
