@@ -16,9 +16,9 @@ namespace Melleza.ServerTools.Tools
         {
             manager = new AesManaged();
             manager.KeySize = 256;
-            manager.BlockSize = 16;
+            manager.BlockSize = 128;
             manager.Key = Convert.FromBase64String(password);
-            manager.IV = System.Text.Encoding.UTF8.GetBytes("1ff6b5db-dca4-4a2d-8c65-439abaa973b9");
+            manager.IV = new Guid("1ff6b5db-dca4-4a2d-8c65-439abaa973b9").ToByteArray();
 
             encrypter = manager.CreateEncryptor();
             decrypter = manager.CreateDecryptor();
