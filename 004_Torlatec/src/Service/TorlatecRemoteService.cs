@@ -50,7 +50,9 @@ namespace Torlatec.Service
             }
             else
             {
-                var b = new System.ServiceModel.BasicHttpBinding();
+                var b = https
+                    ? new System.ServiceModel.BasicHttpBinding(System.ServiceModel.BasicHttpSecurityMode.Transport)
+                    : new System.ServiceModel.BasicHttpBinding();
                 b.ReceiveTimeout = new TimeSpan(0, 1, 0);
                 b.SendTimeout = new TimeSpan(0, 1, 0);
                 b.MaxBufferSize = 209715200;
