@@ -196,6 +196,27 @@ namespace Torlatec.Tests
         }
 
         [Fact]
+        public void RecordsReadBackWholeFromTheStream()
+        {
+            ServerFixture.LogIn();
+            // A key too long for the lookup is skipped, and the fields after it still read.
+            var acc = (GLAccountClient)StreamingManager.Clone(new GLAccountClient { _Account = "1000", _PrimoAccount = new string('P', 1001), _Dim1 = "D1" });
+            Assert.Equal("D1", acc._Dim1);
+
+            // Each record of a stream keeps its own table.
+            var cs = StreamingManagerReuse.Create();
+            cs.ToStream(new[] { new TableData(5), new TableData(6) });
+            var rows = StreamingManager.ToArray(typeof(TableData), cs.ToByteArrayAndExit(), APIVersion.CurrentVersion, 0);
+            Assert.Equal(new[] { 5, 6 }, rows.Cast<TableData>().Select(t => t.TableNo));
+
+            // A table header written for an older client reads back.
+            var old = StreamingManagerReuse.Create();
+            old.ClientAPIVersion = 70;
+            old.ToStream(new TableHeader { _Name = "Cars", _Prompt = "Our cars" });
+            Assert.Equal("Our cars", ((TableHeader)StreamingManager.CreateClass(typeof(TableHeader), old.ToByteArrayAndExit(), 70, 0))._Prompt);
+        }
+
+        [Fact]
         public void J55_TriggersAndCalculatedFields_LoadParseAndRun()
         {
             var s = ServerFixture.LogIn();

@@ -20,6 +20,9 @@ namespace TorlatecCommon.Tests
             Assert.Equal("a;b;c", new StringBuilder().Join(";", new[] { "a", "b", "c" }).ToString());
             Assert.Equal("1234.57", NumberConvert.FormatAmount(1234.567));
             Assert.Equal("0.07", NumberConvert.FormatAmount(0.07));
+            Assert.Equal("-0.05", NumberConvert.FormatAmount(-0.05));
+            Assert.Equal("123456", new StringBuilder().AppendNum0(123456, 3).ToString());
+            Assert.Equal("x", new StringBuilder("x").Join(";", System.Linq.Enumerable.Empty<string>()).ToString());
         }
 
         [Fact]
@@ -28,6 +31,9 @@ namespace TorlatecCommon.Tests
             Assert.Equal(-120, NumberConvert.ToInt("  -120  "));
             Assert.Equal(0, NumberConvert.ToInt("12a"));
             Assert.Equal(12.5, NumberConvert.ToDouble("12,5"));
+            Assert.Equal(12345.123456, NumberConvert.ToDouble("12345.123456"));
+            Assert.Equal(12.5, NumberConvert.ToDouble("12,5", ',', out int decimals));
+            Assert.Equal(1, decimals);
             Assert.Equal(-3.25, NumberConvert.ToDoubleNoThousandSeperator("-3.25"));
             Assert.True(double.IsNaN(NumberConvert.ToDoubleNoThousandSeperator("1.234,5")));
             Assert.Equal(1234, NumberConvert.GetOnlyNumbers("12-34", out bool letters));
@@ -138,6 +144,18 @@ namespace TorlatecCommon.Tests
             Assert.Same(sb, again);
             Assert.Equal(0, again.Length);
             again.Release();
+        }
+
+        [Fact]
+        public void BuilderKeepsItsTextWhenGrowingOrCut()
+        {
+            Torlatec.Common.Startup.OnLoad();
+            Assert.Equal("ab", new StringBuilderReuse(10).Append("ab").AppendMax("cd", -1).ToString());
+            // Unpooled builders, so the pools stay as the test above expects them.
+            var full = new StringBuilderReuse(100).Append(new string(';', 40000));
+            Assert.Equal(new string(';', 120000), full.Replace(";", ";;;").ToString());
+            full = new StringBuilderReuse(100).Append(new string(';', 40000));
+            Assert.Equal(new string(';', 120000), full.Replace(";", new StringBuilderReuse(10).Append(";;;")).ToString());
         }
     }
 }
