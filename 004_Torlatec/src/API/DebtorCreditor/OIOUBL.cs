@@ -2101,7 +2101,7 @@ public static CreationResult GenerateOioXML(
             var creditorCVRNumClean = creditorCVRNumber ?? string.Empty;
             creditorCVRNumber = Regex.Replace(creditorCVRNumClean, "[^0-9.]", "");
 
-            if (creditor == null)
+            if (creditor == null && creditorCVRNumber != string.Empty)
                 creditor = creditors.Where(s => Regex.Replace(s._LegalIdent ?? string.Empty, "[^0-9.]", "") == creditorCVRNumber).FirstOrDefault();
 
             if (creditor == null)
@@ -2598,7 +2598,7 @@ public static CreationResult GenerateOioXML(
             var creditorCVRNumClean = creditorCVRNumber ?? string.Empty;
             creditorCVRNumber = Regex.Replace(creditorCVRNumClean, "[^0-9.]", "");
 
-            if (creditor == null)
+            if (creditor == null && creditorCVRNumber != string.Empty)
                 creditor = creditors.Where(s => Regex.Replace(s._LegalIdent ?? string.Empty, "[^0-9.]", "") == creditorCVRNumber).FirstOrDefault();
 
             if (creditor == null)
@@ -2681,7 +2681,7 @@ public static CreationResult GenerateOioXML(
                 creditorOrder._DeliveryZipCode = creditor._DeliveryZipCode;
                 creditorOrder._DeliveryCountry = creditor._DeliveryCountry;
             }
-            if (orderXml.AccountingCustomerParty != null && string.IsNullOrWhiteSpace(creditorOrder._DeliveryAddress1 + creditorOrder._DeliveryZipCode + creditorOrder._DeliveryZipCode))
+            if (orderXml.AccountingCustomerParty != null && orderXml.AccountingCustomerParty.Party?.PostalAddress != null && string.IsNullOrWhiteSpace(creditorOrder._DeliveryAddress1 + creditorOrder._DeliveryZipCode + creditorOrder._DeliveryZipCode))
             {
                 var adress = orderXml.AccountingCustomerParty?.Party?.PostalAddress;
                 creditorOrder._DeliveryName = orderXml.AccountingCustomerParty?.Party?.PartyName != null && orderXml.AccountingCustomerParty?.Party?.PartyName.Length > 0 ? orderXml.AccountingCustomerParty?.Party?.PartyName[0]?.Name?.Value : string.Empty;
