@@ -24,7 +24,7 @@ public class OioublJobTests
         Torlatec.API.Service.IdObject.Init();
     }
 
-    static CreationResult Export(double sign, string debtorCvr = "87 65 43 21", string companyCvr = "12345678", params InvTransClient[] lines)
+    static CreationResult Export(double sign, string debtorCvr = "87 65 43 21", string companyCvr = "12345678", Action<DebtorInvoiceClient> edit = null, params InvTransClient[] lines)
     {
         var company = new CompanyClient { _Name = "Firma ApS", _Id = companyCvr, _CountryId = CountryCode.Denmark, _CurrencyId = Currencies.DKK };
         var debtor = new DebtorClient { _Account = "1001", _Name = "Kunde A/S", _LegalIdent = debtorCvr, _Country = CountryCode.Denmark, _Address1 = "Gade 1", _ZipCode = "8000", _City = "Aarhus" };
@@ -33,7 +33,8 @@ public class OioublJobTests
         if (lines.Length == 0)
             lines = new[] { new InvTransClient { _Text = "Konsulent", _Qty = 2 * sign, _Price = 50, _Vat = "S25", _LineNumber = 1 } };
         invoice._LineTotal = lines.Sum(l => l.InvoiceTotal);
-        var vats = new SQLCache(new[] { new GLVat { _Vat = "S25", _Rate = 25, _TypeSales = "s1" }, new GLVat { _Vat = "EU", _TypeSales = "s8" } });
+        edit?.Invoke(invoice);
+        var vats = new SQLCache(new[] { new GLVat { _Vat = "S25", _Rate = 25, _TypeSales = "s1" }, new GLVat { _Vat = "S25B", _Rate = 25, _TypeSales = "s1" }, new GLVat { _Vat = "EU", _TypeSales = "s8" } });
         var pdf = new TableAddOnData { _RowId = 5, _Text = "Bilag", _DocumentType = FileextensionsTypes.PDF, _Data = Pdf };
         return OIOUBL.GenerateOioXML(company, debtor, null, invoice, lines, new SQLCache(new IdKey[0]), vats, null, null, new[] { pdf }, true);
     }
@@ -99,6 +100,18 @@ public class OioublJobTests
         Assert.Equal("StandardRated|ZeroRated|ReverseCharge", Text(doc, "cac:TaxTotal/cac:TaxSubtotal/cac:TaxCategory/cbc:ID"));
         Assert.Equal("100.00|40.00|60.00", Text(doc, "cac:TaxTotal/cac:TaxSubtotal/cbc:TaxableAmount"));
         Assert.Equal("25.00|0.00|0.00", Text(doc, "cac:TaxTotal/cac:TaxSubtotal/cbc:TaxAmount"));
+    }
+
+    [Fact]
+    public void LineDiscountAndTwoStandardVatCodesKeepTheirAmounts()
+    {
+        var doc = Export(1, edit: inv => { inv._VatBase = 81; inv._Vat2 = "S25B"; inv._VatBase2 = 100; inv._VatPct2 = 25; }, lines: new[]
+        {
+            new InvTransClient { _Text = "Rabat", _Qty = 1, _Price = 100, _Discount = 10, _DiscountPct = 10, _Vat = "S25", _LineNumber = 1 },
+            new InvTransClient { _Text = "Moms B", _Qty = 1, _Price = 100, _Vat = "S25B", _LineNumber = 2 },
+        }).Document;
+        Assert.Equal("19.00", Text(doc, "cac:InvoiceLine/cac:AllowanceCharge/cbc:Amount"));
+        Assert.Equal("181.00 45.25", Text(doc, "cac:TaxTotal/cac:TaxSubtotal/cbc:TaxableAmount") + " " + Text(doc, "cac:TaxTotal/cac:TaxSubtotal/cbc:TaxAmount"));
     }
 
     [Fact]
