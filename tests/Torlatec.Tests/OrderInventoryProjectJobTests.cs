@@ -278,11 +278,12 @@ namespace Torlatec.Tests
             Assert.Equal(Ok, api.Insert(new[] { new EmpPayrollCategoryClient { _Number = "Default" }, new EmpPayrollCategoryClient { _Number = "Normal", _SalesPrice = 500, _Rate = 300 } }).Result);
             Assert.Equal(Ok, api.Insert(new[] { new ProjectClient { _Number = "P1", _DCAccount = "D1" }, new ProjectClient { _Number = "P2", _SalesPrice = 900 } }).Result);
             var emp = Row(api, new EmployeeClient { _Number = "E1", _SalesPrice = 100, _CostPrice = 50 });
-            // A generic rate, a default category rate for the project's debtor, and a rate for
-            // project P1 that is valid from the next day.
+            // A generic rate, a default category rate for the project's debtor, a generic default
+            // category rate that never beats the generic rate, and a rate for project P1 that is
+            // valid from the next day.
             var dc = Rate(emp, "Default", null, "D1", 700, 0, DateTime.MinValue);
             dc._Dim1 = "X";
-            Assert.Equal(Ok, api.Insert(new[] { Rate(emp, "Normal", null, null, 600, 400, DateTime.MinValue), dc, Rate(emp, "Normal", "P1", null, 800, 350, Day.AddDays(1)) }).Result);
+            Assert.Equal(Ok, api.Insert(new[] { Rate(emp, "Normal", null, null, 600, 400, DateTime.MinValue), dc, Rate(emp, "Default", null, null, 200, 150, DateTime.MinValue), Rate(emp, "Normal", "P1", null, 800, 350, Day.AddDays(1)) }).Result);
 
             var prices = new FindPricesEmpl(emp, api);
             var line = new ProjectJournalLineClient { _Employee = "E1", _PayrollCategory = "Normal", _Project = "P1", _Date = Day };
