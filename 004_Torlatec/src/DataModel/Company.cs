@@ -923,7 +923,7 @@ namespace Torlatec.DataModel
             api.UpdateCacheOnQuery = origUpdateOnQuery;
             task.ContinueWith(t =>
             {
-                var result = t.Result;
+                var result = t.Status == TaskStatus.RanToCompletion ? t.Result : null;
                 if (result != null)
                     tableCache.cache = new SQLCache(result, typeof(TableDataWithKey), true);
                 var tcs2 = Interlocked.Exchange(ref tableCache.tcs, null);
