@@ -213,11 +213,18 @@ namespace Melleza.API.Admin
                     tcs.TrySetResult(null);
                     return;
                 }
-                var data = e.Result;
-                if (session._LoggendIn)
-                    data = unpack(data);
-                var arr = (Torlatec.DataModel.Partner[])StreamingManager.ToArray(PartnerType.GetType(), data);
-                tcs.TrySetResult(arr);
+                try
+                {
+                    var data = e.Result;
+                    if (session._LoggendIn)
+                        data = unpack(data);
+                    var arr = (Torlatec.DataModel.Partner[])StreamingManager.ToArray(PartnerType.GetType(), data);
+                    tcs.TrySetResult(arr);
+                }
+                catch (Exception ex)
+                {
+                    tcs.TrySetException(ex);
+                }
             }, TaskContinuationOptions.None);
             return tcs.Task;
         }
