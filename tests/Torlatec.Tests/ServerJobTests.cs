@@ -109,6 +109,10 @@ namespace Torlatec.Tests
             var opened = s.OpenCompany(comp.RowId).Result;
             Assert.Equal("Companies A/S", opened.Name);
             Assert.Same(opened, s.GetOpenCompany(comp.RowId));
+            // Opened again after its user tables are gone on the server, the company drops them.
+            opened.UserTables = new System.Collections.Generic.List<TableHeader> { new TableHeaderClient() };
+            Assert.True(s.OpenCompany(comp.RowId).Wait(5000));
+            Assert.Null(opened.UserTables);
 
             Assert.Null(s.OpenCompany(987654).Result);
             Assert.Equal(ErrorCodes.RecordNotFound, s.LastError);
@@ -152,6 +156,38 @@ namespace Torlatec.Tests
             Assert.Equal(ErrorCodes.Succeeded, api.MultiCrud(null, (GLAccountClient[])null, new[] { costs }).Result);
             Assert.True(s.LoggedIn);
             Assert.Equal(new[] { "1000 Petty cash" }, Names(api.Query<GLAccountClient>().Result));
+        }
+
+        [Fact]
+        public void DeletingAListChecksTheCompanyOfItsRows()
+        {
+            var s = ServerFixture.LogIn();
+            var api = new CrudAPI(s, ServerFixture.NewCompany(s, "Mine A/S"));
+            var other = new CrudAPI(s, ServerFixture.NewCompany(s, "Theirs A/S"));
+            var theirs = Account("1000", "Cash");
+            Assert.Equal(ErrorCodes.Succeeded, api.Insert(Account("1000", "Cash")).Result);
+            Assert.Equal(ErrorCodes.Succeeded, other.Insert(theirs).Result);
+
+            // A row of another company is refused, and the own row with that key stays.
+            Assert.IsType<TorlatecException>(Record.Exception(() => { api.Delete(new[] { theirs }); }));
+            Assert.Equal(ErrorCodes.Succeeded, api.Read(Account("1000", null)).Result);
+            // A row that was never loaded is deleted by its key, as it is when deleted alone.
+            Assert.Equal(ErrorCodes.Succeeded, api.Delete(new[] { Account("1000", null) }).Result);
+            Assert.Equal(ErrorCodes.RecordNotFound, api.Read(Account("1000", null)).Result);
+        }
+
+        [Fact]
+        public void QuerySortsOnTheClientAndAcceptsWhereText()
+        {
+            var s = ServerFixture.LogIn();
+            var api = new CrudAPI(s, ServerFixture.NewCompany(s, "Sort A/S"));
+            Assert.Equal(ErrorCodes.Succeeded, api.Insert(new[] { Account("1000", null), Account("2000", "Bank"), Account("3000", "Cash"), Account("4000", "Debtors") }).Result);
+
+            // A row without a value sorts last when ascending.
+            var byName = new PropValuePair { Nodetype = SelectType.Order, Prop = "Name" };
+            Assert.Equal(new[] { "2000", "3000", "4000", "1000" }, api.Query<GLAccountClient>(new[] { byName }).Result.Select(a => a.Account));
+            // A where text comparing with == passes the client's check.
+            Assert.NotNull(api.Query<GLAccountClient>(new[] { new PropValuePair { Nodetype = SelectType.WhereFromString, Arg = "Account == \"2000\"" } }).Result);
         }
 
         [Fact]
@@ -231,6 +267,7 @@ namespace Torlatec.Tests
 
             var triggers = new DynamicTriggers();
             triggers.Load(api).Wait();
+            Assert.True(triggers.HasValues);
             Assert.True(SpinWait.SpinUntil(() => triggers.HasValues, 5000));
             var run = triggers.GetProps(rec);
             Assert.Single(run);  // a script that does not parse is dropped
@@ -240,6 +277,7 @@ namespace Torlatec.Tests
 
             var props = new DynamicsProperty();
             props.Load(api).Wait();
+            Assert.True(props.HasValues);
             Assert.True(SpinWait.SpinUntil(() => props.HasValues, 5000));
             var calc = Assert.Single(props.GetProps(rec));  // a name the record does not have is refused
             Assert.Equal(246.9, (double)UtilFunctions.GetCalculatedFieldValue(calc, rec, out var evaluating), 9);
