@@ -64,7 +64,7 @@ namespace Torlatec.ClientTools.DataModel
                 if (v != _PaymentAction)
                 {
                     _PaymentAction = v;
-                    NotifyPropertyChanged("PaymentAction");
+                    NotifyPropertyChanged("NoneBankDayAction");
                 }
             }
         }
