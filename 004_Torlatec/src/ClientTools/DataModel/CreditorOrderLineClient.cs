@@ -50,11 +50,10 @@ namespace Torlatec.ClientTools.DataModel
                 _OrderNumber = (int)NumberConvert.ToInt(value);
                 NotifyPropertyChanged("OrderNumber");
                 NotifyPropertyChanged("Name");
-                // The row id is refreshed only on a successful lookup, so a stale _OrderRowId can
-                // remain for an unknown number.
+                // The row id is taken from the matching order. When no order matches, the row id
+                // is cleared.
                 var rec = ClientHelper.GetRef(CompanyId, typeof(Torlatec.DataModel.CreditorOrder), value);
-                if (rec != null)
-                    _OrderRowId = ((IRowId)rec).RowId;
+                _OrderRowId = rec != null ? ((IRowId)rec).RowId : 0;
             }
         }
 

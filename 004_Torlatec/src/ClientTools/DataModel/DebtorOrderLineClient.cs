@@ -40,11 +40,10 @@ namespace Torlatec.ClientTools.DataModel
                 _OrderNumber = (int)NumberConvert.ToInt(value);
                 NotifyPropertyChanged("OrderNumber");
                 NotifyPropertyChanged("Name");
-                // The row id is replaced only when the order exists. An unmatched number keeps the
-                // earlier _OrderRowId.
+                // The row id is taken from the matching order. When no order matches, the row id
+                // is cleared.
                 var rec = ClientHelper.GetRef(CompanyId, typeof(Torlatec.DataModel.DebtorOrder), value);
-                if (rec != null)
-                    _OrderRowId = ((IRowId)rec).RowId;
+                _OrderRowId = rec != null ? ((IRowId)rec).RowId : 0;
             }
         }
 
