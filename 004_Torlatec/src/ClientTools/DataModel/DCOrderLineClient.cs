@@ -75,14 +75,14 @@ namespace Torlatec.ClientTools.DataModel
         }
 
         /// <summary>
-        /// Same idea with an absolute margin in line currency: price = (margin + cost) / (1 -
-        /// discount/100). Example: margin 40, cost 60, discount 20 gives 100 / 0.8 = 125.00. Only
-        /// discounts from 0 to under 100 are accepted.
+        /// Same idea with an absolute margin of the whole line in line currency: price = (margin /
+        /// qty + cost) / (1 - discount/100). Example: margin 80, qty 2, cost 60, discount 20 gives
+        /// 100 / 0.8 = 125.00. Only discounts from 0 to under 100 are accepted.
         /// </summary>
         protected internal void setPriceOnMargin(double margin)
         {
             if (_DiscountPct >= 0 && _DiscountPct < 100)
-                Price = Math.Round((margin + _costpriceCur()) / ((100 - _DiscountPct) / 100), 2);
+                Price = Math.Round(((_Qty != 0 ? margin / _Qty : margin) + _costpriceCur()) / ((100 - _DiscountPct) / 100), 2);
         }
 
         /// <summary>
