@@ -39,7 +39,7 @@ namespace Torlatec.ClientTools.DataModel
             // The getter prefers _UserItemNumber, but the setter writes _Item, so reading back
             // after a set can return a different value while _UserItemNumber is non-null.
             get { return _UserItemNumber ?? _Item; }
-            set { _Item = value; NotifyPropertyChanged("Item"); }
+            set { _Item = value; _itm = null; NotifyPropertyChanged("Item"); }
         }
 
         [Display(Name = "ItemName", ResourceType = typeof(InvTransText))]
@@ -562,7 +562,7 @@ namespace Torlatec.ClientTools.DataModel
 
         public IdKey _itm;
         /// <summary>
-        /// The item record is loaded on first use and kept in _itm for the life of this instance.
+        /// The item record is loaded on first use and kept in _itm until Item is set.
         /// ItemName, Text, Unit, EAN, Group, BrandGroup, CategoryGroup, Decimals and
         /// StandardVariant all read it.
         /// </summary>
