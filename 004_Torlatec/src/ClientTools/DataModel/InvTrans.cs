@@ -49,8 +49,9 @@ namespace Torlatec.ClientTools.DataModel
                             // With no global session the cache is not created, so a later call can
                             // still load it.
                             if (Session.GlobalSession == null) return null;
-                            comp.DebtorInvoices = cache = new IRowIdCache<DebtorInvoiceClient>();
-                            cache.Load(new QueryAPI(Session.GlobalSession, comp));
+                            cache = new IRowIdCache<DebtorInvoiceClient>();
+                            cache.Load(new QueryAPI(Session.GlobalSession, comp)).GetAwaiter().GetResult();
+                            comp.DebtorInvoices = cache;
                         }
                         return cache.Get(_InvoiceRowId);
                     }
@@ -81,8 +82,9 @@ namespace Torlatec.ClientTools.DataModel
                         if (cache == null)
                         {
                             if (Session.GlobalSession == null) return null;
-                            comp.CreditorInvoices = cache = new IRowIdCache<CreditorInvoiceClient>();
-                            cache.Load(new QueryAPI(Session.GlobalSession, comp));
+                            cache = new IRowIdCache<CreditorInvoiceClient>();
+                            cache.Load(new QueryAPI(Session.GlobalSession, comp)).GetAwaiter().GetResult();
+                            comp.CreditorInvoices = cache;
                         }
                         return cache.Get(_InvoiceRowId);
                     }
