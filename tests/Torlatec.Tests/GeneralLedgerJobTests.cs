@@ -135,13 +135,21 @@ namespace Torlatec.Tests
         public void J27_TransactionsAreListed()
         {
             var sheet = new GLClosingSheetClient { _Name = "Year end" };
-            var api = new ReportAPI(Company("Ledger", sheet));
+            var posted = new GLDailyJournalPostedClient();
+            var api = new ReportAPI(Company("Ledger", sheet, posted));
             var type = new GLTransClient();
             api.SetClosingSheet(sheet);
 
             None(() => api.GetTransactions(type, "DAY", "1000", "2000", From, To, new Dims { new ReportAPI.DimensionParameter(2) }, true),
                 () => api.GetTransactions(type, "DAY", true, null, null, From, To, 1, null, null, null, null), () => api.GetBank(type, "1100", From, To, true));
             Assert.Equal(ErrorCodes.Succeeded, api.LastError);
+
+            // A listed transaction finds its posted journal on the first read.
+            var trans = new GLTransClient { _JournalPostedId = posted.RowId };
+            trans.SetMaster(posted);
+            Session.GlobalSession = s;
+            try { Assert.Equal(posted.RowId, trans.JournalPostedRef?.RowId); }
+            finally { Session.GlobalSession = null; }
         }
 
         [Fact]

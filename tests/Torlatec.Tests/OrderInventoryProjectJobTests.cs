@@ -134,6 +134,15 @@ namespace Torlatec.Tests
             Refused(() => ord.ConvertOfferToOrder(o1));
             Refused(() => ord.JoinTwoOrders(o1, offer));
             Refused(() => ord.MarkedOrderLineAgainstInvTrans(line, new InvTransClient { _Item = "B" }));
+
+            // A margin set on a line of several units is the margin of the whole line, as read.
+            var priced = new DebtorOrderLineClient { _Qty = 4, _CostPrice = 60 };
+            priced.SetMaster(o1);
+            priced.Margin = 160;
+            Assert.Equal((100d, 160d), (priced.Price, priced.Margin));
+            // An order number without an order unlinks the line from its former order.
+            priced.OrderNumber = "99";
+            Assert.Equal(0, priced.OrderRowId);
         }
 
         [Fact]
@@ -226,6 +235,9 @@ namespace Torlatec.Tests
             var projects = new[] { new ProjectClient { _Number = "P1" } };
             AllOk(() => b.CreateBudget(Day, Day, "E1", null, null, "G", 1, "B", null, false, true, projects),
                 () => new PrReportAPI(api).ProjectBudgetCreate(1, Day, Day, "G", null, "P1", null));
+            // The margin of a budget line is that of the whole line, read or set.
+            var line = new ProjectBudgetLineClient { _Qty = 3, _CostPrice = 8, Margin = 6 };
+            Assert.Equal((10d, 6d), (line.SalesPrice, line.Margin));
         }
 
         [Fact]

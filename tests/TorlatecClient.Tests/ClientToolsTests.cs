@@ -127,6 +127,7 @@ namespace TorlatecClient.Tests
             Assert.Equal(string.Empty, new EmptyDateTime().ToString());
             Assert.Equal(string.Empty, new EmptyDateTime(new DateTime(1900, 1, 1)).ToString(null, inv));
             Assert.Equal(1, new EmptyDateTime(day).CompareTo(new EmptyDateTime()));
+            Assert.Equal(new[] { -1, -1 }, new[] { new EmptyDateTime().CompareTo(new EmptyDateTime(day)), new EmptyDateTime().CompareTo((object)new EmptyDateTime(day)) });
         }
 
         [Fact]
@@ -149,6 +150,10 @@ namespace TorlatecClient.Tests
             Assert.Equal("Account Type Name", UtilFunctions.PascalToSpace("AccountType_Name"));
             Assert.Equal(12.3, UtilFunctions.GetDistance("{\"rows\":[{\"elements\":[{\"distance\":{\"value\":12345}}]}]}", 1));
             Assert.Equal(0, UtilFunctions.GetDistance("{\"rows\":[]}", 1));
+            // With five dimensions every dimension property of each group of five is named.
+            var comp = new CompanyClient { NumberOfDimensions = 5, _Dim1 = "D1", _Dim2 = "D2", _Dim3 = "D3", _Dim4 = "D4", _Dim5 = "D5" };
+            var dims = UtilFunctions.GetDimensionPropertiesInfoFromType(typeof(GLAccountClient));
+            Assert.Equal(new[] { "D1", "D2", "D3", "D4", "D5", "D1", "D2", "D3", "D4", "D5" }, UtilFunctions.GetAllDimensionProperties(comp, dims.Concat(dims).ToList()));
             Assert.Equal("Error: ReferenceIntegrity\r\nFunction: Delete\r\nSource: Account=Missing, Cash\r\nRefInProperty: Vat",
                 UtilFunctions.FormatError(ErrorCodes.ReferenceIntegrity, new StandardError { message = "Property;Account;Missing;Cash", inFunction = "Delete", inProperty = "Vat" }));
 
