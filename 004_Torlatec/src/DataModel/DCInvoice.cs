@@ -793,10 +793,10 @@ namespace Torlatec.DataModel
             r.clientParm2 = SavedWithVersion >= 12 ? this : orgParm; // we cannot have clientParm2 to contain our self in all read-cases
 
             bool found;
-            // When the raw bytes are replaced, any unpacked row is cleared on internal reads or
-            // when no data was present, so the next access unpacks from the new bytes.
+            // Any unpacked row is cleared on internal reads, when the bytes changed or whenever a
+            // row is held, so the next access unpacks from the new bytes.
             _CustomFields = Streaming.readBytes(_CustomFields, r, out found);
-            if (r.InternalUse || !found)
+            if (r.InternalUse || !found || userFields != null)
                 userFields = null;
         }
 
