@@ -71,6 +71,17 @@ namespace Torlatec.Tests
             return Row(api, order);
         }
 
+        /// <summary>
+        /// Writes the records as they go to a client of that API version and reads them back.
+        /// </summary>
+        static T[] Sent<T>(int api, params T[] recs) where T : class, TorlatecStreamableEntity
+        {
+            var w = StreamingManagerReuse.Create();
+            w.ClientAPIVersion = api;
+            w.ToStream(recs);
+            return StreamingManager.ToArray(typeof(T), w.ToByteArrayAndExit(), api, 0).Cast<T>().ToArray();
+        }
+
         [Fact]
         public void J32_OrdersArePostedAndOnlyARealPostingDirtiesTheAccountCache()
         {
@@ -143,6 +154,49 @@ namespace Torlatec.Tests
             // An order number without an order unlinks the line from its former order.
             priced.OrderNumber = "99";
             Assert.Equal(0, priced.OrderRowId);
+        }
+
+        [Fact]
+        public void J35_DeliveryNoteLinesKeepWarehouseDiscountVariantsAndBatches()
+        {
+            var lines = Sent(APIVersion.CurrentVersion,
+                new DebtorDeliveryNoteLine { _Item = "A", _Warehouse = "W1", _Location = "L1", _DiscountPct = 10, _Variant1 = "Red", _Variant2 = "XL", _LineNumber = 1 },
+                new DebtorDeliveryNoteLine { _Item = "A", _Warehouse = "W1", _Location = "L1", _DiscountPct = 10, _Variant1 = "Blue", _LineNumber = 2,
+                    InvoiceSerieBatchLst = new[] { new InvSerieBatchClient { _Number = "S1" } } },
+                new DebtorDeliveryNoteLine { _Item = "B", _LineNumber = 3 });
+            Assert.Equal(new object[] { "W1", "L1", 10d, "Red", "XL" }, new object[] { lines[0]._Warehouse, lines[0]._Location, lines[0]._DiscountPct, lines[0]._Variant1, lines[0]._Variant2 });
+            Assert.Equal(new object[] { "Blue", null, "S1" }, new object[] { lines[1]._Variant1, lines[1]._Variant2, lines[1]._SerieBatchNumbers.Single() });
+            Assert.Equal(new object[] { "B", 3, null }, new object[] { lines[2]._Item, lines[2]._LineNumber, lines[2]._Variant1 });
+        }
+
+        [Fact]
+        public void J35_OrderRecordsReadBackForOlderClients()
+        {
+            Assert.Equal("G", Sent(76, new CreditorOrderCost { _Code = "F", _Amount = 5 }, new CreditorOrderCost { _Code = "G" })[1]._Code);
+            Assert.Equal("G", Sent(76, new CreditorOrderCostLine { _CostGroup = "F", _Item = "I" }, new CreditorOrderCostLine { _CostGroup = "G" })[1]._CostGroup);
+            Assert.Equal("G2", Sent(84, new DebtorGroup { _Group = "G1", _PaymentFee = 5, _InvoiceSerie = "S" }, new DebtorGroup { _Group = "G2" })[1]._Group);
+            var lines = Sent(76, new DebtorOrderLine { _Item = "A", _Variant1 = "Red", _Variant2 = "XL", _Qty = 2 }, new DebtorOrderLine { _Item = "B", _Qty = 3 });
+            Assert.Equal(new object[] { "Red", "XL", "B", 3d }, new object[] { lines[0]._Variant1, lines[0]._Variant2, lines[1]._Item, lines[1]._Qty });
+            Assert.Equal(25d, Sent(87, new DebtorInvoice { _VatPct = 25 })[0]._VatPct);
+            Assert.Equal("D1", Sent(73, new DebtorPaymentFormat { _Format = "F", _CredDirectDebitId = "D1" })[0]._CredDirectDebitId);
+            var open = Sent(70, new DebtorTransOpen { _VatAmount = 5, Trans = new DebtorTrans { _Account = "100", _Amount = 10 } })[0];
+            Assert.Equal(new object[] { "100", 10d }, new object[] { open.Trans._Account, open.Trans._Amount });
+        }
+
+        [Fact]
+        public void J35_ReloadedOrdersAndInvoicesDropOldValues()
+        {
+            var order = new DebtorOrderClient { _Currency = Currencies.USD, _ExchangeRate = 7, _Prospect = 5, _ApprovedDate = Day };
+            var invoice = new DebtorInvoiceClient { _PackNote = 9, _ReferenceNumber = "R", _NoEndDiscountAmount = 3 };
+            var w = StreamingManagerReuse.Create();
+            w.ToStream(new TorlatecStreamableEntity[] { new DebtorOrderClient { _OrderNumber = 2 }, new DebtorInvoiceClient { _InvoiceNumber = 4 } });
+            var r = StreamingManagerReuse.Create(w.ToByteArrayAndExit(), 0);
+            r.readNum();
+            r.ToObject(order);
+            r.ToObject(invoice);
+            r.Release();
+            Assert.Equal(new object[] { 2, (Currencies)0, 0d, 0, DateTime.MinValue }, new object[] { order._OrderNumber, order._Currency, order._ExchangeRate, order._Prospect, order._ApprovedDate });
+            Assert.Equal(new object[] { 4L, 0, null, 0d }, new object[] { invoice._InvoiceNumber, invoice._PackNote, invoice._ReferenceNumber, invoice._NoEndDiscountAmount });
         }
 
         [Fact]
