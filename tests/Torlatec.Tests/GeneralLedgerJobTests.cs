@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Torlatec.API.GeneralLedger;
 using Torlatec.API.Service;
@@ -113,6 +114,39 @@ namespace Torlatec.Tests
             Assert.True(System.Threading.SpinWait.SpinUntil(() => posted._Comment != null, 5000));
             Assert.Equal(new object[] { ServerFixture.User, s.User.Uid, "mistake" }, new object[] { posted._DeletedBy, posted._DeletedByUser, posted._Comment });
             Assert.InRange(posted._Deleted, before, DateTime.UtcNow);
+        }
+
+        [Fact]
+        public void J25_AReadLineTakesTheServersFlags()
+        {
+            var trans = new GLTransClient { _Account = "1000", _Date = To, _Voucher = 7, _AmountCent = 100 };
+            var crud = Company("Reread", trans);
+            trans._Canceled = true;
+            Ok(() => crud.Read(trans));
+            Assert.False(trans._Canceled);
+        }
+
+        // Records written for an older client read back as they were written, also the next one.
+        static T[] ForClient<T>(int api, params T[] recs) where T : class, TorlatecStreamableEntity
+        {
+            var w = StreamingManagerReuse.Create();
+            w.ClientAPIVersion = api;
+            w.ToStream(recs);
+            return StreamingManager.ToArray(typeof(T), w.ToByteArrayAndExit(), api, 1).Cast<T>().ToArray();
+        }
+
+        [Fact]
+        public void GLRecordsForOlderClientsReadBackWhole()
+        {
+            foreach (var api in new[] { 60, 80 })
+            {
+                var vats = ForClient(api, new GLVat { _Vat = "S25", _Rate = 25, _OffsetVatOperation = "O", _UnrealizedAccount = "U" }, new GLVat { _Vat = "K12", _Rate = 12.5 });
+                Assert.Equal(new object[] { 25d, "K12", 12.5 }, new object[] { vats[0]._Rate, vats[1]._Vat, vats[1]._Rate });
+            }
+            var lines = ForClient(66, new GLTrans { _Account = "1000", _Date = To, _AmountCent = 100, JournalId = 3 }, new GLTrans { _Account = "2000", _Date = To, _AmountCent = 200 });
+            Assert.Equal(new object[] { "2000", 200L }, new object[] { lines[1]._Account, lines[1]._AmountCent });
+            var posted = ForClient(80, new GLDailyJournalPosted { RowId = 5, _Voucher = 9 });
+            Assert.Equal(new[] { 5, 9 }, new[] { posted[0].RowId, posted[0]._Voucher });
         }
 
         [Fact]
