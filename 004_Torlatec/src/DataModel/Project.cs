@@ -908,8 +908,16 @@ public System.Threading.Tasks.Task<IEnumerable<ProjectCategoryClient>> LoadCateg
         var task = qapi.Query<ProjectCategoryClient>(this);
         task.ContinueWith(new Action<Task<ProjectCategoryClient[]>>(delegate (Task<ProjectCategoryClient[]> tk)
         {
-            // If the query faulted, reading Result throws inside the continuation. The returned
-            // task then never completes, and tcs stays set.
+            // A faulted or cancelled query clears tcs and passes its outcome to the returned task.
+            if (tk.IsFaulted || tk.IsCanceled)
+            {
+                tcs = null;
+                if (tk.IsFaulted)
+                    t.TrySetException(tk.Exception.InnerExceptions);
+                else
+                    t.TrySetCanceled();
+                return;
+            }
             var result = tk.Result;
             this._Categories = result;
             tcs = null;
@@ -979,6 +987,15 @@ public Task<IEnumerable<ProjectTaskClient>> LoadTasks(Torlatec.API.System.QueryA
         var templ = qapi.CompanyEntity.CreateUserType<ProjectTaskClient>();
         qapi.Query<ProjectTaskClient>(templ, new Project[] { this }, null).ContinueWith(new Action<Task<ProjectTaskClient[]>>(delegate (Task<ProjectTaskClient[]> tk)
         {
+            if (tk.IsFaulted || tk.IsCanceled)
+            {
+                tts = null;
+                if (tk.IsFaulted)
+                    t.TrySetException(tk.Exception.InnerExceptions);
+                else
+                    t.TrySetCanceled();
+                return;
+            }
             var result = tk.Result;
             if (result != null)
                 Array.Sort(result, Torlatec.Common.SQLCache.KeyStrSorter);
