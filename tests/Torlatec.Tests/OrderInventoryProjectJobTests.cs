@@ -281,6 +281,54 @@ namespace Torlatec.Tests
             Assert.Equal(new[] { "a", "A", "b" }, rows.Select(t => t._Item));
         }
 
+        static T[] SentToOldClient<T>(int apiVersion, params T[] rows) where T : class, TorlatecStreamableEntity
+        {
+            var w = StreamingManagerReuse.Create();
+            w.ClientAPIVersion = apiVersion;
+            w.ToStream(rows);
+            return (T[])StreamingManager.ToArray(typeof(T), w.ToByteArrayAndExit(), apiVersion, 0);
+        }
+
+        [Fact]
+        public void J44_InventoryRowsReadBackForOlderClients()
+        {
+            var trans = SentToOldClient(70, new InvTransClient { _Item = "A", _Variant1 = "Red", _Qty = 3 }, new InvTransClient { _Item = "B", _Qty = 4 });
+            Assert.Equal(new object[] { "Red", 3d, "B", 4d }, new object[] { trans[0]._Variant1, trans[0]._Qty, trans[1]._Item, trans[1]._Qty });
+            Assert.Equal(2.5, SentToOldClient(80, new InvItem { _Item = "A", _Weight = 2.5 })[0]._Weight);
+            Assert.Equal(7d, SentToOldClient(76, new InvSerieBatch { _Item = "A", _QtyInitial = 7 })[0]._QtyInitial);
+            var storage = SentToOldClient(80, new InvItemStorage { _Item = "A", _Qty = 1 }, new InvItemStorage { _Item = "A", _Warehouse = "W", _Qty = 2 });
+            Assert.Equal(new object[] { "A", "W", 2d }, new object[] { storage[1]._Item, storage[1]._Warehouse, storage[1]._Qty });
+        }
+
+        [Fact]
+        public void J44_EndDiscountIsTakenOffTheLineAmount()
+        {
+            Assert.Equal(180d, new InvTransClient { _Price = 100, _Qty = 2, _EndDiscountPct = 10 }._AmountNet);
+        }
+
+        [Fact]
+        public void J16_LoadsThatTheServerFailsEndAndCanBeRetried()
+        {
+            QueryAPI api;
+            using (var gone = TorlatecServer.StandIn.Start(ServerFixture.User, ServerFixture.Password))
+            {
+                var was = Environment.GetEnvironmentVariable("TORLATEC_SERVER");
+                Environment.SetEnvironmentVariable("TORLATEC_SERVER", gone.Server);
+                try { api = Open("Gone A/S"); }
+                finally { Environment.SetEnvironmentVariable("TORLATEC_SERVER", was); }
+            }
+            var prices = new DebtorPriceListClient();
+            var warehouse = new InvWarehouseClient();
+            var variant = new InvStandardVariantClient();
+            var project = new ProjectClient();
+            foreach (var load in new Task[] { prices.LoadPrices(api), warehouse.LoadLocations(api), variant.LoadCombinations(api), project.LoadCategories(api), project.LoadTasks(api) })
+            {
+                var faulted = load.ContinueWith(t => t.IsFaulted);
+                Assert.True(faulted.Wait(10000) && faulted.Result);
+            }
+            Assert.False(prices.IsLoading() || warehouse.IsLoading() || variant.IsLoading() || project.IsLoading() || project.IsLoadingTask());
+        }
+
         [Fact]
         public void J45_ProjectBudgets()
         {
