@@ -294,8 +294,9 @@ namespace Torlatec.DataModel
             }
             if ((fieldsBlock & 0x0000000000000002) != 0)
             {
-                // Writes the count up to the last non-null variant, so trailing nulls are dropped
-                // and inner nulls are kept in position.
+                // From version 5, writes the count up to the last non-null variant, so trailing
+                // nulls are dropped and inner nulls are kept in position. Older versions write no
+                // count and always exactly two variants.
                 int noVar;
                 if (_Variant5 != null)
                     noVar = 5;
@@ -309,7 +310,10 @@ namespace Torlatec.DataModel
                     noVar = 1;
                 else
                     noVar = 0;
-                w.writeByte((byte)noVar);
+                if (SaveVersion >= 5)
+                    w.writeByte((byte)noVar);
+                else
+                    noVar = 2;
                 if (noVar >= 1)
                 {
                     Streaming.writeString(_Variant1, w);
