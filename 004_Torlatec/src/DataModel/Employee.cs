@@ -80,6 +80,15 @@ namespace Torlatec.DataModel
                 var task = qapi.Query<Torlatec.ClientTools.DataModel.EmpPayrollCategoryEmployeeClient>(this);
                 task.ContinueWith((t) =>
                 {
+                    if (t.IsFaulted || t.IsCanceled)
+                    {
+                        tcs = null;
+                        if (t.IsFaulted)
+                            tc.TrySetException(t.Exception.InnerExceptions);
+                        else
+                            tc.TrySetCanceled();
+                        return;
+                    }
                     var param = t.Result;
                     _EmpPrices = param;
                     // The source is cleared before the result is set, so IsLoading already reads
@@ -121,6 +130,15 @@ namespace Torlatec.DataModel
                 var task = qapi.Query<Torlatec.ClientTools.DataModel.TMJournalLineClient>(this, param);
                 task.ContinueWith((t) =>
                 {
+                    if (t.IsFaulted || t.IsCanceled)
+                    {
+                        tts = null;
+                        if (t.IsFaulted)
+                            ts.TrySetException(t.Exception.InnerExceptions);
+                        else
+                            ts.TrySetCanceled();
+                        return;
+                    }
                     var tmparam = t.Result;
                     _TMTransactions = tmparam;
                     tts = null;
