@@ -378,6 +378,37 @@ namespace Torlatec.Tests
             Assert.Equal(Ok, rep.LastError);
         }
 
+        static T[] ReadBack<T>(int clientApi, params T[] recs) where T : TorlatecStreamableEntity
+        {
+            var w = StreamingManagerReuse.Create();
+            w.ClientAPIVersion = clientApi;
+            w.ToStream(recs.Cast<TorlatecStreamableEntity>());
+            return StreamingManager.ToArray(typeof(T), w.ToByteArrayAndExit(), clientApi, 1).Cast<T>().ToArray();
+        }
+
+        [Fact]
+        public void ProjectRecordsReadBackAsWrittenForOlderClients()
+        {
+            var jl = ReadBack(60, new PrJournalLine { _Qty = 2.5, _Variant1 = "V1", _Project = "P1", _Employee = "E1" })[0];
+            Assert.Equal(new object[] { 2.5, "V1", "P1", "E1" }, new object[] { jl._Qty, jl._Variant1, jl._Project, jl._Employee });
+            var posted = ReadBack(60, new PrJournalPosted { _ReferenceId = "R1", _NumberSerie = "S1" })[0];
+            Assert.Equal(new[] { "R1", "S1" }, new[] { posted._ReferenceId, posted._NumberSerie });
+
+            var trans = ReadBack(70, new ProjectTrans { _LineNumber = 1, _Qty = 2, _Variant1 = "V1", _Task = "T1", _WorkSpace = "W1", _Project = "P1" },
+                new ProjectTrans { _LineNumber = 2, _Qty = 3, _Variant1 = "V1", _WorkSpace = "W2", _Project = "P1" });
+            Assert.Equal(new object[] { 2d, "V1", "T1", "W1", 3d, null, "W2", "P1" }, new object[] { trans[0]._Qty, trans[0]._Variant1, trans[0]._Task, trans[0]._WorkSpace, trans[1]._Qty, trans[1]._Task, trans[1]._WorkSpace, trans[1]._Project });
+            var sent = ReadBack(60, new ProjectTrans { _LineNumber = 1, _SendToOrder = 4, _Project = "P1", _Employee = "E1" })[0];
+            Assert.Equal(new[] { "P1", "E1" }, new[] { sent._Project, sent._Employee });
+
+            var budget = ReadBack(70, new ProjectBudgetLine { _Variant1 = "V1", _Employee = "E1", _Qty = 2.5, _Text = "x" })[0];
+            Assert.Equal(new object[] { "V1", "E1", 2.5, "x" }, new object[] { budget._Variant1, budget._Employee, budget._Qty, budget._Text });
+            var sum = ReadBack(70, new ProjectBudgetCategorySum { _Qty = 5, _Project = "P1" })[0];
+            Assert.Equal(new object[] { 5d, "P1" }, new object[] { sum._Qty, sum._Project });
+
+            var tm = ReadBack(88, new TMJournalLine { _Task = "T1", _Employee = "E1" }, new TMJournalLine { _Task = "T1", _Employee = "E1" });
+            Assert.Equal(new[] { "T1", "T1" }, tm.Select(l => l._Task));
+        }
+
         static EmpPayrollCategoryEmployeeClient Rate(Employee e, string cat, string project, string dc, double sales, double cost, DateTime from)
         {
             var r = new EmpPayrollCategoryEmployeeClient { _PayrollCategory = cat, _Project = project, _DCAccount = dc, _SalesPrice = sales, _CostPrice = cost, _ValidFrom = from };
