@@ -115,8 +115,9 @@ namespace Torlatec.ClientTools.DataModel
                         if (cache == null)
                         {
                             if (Session.GlobalSession == null) return null;
-                            comp.ProductionsPosted = cache = new IRowIdCache<ProductionPostedClient>();
-                            cache.Load(new QueryAPI(Session.GlobalSession, comp));
+                            cache = new IRowIdCache<ProductionPostedClient>();
+                            cache.Load(new QueryAPI(Session.GlobalSession, comp)).GetAwaiter().GetResult();
+                            comp.ProductionsPosted = cache;
                         }
                         return cache.Get(_LineNumber);
                     }
