@@ -185,7 +185,7 @@ namespace Torlatec.DataModel
 
         internal Dictionary<Type, IdKey> EmptyRows;
         Dictionary<Type, TableCache> StandardTableCache;
-        Dictionary<int, TableCache> UserTableCache;
+        Dictionary<int, TableCache> UserTableCache = new Dictionary<int, TableCache>();
 
         Dictionary<GlobalRowId, WeakReference> _docCache;
 
@@ -837,10 +837,6 @@ namespace Torlatec.DataModel
             TableCache tableCache;
             TaskCompletionSource<SQLCache> tcs;
             TableDataWithKey rec = null;
-
-            // The dictionary is created before the lock because the lock is taken on it.
-            if (UserTableCache == null)
-                UserTableCache = new Dictionary<int, TableCache>();
 
             lock (UserTableCache)
             {
