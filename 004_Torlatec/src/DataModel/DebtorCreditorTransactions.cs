@@ -544,8 +544,8 @@ namespace Torlatec.DataModel
                 if (_MobilePay > 0)
                 {
                     return Torlatec.Common.Utility.StringBuilderReuse.Create().Append("https://mobilepay.dk/erhverv/betalingslink/betalingslink-svar?phone=").Append(_MobilePay)
-                     .Append("&amount=").Append(_AmountOpen.ToString("0.00"))
-                     .Append("&comment=").Append(Localization.lookup("Invoice")).Append(_Invoice).Append("&lock=1").ToStringAndRelease();
+                     .Append("&amount=").Append(_AmountOpen.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture))
+                     .Append("&comment=").Append(System.Uri.EscapeDataString(Localization.lookup("Invoice") + _Invoice)).Append("&lock=1").ToStringAndRelease();
                 }
             }
 
@@ -566,8 +566,9 @@ namespace Torlatec.DataModel
                     if (Session.GlobalSession == null)
                         return null;
 
-                    ced.GLPosted = new IRowIdCache<GLDailyJournalPostedClient>();
-                    ced.GLPosted.Load(new QueryAPI(Session.GlobalSession, ced));
+                    var cache = new IRowIdCache<GLDailyJournalPostedClient>();
+                    cache.Load(new QueryAPI(Session.GlobalSession, ced)).GetAwaiter().GetResult();
+                    ced.GLPosted = cache;
                 }
                 return ced.GLPosted.Get(_JournalPostedId);
             }
