@@ -377,12 +377,12 @@ namespace Torlatec.DataModel
 
         public unsafe static byte[] readBytes(byte[] Org, CustomReader r, out bool IsEqual)
         {
-            // A length of zero or less means no array; IsEqual then reports whether the original
-            // was also null.
+            // A length of zero or less means no array. IsEqual is then false: a null original can
+            // stand for user fields that were unpacked, and those are stale now.
             int len = (int)r.readNum();
             if (len <= 0)
             {
-                IsEqual = (Org == null);
+                IsEqual = false;
                 return null;
             }
 
