@@ -538,15 +538,15 @@ namespace Torlatec.DataModel
             else
                 _Www = null;
 
-            // forceCreateNewRow is reported by Streaming.readBytes while it reads the custom-field
+            // unchanged is reported by Streaming.readBytes while it reads the custom-field
             // bytes against the cached record's bytes.
-            bool forceCreateNewRow;
-            _CustomFields = Streaming.readBytes(defValue._CustomFields, r, out forceCreateNewRow);
+            bool unchanged;
+            _CustomFields = Streaming.readBytes(defValue._CustomFields, r, out unchanged);
 
-            // When a new row is not forced, or the reader is for internal use, the cached row is
+            // When the bytes changed, or the reader is for internal use, the cached row is
             // dropped. UserField then rebuilds it lazily from _CustomFields. Otherwise the cached
             // record's row object is reused, so both records refer to the same instance.
-            if (!r.InternalUse && forceCreateNewRow)
+            if (!r.InternalUse && unchanged)
                 userFields = defValue.userFields; // point to the same as default, to not spend more memory 
             else
                 userFields = null;
