@@ -14,7 +14,7 @@ using Dims = System.Collections.Generic.List<Torlatec.API.GeneralLedger.ReportAP
 
 namespace Torlatec.Tests
 {
-    // General ledger jobs J23–J31. The stand-in answers their methods with Succeeded, or with a
+    // General ledger jobs. The stand-in answers their methods with Succeeded, or with a
     // one-byte Succeeded reply, which holds no rows.
     public class GeneralLedgerJobTests : IClassFixture<ServerFixture>
     {
@@ -37,7 +37,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J23_JournalsAndPostingFilesArePostedOrSimulated()
+        public void JournalsAndPostingFilesArePostedOrSimulated()
         {
             var journal = new GLDailyJournalClient { Journal = "DAY" };
             var sheet = new GLClosingSheetClient { _Name = "Year end" };
@@ -65,7 +65,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J24_JournalLinesAreMaintainedAndGenerated()
+        public void JournalLinesAreMaintainedAndGenerated()
         {
             GLDailyJournalClient day = new GLDailyJournalClient { Journal = "DAY" }, cash = new GLDailyJournalClient { Journal = "CASH" };
             var sheet = new GLClosingSheetClient { _Name = "Year end" };
@@ -87,7 +87,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J25_PostedVouchersAreCorrectedCancelledAndDeleted()
+        public void PostedVouchersAreCorrectedCancelledAndDeleted()
         {
             var debtor = new DebtorClient { Account = "D1" };
             var posted = new GLDailyJournalPostedClient();
@@ -117,7 +117,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J25_AReadLineTakesTheServersFlags()
+        public void AReadLineTakesTheServersFlags()
         {
             var trans = new GLTransClient { _Account = "1000", _Date = To, _Voucher = 7, _AmountCent = 100 };
             var crud = Company("Reread", trans);
@@ -150,7 +150,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J26_BalancesBudgetsAndVatSumsAreRequested()
+        public void BalancesBudgetsAndVatSumsAreRequested()
         {
             var crud = Company("Balances");
             var api = new ReportAPI(crud);
@@ -166,7 +166,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J27_TransactionsAreListed()
+        public void TransactionsAreListed()
         {
             var sheet = new GLClosingSheetClient { _Name = "Year end" };
             var posted = new GLDailyJournalPostedClient();
@@ -187,7 +187,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J28_FinancialYearsAreMaintained()
+        public void FinancialYearsAreMaintained()
         {
             var year = new CompanyFinanceYearClient { _FromDate = From, _ToDate = To };
             var api = new FinancialYearAPI(Company("Years", year));
@@ -197,7 +197,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J29_AccountsAndDimensionsAreJoined()
+        public void AccountsAndDimensionsAreJoined()
         {
             GLAccountClient cash = new GLAccountClient { Account = "1000" }, bank = new GLAccountClient { Account = "1100" };
             GLDimType1Client dept = new GLDimType1Client { Dimension = "D1" }, dept2 = new GLDimType1Client { Dimension = "D2" };
@@ -211,7 +211,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J30_BankLinesAreSettledOnlyWhenTheyBalance()
+        public void BankLinesAreSettledOnlyWhenTheyBalance()
         {
             var bank = new BankStatementClient { _Name = "Bank", _AllowedDifInMatch = 0.5 };
             var api = new BankStatementAPI(Company("Bank", bank));
@@ -242,7 +242,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J31_DocumentsAreAttachedApprovedAndMoved()
+        public void DocumentsAreAttachedApprovedAndMoved()
         {
             var doc = new VouchersClient { _Text = "Invoice" };
             var debtor = new DebtorClient { Account = "D1" };

@@ -22,7 +22,7 @@ using PrReportAPI = Torlatec.API.Project.ReportAPI;
 namespace Torlatec.Tests
 {
     /// <summary>
-    /// Order, invoice, CRM, inventory and project jobs (J32-J36, J39-J49) against the stand-in.
+    /// Order, invoice, CRM, inventory and project jobs against the stand-in.
     /// </summary>
     public class OrderInventoryProjectJobTests : IClassFixture<ServerFixture>
     {
@@ -83,7 +83,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J32_OrdersArePostedAndOnlyARealPostingDirtiesTheAccountCache()
+        public void OrdersArePostedAndOnlyARealPostingDirtiesTheAccountCache()
         {
             var api = Open("Post A/S");
             var order = Order(api, Row(api, new DebtorClient { _Account = "100" }), 1);
@@ -101,7 +101,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J33_InvoicesAreSentMarkedAndFetched()
+        public void InvoicesAreSentMarkedAndFetched()
         {
             var inv = new DCInvoiceAPI(Open("Send A/S"));
             var invoice = new DebtorInvoiceClient { _DCAccount = "100", _Date = Day };
@@ -112,7 +112,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J34_InvoiceLookupsAndMaintenance()
+        public void InvoiceLookupsAndMaintenance()
         {
             var inv = new DCInvoiceAPI(Open("Lookup A/S"));
             var invoice = new DebtorInvoiceClient { _DCAccount = "100", _Date = Day };
@@ -126,7 +126,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J35_OrderOperations()
+        public void OrderOperations()
         {
             var api = Open("Orders A/S");
             var debtor = Row(api, new DebtorClient { _Account = "100" });
@@ -157,7 +157,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J35_DeliveryNoteLinesKeepWarehouseDiscountVariantsAndBatches()
+        public void DeliveryNoteLinesKeepWarehouseDiscountVariantsAndBatches()
         {
             var lines = Sent(APIVersion.CurrentVersion,
                 new DebtorDeliveryNoteLine { _Item = "A", _Warehouse = "W1", _Location = "L1", _DiscountPct = 10, _Variant1 = "Red", _Variant2 = "XL", _LineNumber = 1 },
@@ -170,7 +170,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J35_OrderRecordsReadBackForOlderClients()
+        public void OrderRecordsReadBackForOlderClients()
         {
             Assert.Equal("G", Sent(76, new CreditorOrderCost { _Code = "F", _Amount = 5 }, new CreditorOrderCost { _Code = "G" })[1]._Code);
             Assert.Equal("G", Sent(76, new CreditorOrderCostLine { _CostGroup = "F", _Item = "I" }, new CreditorOrderCostLine { _CostGroup = "G" })[1]._CostGroup);
@@ -184,7 +184,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J35_ReloadedOrdersAndInvoicesDropOldValues()
+        public void ReloadedOrdersAndInvoicesDropOldValues()
         {
             var order = new DebtorOrderClient { _Currency = Currencies.USD, _ExchangeRate = 7, _Prospect = 5, _ApprovedDate = Day };
             var invoice = new DebtorInvoiceClient { _PackNote = 9, _ReferenceNumber = "R", _NoEndDiscountAmount = 3 };
@@ -200,7 +200,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J36_AccountsAreMergedAndLinked()
+        public void AccountsAreMergedAndLinked()
         {
             var api = Open("Merge A/S");
             var m = new MaintableAPI(api);
@@ -213,7 +213,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J39_CrmCampaignsAndProspects()
+        public void CrmCampaignsAndProspects()
         {
             var api = Open("Crm A/S");
             var crm = new CrmAPI(api);
@@ -223,7 +223,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J40_ItemsWarehousesAndLocationsAreMerged()
+        public void ItemsWarehousesAndLocationsAreMerged()
         {
             var inv = new InventoryAPI(Open("Items A/S"));
             AllOk(() => inv.JoinTwoLocations(new InvLocationClient { _Warehouse = "W1", _Location = "L1" }, new InvWarehouseClient { _Warehouse = "W2" }),
@@ -231,7 +231,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J41_InventoryJournalsArePosted()
+        public void InventoryJournalsArePosted()
         {
             var api = Open("Stock A/S");
             var post = new InvPostingAPI(api);
@@ -243,7 +243,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J42_ProductionOrders()
+        public void ProductionOrders()
         {
             var prod = new ProductionAPI(Open("Production A/S"));
             var order = new ProductionOrderClient();
@@ -253,7 +253,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J43_SingleInventoryTransactionsAreChanged()
+        public void SingleInventoryTransactionsAreChanged()
         {
             var tr = new TransactionsAPI(Open("Trans A/S"));
             var trans = new InvTransClient { _Item = "A", _Date = Day, _LineNumber = 3, _Qty = -1 };
@@ -265,7 +265,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J44_InventoryStatisticsAndLookups()
+        public void InventoryStatisticsAndLookups()
         {
             var api = Open("Stat A/S");
             var rep = new InvReportAPI(api);
@@ -290,7 +290,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J44_InventoryRowsReadBackForOlderClients()
+        public void InventoryRowsReadBackForOlderClients()
         {
             var trans = SentToOldClient(70, new InvTransClient { _Item = "A", _Variant1 = "Red", _Qty = 3 }, new InvTransClient { _Item = "B", _Qty = 4 });
             Assert.Equal(new object[] { "Red", 3d, "B", 4d }, new object[] { trans[0]._Variant1, trans[0]._Qty, trans[1]._Item, trans[1]._Qty });
@@ -301,13 +301,13 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J44_EndDiscountIsTakenOffTheLineAmount()
+        public void EndDiscountIsTakenOffTheLineAmount()
         {
             Assert.Equal(180d, new InvTransClient { _Price = 100, _Qty = 2, _EndDiscountPct = 10 }._AmountNet);
         }
 
         [Fact]
-        public void J16_LoadsThatTheServerFailsEndAndCanBeRetried()
+        public void LoadsThatTheServerFailsEndAndCanBeRetried()
         {
             QueryAPI api;
             using (var gone = TorlatecServer.StandIn.Start(ServerFixture.User, ServerFixture.Password))
@@ -330,7 +330,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J45_ProjectBudgets()
+        public void ProjectBudgets()
         {
             var api = Open("Budget A/S");
             var b = new BudgetAPI(api);
@@ -343,7 +343,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J46_ProjectInvoicing()
+        public void ProjectInvoicing()
         {
             var api = Open("PrInvoice A/S");
             var inv = new PrInvoiceAPI(api);
@@ -356,7 +356,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J47_ProjectJournalsArePosted()
+        public void ProjectJournalsArePosted()
         {
             var post = new PrPostingAPI(Open("PrPost A/S"));
             var journal = new PrJournal { _Journal = "J" };
@@ -369,7 +369,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J48_ProjectTotals()
+        public void ProjectTotals()
         {
             var api = Open("PrTotals A/S");
             var rep = new PrReportAPI(api);
@@ -417,7 +417,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J49_EmployeePricesComeFromTheRateMatrix()
+        public void EmployeePricesComeFromTheRateMatrix()
         {
             var api = Open("Prices A/S", true);
             Assert.Equal(Ok, api.Insert(new[] { new EmpPayrollCategoryClient { _Number = "Default" }, new EmpPayrollCategoryClient { _Number = "Normal", _SalesPrice = 500, _Rate = 300 } }).Result);

@@ -253,7 +253,7 @@ namespace Torlatec.Tests
         }
 
         [Fact]
-        public void J55_TriggersAndCalculatedFields_LoadParseAndRun()
+        public void TriggersAndCalculatedFields_LoadParseAndRun()
         {
             var s = ServerFixture.LogIn();
             var api = new CrudAPI(s, ServerFixture.NewCompany(s, "Scripts A/S"));

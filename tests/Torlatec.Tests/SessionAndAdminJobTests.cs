@@ -15,7 +15,7 @@ using DCInvoiceAPI = Torlatec.API.DebtorCreditor.InvoiceAPI;
 namespace Torlatec.Tests
 {
     /// <summary>
-    /// Session, company administration and admin jobs (J3, J5-J14, J18-J22) against the stand-in,
+    /// Session, company administration and admin jobs against the stand-in,
     /// which answers these methods with the plain answer of their call form.
     /// </summary>
     public class SessionAndAdminJobTests : IClassFixture<ServerFixture>

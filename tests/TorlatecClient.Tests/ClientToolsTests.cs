@@ -17,7 +17,7 @@ namespace TorlatecClient.Tests
     public class ClientToolsTests
     {
         [Fact]
-        public void J56_FilterSortHelper_TurnsUserInputIntoFiltersAndSortOrder()
+        public void FilterSortHelper_TurnsUserInputIntoFiltersAndSortOrder()
         {
             Client.Init();
             var helper = new FilterSortHelper(typeof(GLAccountClient), new[] {
@@ -50,7 +50,7 @@ namespace TorlatecClient.Tests
         }
 
         [Fact]
-        public void J57_Localization_LabelsUserLabelsLanguagesAndAppEnums()
+        public void Localization_LabelsUserLabelsLanguagesAndAppEnums()
         {
             Client.Init();
             var en = Localization.GetLocalization(Language.en);
@@ -76,7 +76,7 @@ namespace TorlatecClient.Tests
         }
 
         [Fact]
-        public void J58_Compression_RoundTripsThroughEveryForm()
+        public void Compression_RoundTripsThroughEveryForm()
         {
             Client.Init();
             var data = Encoding.ASCII.GetBytes(string.Join(";", Enumerable.Range(0, 2000)));
@@ -91,7 +91,7 @@ namespace TorlatecClient.Tests
         }
 
         [Fact]
-        public void J58_Streaming_MoneyInHundredthsAndPackedDates()
+        public void Streaming_MoneyInHundredthsAndPackedDates()
         {
             var ms = new MemoryStream();
             var w = new BinaryWriter(ms);
@@ -113,7 +113,7 @@ namespace TorlatecClient.Tests
         }
 
         [Fact]
-        public void J59_PriceDoubleDecimalsAndEmptyDateTime()
+        public void PriceDoubleDecimalsAndEmptyDateTime()
         {
             var inv = CultureInfo.InvariantCulture;
             Assert.Equal("12.50", new PriceDouble(12.5).ToString("N2", inv));
@@ -131,7 +131,7 @@ namespace TorlatecClient.Tests
         }
 
         [Fact]
-        public void J60_CheckDebtorKeyWords_MergesRecordValuesIntoMailText()
+        public void CheckDebtorKeyWords_MergesRecordValuesIntoMailText()
         {
             Client.Init();
             var debtor = new DebtorClient { _Account = "D1", _Name = "Anna", CreditMax = 1234.5, _Language = Language.en };
@@ -142,7 +142,7 @@ namespace TorlatecClient.Tests
         }
 
         [Fact]
-        public void J60_UtilFunctions_NamesErrorsDistanceAndEncodings()
+        public void UtilFunctions_NamesErrorsDistanceAndEncodings()
         {
             Client.Init();
             Assert.Equal("United Kingdom", UtilFunctions.CountryName(CountryCode.UnitedKingdom));

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace TorlatecClient.Tests;
 
-/// <summary>J37 OIOUBL export and J38 reading the document back as the import does.</summary>
+/// <summary>OIOUBL export and reading the document back as the import does.</summary>
 public class OioublJobTests
 {
     static readonly byte[] Pdf = { 37, 80, 68, 70 };

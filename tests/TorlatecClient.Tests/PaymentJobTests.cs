@@ -13,7 +13,7 @@ using static Torlatec.Common.PaymentStatusLevel;
 
 namespace TorlatecClient.Tests;
 
-/// <summary>J50-J54: direct-debit payment and mandate files, return files, status changes, bank helpers.</summary>
+/// <summary>Direct-debit payment and mandate files, return files, status changes, bank helpers.</summary>
 public class PaymentJobTests
 {
     static readonly DateTime Easter = new DateTime(2019, 4, 23);

@@ -38,7 +38,7 @@ namespace TorlatecClient.Tests
         }
 
         [Fact]
-        public void J26_Format_SumsRangesAndEvaluatesFormulasPerDimension()
+        public void Format_SumsRangesAndEvaluatesFormulasPerDimension()
         {
             Client.Init();
             // A posting account is one whose type is above GroupEnd (GLAccount._PostingAccount).
@@ -70,7 +70,7 @@ namespace TorlatecClient.Tests
         }
 
         [Fact]
-        public void J55_Script_RulesDivisionByZeroAndSyntaxErrors()
+        public void Script_RulesDivisionByZeroAndSyntaxErrors()
         {
             var ts = new TorlatecScript(false);
             double V(string s) => ts.parse(s, ValueType.Number).expr.Value();
@@ -90,7 +90,7 @@ namespace TorlatecClient.Tests
         }
 
         [Fact]
-        public void J55_CSharpScripts_CompileRunAndReportTheLine()
+        public void CSharpScripts_CompileRunAndReportTheLine()
         {
             Client.Init();
             var rec = new GLAccountClient { _Account = "1000", _Name = "Cash" };
