@@ -102,14 +102,14 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source
                 return resolved;
             }
 
-            private static IEnumerable<string> ExpandOnComma(string numberWang)
+            private static IEnumerable<string> ExpandOnComma(string accountNumberOrInterval)
             {
-                return numberWang.Split(new[] { ',' });
+                return accountNumberOrInterval.Split(new[] { ',' });
             }
 
-            private static IEnumerable<string> ExpandOnMinusSign(string numberWang)
+            private static IEnumerable<string> ExpandOnMinusSign(string accountNumberOrInterval)
             {
-                string[] split = numberWang.Split(new[] { '-' });
+                string[] split = accountNumberOrInterval.Split(new[] { '-' });
                 // Only the first two parts count: "5-7-9" expands like "5-7" and the 9 is ignored.
                 if (split.Length >= 2)
                 {
@@ -134,9 +134,9 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source
                 return Enumerable.Range(start, end + 1 - start).Select(x => x.ToString());
             }
 
-            private static IEnumerable<string> ExpandOnPlusSign(string numberWang)
+            private static IEnumerable<string> ExpandOnPlusSign(string accountNumberOrInterval)
             {
-                return numberWang.Split(new[] { '+' });
+                return accountNumberOrInterval.Split(new[] { '+' });
             }
 
             internal IEnumerable<string> AsAcountNumbers(AccountNumberInterval accountNumberInterval)
