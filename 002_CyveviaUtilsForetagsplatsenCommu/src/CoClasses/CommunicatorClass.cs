@@ -386,10 +386,10 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
                 keyFigureDataList.Add(keyFigureData);
             }
 
-            CompanyKeyFigureDataResource coar = CurrentApiClient.Client.GetCompanyKeyFigureDataResource(
+            CompanyKeyFigureDataResource ckfdr = CurrentApiClient.Client.GetCompanyKeyFigureDataResource(
                 GetCompanyId(agencyId, businessIdentityCode));
 
-            coar.Update(yearId, keyFigureDataList);
+            ckfdr.Update(yearId, keyFigureDataList);
 
             return true;
         }
@@ -398,10 +398,10 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
         {
             try
             {
-                CompanyFiscalYearResource coar = CurrentApiClient.Client.GetCompanyFiscalYearResource(
+                CompanyFiscalYearResource fyr = CurrentApiClient.Client.GetCompanyFiscalYearResource(
                     GetCompanyId(agencyId, businessIdentityCode));
 
-                List<FiscalYear> fyList = coar.List();
+                List<FiscalYear> fyList = fyr.List();
 
                 // Single throws when zero or several years match the dates; the catch below turns
                 // either case into an empty string.
@@ -450,7 +450,7 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
         /// </summary>
         public string CreateDocumentDirectories(string agencyId, string businessIdentityCode, string dirPath)
         {
-            string errorString="";
+            string folderPath="";
 
             try
             {
@@ -477,14 +477,14 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
 
                         // Also used as the folder name in the Conflict message, so it holds the
                         // last folder that was attempted.
-                        errorString = "/" + actstring.TrimStart('/').TrimEnd('/');
+                        folderPath = "/" + actstring.TrimStart('/').TrimEnd('/');
                         folderToCreate.created = DateTime.Now;
 
                         foreach (Document item in rootFolder.children)
                         {
                             if (item is DocumentFolder)
                             {
-                                if (DirectoryExist(item as DocumentFolder, errorString))
+                                if (DirectoryExist(item as DocumentFolder, folderPath))
                                 {
                                     isok = false;
                                     break;
@@ -503,7 +503,7 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
                 switch (ex.TypeOfError)
                 {
                     case "Conflict":
-                        return String.Format(GetText("CreateDocumentDirectories_DirectoryExists"), errorString);
+                        return String.Format(GetText("CreateDocumentDirectories_DirectoryExists"), folderPath);
                     case "NotFound":
                         return GetText("UploadDocumentStream_CompanyNotFound");
                     case "Forbidden":
