@@ -41,7 +41,7 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source
             {
                 // Returns a new empty list on each call, which gives the recursion nothing to walk
                 // for leaves.
-                return new List<IChartOfAccountChild>(Enumerable.Empty<IChartOfAccountChild>());
+                return new List<IChartOfAccountChild>();
             }
             return group.children;
         }

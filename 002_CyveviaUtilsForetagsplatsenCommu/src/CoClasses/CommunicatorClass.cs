@@ -191,7 +191,7 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
                         return InitReuseResultEnum.UnknownError;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return InitReuseResultEnum.UnknownError;
                 }
@@ -654,7 +654,7 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
 
                 try
                 {
-                    KeyFigurePreset result = ckfpr.Get(id);
+                    ckfpr.Get(id);
                 }
                 catch (ApiException ex)
                 {
