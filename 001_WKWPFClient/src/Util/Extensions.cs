@@ -150,7 +150,7 @@ namespace WKWPFClient.Util
             {
                 var currYearPostings = arrayWithYears[i];
                 var currYear = _FinanceYears[i];
-                IEnumerable<SaldoModel> currModels = currYearPostings.ToSaldoModel2(rounding, from, to, currYear, accountTypeLookup);
+                IEnumerable<SaldoModel> currModels = currYearPostings.ToSaldoModelForYear(rounding, from, to, currYear, accountTypeLookup);
                 models.AddRange(currModels);
             }
 
@@ -160,7 +160,7 @@ namespace WKWPFClient.Util
         /// <summary>
         /// Builds one saldo row per account for a single financial year.
         /// </summary>
-        private static IEnumerable<SaldoModel> ToSaldoModel2(this IEnumerable<GLTransClient> clients, Rounding rounding, DateTime from, DateTime to, CompanyFinanceYearClient currYear, ILookup<string, string> accountTypeLookup)
+        private static IEnumerable<SaldoModel> ToSaldoModelForYear(this IEnumerable<GLTransClient> clients, Rounding rounding, DateTime from, DateTime to, CompanyFinanceYearClient currYear, ILookup<string, string> accountTypeLookup)
         {
             var currentModels = clients.GroupBy(s => s.Account)
                     .Select(x => new
