@@ -80,7 +80,7 @@ namespace WKWPFClient.Util
                     rounded = Math.Round(sum / 1000000, 0, MidpointRounding.AwayFromZero) * 1000000;
                     break;
                 case Rounding.HeleKroner:
-                    rounded = Math.Round((sum / 1), 0, MidpointRounding.AwayFromZero);
+                    rounded = Math.Round(sum, 0, MidpointRounding.AwayFromZero);
                     break;
             }
 
