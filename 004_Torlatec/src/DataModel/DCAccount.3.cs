@@ -696,8 +696,6 @@ namespace Torlatec.DataModel
             _OurAccount = (fields & (1L << 55)) != 0 ? Streaming.readString(r, cached._OurAccount, 20) : null;
             _VatNumber = (fields & (1L << 56)) != 0 ? Streaming.readString(r, cached._VatNumber, 20) : null;
             _Www = (fields & (1L << 57)) != 0 ? Streaming.readString(r, cached._Www, 60) : null;
-            // Read as a 16-bit money value, a different reader from the writeMoney call on the
-            // save side.
             if ((fields & (1L << 58)) != 0)
                 _PaymentFee = Streaming.readMoney16(r);
             _RefInPayment = (extra & 1) != 0 ? Streaming.readString(r, cached._RefInPayment, 30) : null;

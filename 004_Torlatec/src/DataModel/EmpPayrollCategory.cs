@@ -134,8 +134,6 @@ namespace Torlatec.DataModel
             {
                 _InternalProject = Streaming.ReadKeyStr(r, typeof(Project));
                 _InternalType = (InternalType)r.readByte();
-                // Factor is read with the 16-bit money reader, while the other amounts use the
-                // 32-bit one.
                 _Factor = Streaming.readMoney16Null(r);
             }
         }

@@ -122,8 +122,6 @@ namespace Torlatec.DataModel
 
             _CompanyId = r.CompanyId;
             _RowId = (int)r.readNum();
-            // Read as 16-bit money while _FixedPrice is read as 32-bit. Both are written with the
-            // same writeMoney, so the writer must produce the widths these readers expect.
             _Rate = Streaming.readMoney16Null(r);
             _FixedPrice = Streaming.readMoney32Null(r);
             _FromDate = Streaming.readSmallDateNull(r);

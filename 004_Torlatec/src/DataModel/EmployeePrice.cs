@@ -60,8 +60,6 @@ namespace Torlatec.DataModel
             _PrCategory = Streaming.ReadKeyStr(r, typeof(PrCategory));
             _Flags = r.readByte();
             _InvoiceText = Streaming.readStringClientOrg(r, _InvoiceText, 50);
-            // Prices are read back with the nullable 32-bit money reader, although saveFields
-            // writes them with writeMoney.
             _CostPrice = Streaming.readMoney32Null(r);
             _SalesPrice = Streaming.readMoney32Null(r);
         }

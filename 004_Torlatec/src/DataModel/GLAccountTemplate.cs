@@ -158,8 +158,6 @@ namespace Torlatec.DataModel
                 _GLOffsetAccountId = StreamingManager.readShortId(r);
             if ((flags & 4) != 0)
                 _Amount = r.readMoneyNull();
-            // The percentage is read with readMoney16Null, while the amount uses readMoneyNull;
-            // both are written with writeMoneyNotNull.
             if ((flags & 16) != 0)
                 _Pct = r.readMoney16Null();
             if ((flags & 8) != 0)

@@ -663,8 +663,6 @@ namespace Torlatec.DataModel
 			_Invoice = (int)r.readNum();
 			_Package = r.readByte();
 			_Flags = r.readByte();
-			// Amounts are read with the 32-bit money reader and percentages with the 16-bit one.
-			// The writer uses writeMoney for both.
 			_LineAmount = (double)Streaming.readMoney32Null(r);
 			_DiscountPct = (double)Streaming.readMoney16Null(r);
 			_AdminCharge = (double)Streaming.readMoney32Null(r);
