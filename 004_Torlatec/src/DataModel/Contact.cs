@@ -240,11 +240,11 @@ namespace Torlatec.DataModel
                 else
                     _DCAccount = Streaming.readString(r, memberCache._DCAccount, 20);
             }
-            bool isNew;
-            _CustomFields = Streaming.readBytes(memberCache._CustomFields, r, out isNew);
+            bool unchanged;
+            _CustomFields = Streaming.readBytes(memberCache._CustomFields, r, out unchanged);
             // The cached unpacked row is reused only when the byte block is new and the reader is
             // not for internal use; otherwise it is unpacked again on demand.
-            if (!r.InternalUse && isNew)
+            if (!r.InternalUse && unchanged)
                 userFields = memberCache.userFields;
             else
                 userFields = null;

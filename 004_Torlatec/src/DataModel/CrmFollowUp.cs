@@ -279,10 +279,10 @@ namespace Torlatec.DataModel
                 default: _Account = r.readString(_Account, 100); break;
             }
 
-            _CustomFields = Streaming.readBytes(_CustomFields, r, out var hasValue);
+            _CustomFields = Streaming.readBytes(_CustomFields, r, out var unchanged);
             // Dropping the unpacked row makes later reads unpack the bytes just loaded instead of
             // showing stale values.
-            if (r.InternalUse || !hasValue || _CustomFields != null)
+            if (r.InternalUse || !unchanged || _CustomFields != null)
                 userFields = null;
         }
         #endregion

@@ -792,11 +792,11 @@ namespace Torlatec.DataModel
             // base stays unchanged and each record decodes against the same blank base.
             r.clientParm2 = SavedWithVersion >= 12 ? this : orgParm; // we cannot have clientParm2 to contain our self in all read-cases
 
-            bool found;
+            bool unchanged;
             // Any unpacked row is cleared on internal reads, when the bytes changed or whenever a
             // row is held, so the next access unpacks from the new bytes.
-            _CustomFields = Streaming.readBytes(_CustomFields, r, out found);
-            if (r.InternalUse || !found || userFields != null)
+            _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
+            if (r.InternalUse || !unchanged || userFields != null)
                 userFields = null;
         }
 

@@ -1338,12 +1338,12 @@ namespace Torlatec.DataModel
                 _Lines = (short)r.readNum();
             }
 
-            // customFieldsRead reports whether custom-field bytes were present in the stream. The
+            // unchanged reports whether custom-field bytes were present in the stream. The
             // built user-field row is taken over from the cached record only when bytes were read
             // and the reader is not InternalUse. Otherwise it is cleared so UserField rebuilds
             // from _CustomFields on first use.
-            _CustomFields = Streaming.readBytes(basedOn._CustomFields, r, out var customFieldsRead);
-            if ((!r.InternalUse) & customFieldsRead)
+            _CustomFields = Streaming.readBytes(basedOn._CustomFields, r, out var unchanged);
+            if ((!r.InternalUse) & unchanged)
                 userFields = basedOn.userFields;
             else
                 userFields = null;

@@ -818,8 +818,8 @@ namespace Torlatec.DataModel
                 // The packed user-field bytes are kept raw and only unpacked on demand through
                 // UserField. Any already unpacked row is dropped unless the stream is flagged for
                 // internal use.
-                _CustomFields = Streaming.readBytes(_CustomFields, r, out bool intUse);
-                if (r.InternalUse || !intUse)
+                _CustomFields = Streaming.readBytes(_CustomFields, r, out bool unchanged);
+                if (r.InternalUse || !unchanged)
                     userFields = null;
             }
             else

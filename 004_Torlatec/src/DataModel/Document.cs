@@ -617,8 +617,8 @@ namespace Torlatec.DataModel
             {
                 // Custom field bytes replace any materialised user fields if the read failed or
                 // internal use is requested; otherwise the already built userFields stay in use.
-                _CustomFields = Streaming.readBytes(_CustomFields, r, out var ok);
-                if (r.InternalUse || (!ok))
+                _CustomFields = Streaming.readBytes(_CustomFields, r, out var unchanged);
+                if (r.InternalUse || (!unchanged))
                     this.userFields = null;
             }
 

@@ -463,12 +463,12 @@ namespace Torlatec.DataModel
             if ((fields & 1024) != 0) _Approver2 = Torlatec.DataModel.Streaming.ReadKeyStr(r, typeof(Torlatec.DataModel.Employee)); else _Approver2 = null;
             if ((fields & 524288) != 0) _Warehouse = Torlatec.DataModel.Streaming.ReadKeyStr(r, typeof(Torlatec.DataModel.InvWarehouse)); else _Warehouse = null;
 
-            bool hasChanged;
-            // hasChanged comes from readBytes. Unpacked user fields are taken over from the cached
+            bool unchanged;
+            // unchanged comes from readBytes. Unpacked user fields are taken over from the cached
             // record only when the bytes changed and the reader is not for internal use. In every
             // other case they are dropped and rebuilt lazily from _CustomFields.
-            _CustomFields = Torlatec.DataModel.Streaming.readBytes(x._CustomFields, r, out hasChanged);
-            if (!r.InternalUse && hasChanged)
+            _CustomFields = Torlatec.DataModel.Streaming.readBytes(x._CustomFields, r, out unchanged);
+            if (!r.InternalUse && unchanged)
                 userFields = x.userFields;
             else
                 userFields = null;

@@ -575,9 +575,9 @@ using Torlatec.DataModel;
 
             if ((iMask & 549755813888) != 0)
             {
-                bool _metaDataAtEnd;
-                _CustomFields = Streaming.readBytes(_CustomFields, r, out _metaDataAtEnd);
-                if (r.InternalUse || _metaDataAtEnd == false) userFields = null;
+                bool unchanged;
+                _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
+                if (r.InternalUse || unchanged == false) userFields = null;
             }
             else
             {

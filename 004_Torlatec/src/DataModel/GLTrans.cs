@@ -760,12 +760,12 @@ namespace Torlatec.DataModel
 
             if ((mask & (1L << 32)) != 0)
             {
-                bool hasUserFields;
-                _CustomFields = Streaming.readBytes(_CustomFields, r, out hasUserFields);
+                bool unchanged;
+                _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
                 // The raw bytes are always kept. Any parsed row is dropped unless the stream is
                 // for outside use and actually holds user fields, so it is rebuilt lazily from
                 // _CustomFields.
-                if (r.InternalUse || !hasUserFields)
+                if (r.InternalUse || !unchanged)
                     userFields = null;
             }
             else

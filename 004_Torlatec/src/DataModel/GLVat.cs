@@ -360,12 +360,12 @@ namespace Torlatec.DataModel
                 _UnrealizedAccount = Streaming.ReadKeyStr(r, typeof(GLAccount));
             if (SavedWithVersion >= 6)
             {
-                bool sendReference;
-                _CustomFields = Streaming.readBytes(obj._CustomFields, r, out sendReference);
+                bool unchanged;
+                _CustomFields = Streaming.readBytes(obj._CustomFields, r, out unchanged);
                 // The cached row's unpacked user fields are shared only when the stream marks the
                 // bytes as a reference and the reader is not for internal use. Otherwise they are
                 // unpacked lazily from _CustomFields.
-                if (sendReference && !r.InternalUse)
+                if (unchanged && !r.InternalUse)
                     userFields = obj.userFields;
                 else
                     userFields = null;

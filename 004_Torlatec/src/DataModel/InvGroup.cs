@@ -293,12 +293,12 @@ namespace Torlatec.DataModel
         
             if (SavedWithVersion >= 5)
             {
-                bool hasUserFields;
-                _CustomFields = Streaming.readBytes(_obj._CustomFields, r, out hasUserFields);
+                bool unchanged;
+                _CustomFields = Streaming.readBytes(_obj._CustomFields, r, out unchanged);
                 // The cached record's parsed row is reused only when the stream carries user
                 // fields and the reader is not for internal use. Otherwise the row is dropped, so
                 // UserField rebuilds it from _CustomFields on demand.
-                if (hasUserFields && !r.InternalUse)
+                if (unchanged && !r.InternalUse)
                     userFields = _obj.userFields;
                 else
                     userFields = null;

@@ -155,11 +155,11 @@ namespace Torlatec.DataModel
                 _Sorting = Streaming.readNum16Null(r);
             if (SavedWithVersion >= 3)
             {
-                bool unknownFields;
+                bool unchanged;
                 // A previously unpacked row is discarded when the reader is for internal use or
                 // the stream has no unknown fields. Otherwise the unpacked values are kept.
-                _CustomFields = Streaming.readBytes(_CustomFields, r, out unknownFields);
-                if (r.InternalUse || !unknownFields)
+                _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
+                if (r.InternalUse || !unchanged)
                     userFields = null;
             }
 

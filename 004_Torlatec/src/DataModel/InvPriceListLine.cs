@@ -377,12 +377,12 @@ namespace Torlatec.DataModel
             r.clientParm = this;
             if ((savemask & 524288) != 0)
             {
-                bool hasTableField;
-                _CustomFields = Streaming.readBytes(_CustomFields, r, out hasTableField);
+                bool unchanged;
+                _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
                 // The packed row is kept only when the bytes carry table-field data and the reader
                 // is not for internal use. Otherwise the row is cleared and rebuilt lazily from
                 // _CustomFields.
-                if (r.InternalUse || !hasTableField)
+                if (r.InternalUse || !unchanged)
                     userFields = null;
             }
             else

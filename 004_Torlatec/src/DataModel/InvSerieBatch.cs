@@ -214,12 +214,12 @@ namespace Torlatec.DataModel
             {
                 _QtyMarked = StreamingManager.readDouble(r);
                 _QtyInitial = Streaming.readDoubleNull(r);
-                bool retUserFields;
+                bool unchanged;
                 // Only version 5 carries custom-field bytes. A row unpacked earlier is dropped for
                 // internal reads or when no user fields came back, so it cannot hide the newly
                 // loaded bytes.
-                _CustomFields = Streaming.readBytes(_CustomFields, r, out retUserFields);
-                if (r.InternalUse || !retUserFields)
+                _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
+                if (r.InternalUse || !unchanged)
                     userFields = null;
             }
             else

@@ -247,11 +247,11 @@ namespace Torlatec.DataModel
 
             if ((masterMask & (int)SaveMask.UserField) != 0)
             {
-                bool hasBeenCached;
-                _CustomFields = Streaming.readBytes(_CustomFields, r, out hasBeenCached);
+                bool unchanged;
+                _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
                 // Parsed fields are dropped unless the bytes came from the reader's cache and this
                 // is not internal use, so a stale parse never hides newer raw bytes.
-                if (r.InternalUse || !hasBeenCached)
+                if (r.InternalUse || !unchanged)
                     userFields = null;
             }
             else

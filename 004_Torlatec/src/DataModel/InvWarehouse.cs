@@ -174,12 +174,12 @@ namespace Torlatec.DataModel
                 _Sorting = Streaming.readNum16Null(r);
             if (SavedWithVersion >= 3)
             {
-                bool unknownZero;
-                _CustomFields = Streaming.readBytes(defval._CustomFields, r, out unknownZero);
-                // When the reader reports unknownZero and the read is not internal, the parsed
+                bool unchanged;
+                _CustomFields = Streaming.readBytes(defval._CustomFields, r, out unchanged);
+                // When the reader reports unchanged and the read is not internal, the parsed
                 // user fields of the cached row are kept. Otherwise any parsed row is dropped, so
                 // the next access reparses _CustomFields.
-                if (unknownZero && !r.InternalUse)
+                if (unchanged && !r.InternalUse)
                     userFields = defval.userFields;
                 else
                     userFields = null;
@@ -522,11 +522,11 @@ namespace Torlatec.DataModel
             // Trans is always replaced with a new object, so it is never null after a load, even
             // when no transaction was stored.
             Trans = new InvTransClient();
-            bool unknownZero;
-            _CustomFields = Streaming.readBytes(_CustomFields, r, out unknownZero);
-            // Internal reads, or bytes that are not unknownZero, drop the parsed row so it is
+            bool unchanged;
+            _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
+            // Internal reads, or bytes that are not unchanged, drop the parsed row so it is
             // rebuilt from the new bytes.
-            if (r.InternalUse || !unknownZero)
+            if (r.InternalUse || !unchanged)
                 userFields = null;
             if (r.readByte() != 0)
             {

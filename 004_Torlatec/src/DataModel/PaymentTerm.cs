@@ -296,12 +296,12 @@ namespace Torlatec.DataModel
             // For format 1, _CustomFields and userFields are left as they were before the load.
             if (SavedWithVersion >= 2)
             {
-                bool HasDevFields;
-                _CustomFields = Streaming.readBytes(oldRow._CustomFields, r, out HasDevFields);
+                bool unchanged;
+                _CustomFields = Streaming.readBytes(oldRow._CustomFields, r, out unchanged);
                 // The cached row's live user fields are reused only when the stream flags
                 // developer fields and the reader is not internal. Otherwise the next access
                 // rebuilds them from _CustomFields.
-                if (HasDevFields && !r.InternalUse)
+                if (unchanged && !r.InternalUse)
                     userFields = oldRow.userFields;
                 else
                     userFields = null;

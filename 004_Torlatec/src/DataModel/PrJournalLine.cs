@@ -643,8 +643,8 @@ namespace Torlatec.DataModel
             // bytes.
             if ((sv & 0x0000000100000000) != 0)
             {
-                _CustomFields = Streaming.readBytes(_CustomFields, r, out var lazyLoaded);
-                if (r.InternalUse || !lazyLoaded)
+                _CustomFields = Streaming.readBytes(_CustomFields, r, out var unchanged);
+                if (r.InternalUse || !unchanged)
                     userFields = null;
             }
             else

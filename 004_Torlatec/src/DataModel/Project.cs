@@ -733,13 +733,13 @@ namespace Torlatec.DataModel
             if ((presence & 268435456) != 0) { this._PrType = Streaming.ReadKeyStr(r, typeof(PrType)); } else { this._PrType = null; }
             if ((presence & 1073741824) != 0) { this._Installation = Streaming.ReadKeyStr(r, typeof(WorkInstallation)); } else { this._Installation = null; }
             if ((presence & 34359738368) != 0) { this._RootProject = Streaming.ReadKeyStr(r, typeof(Project)); } else { this._RootProject = null; }
-            bool userFieldInRow;
+            bool unchanged;
             // readBytes reports whether the row carried its own user-field data. The unpacked
             // userFields of the cached instance are reused only when the row has that data and the
             // reader is not for internal use. In every other case they are cleared, so UserField
             // unpacks them again from _CustomFields.
-            this._CustomFields = Streaming.readBytes(Org._CustomFields, r, out userFieldInRow);
-            if (!r.InternalUse & userFieldInRow) userFields = Org.userFields;
+            this._CustomFields = Streaming.readBytes(Org._CustomFields, r, out unchanged);
+            if (!r.InternalUse & unchanged) userFields = Org.userFields;
             else userFields = null;
             // This runs last so the cached instance's categories and tasks are kept once all
             // stream data has been applied.

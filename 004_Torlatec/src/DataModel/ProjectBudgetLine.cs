@@ -513,11 +513,11 @@ namespace Torlatec.DataModel
                     _Comment = null;
                 if ((loadMask & 262144) != 0)
                 {
-                    _CustomFields = Streaming.readBytes(_CustomFields, r, out bool OnlyExtendedFields);
+                    _CustomFields = Streaming.readBytes(_CustomFields, r, out bool unchanged);
                     // An unpacked userFields row is dropped so that the freshly read bytes take
                     // effect. It is kept only outside internal use when the bytes hold extended
                     // fields only.
-                    if (r.InternalUse || !OnlyExtendedFields)
+                    if (r.InternalUse || !unchanged)
                         userFields = null;
                 }
                 else

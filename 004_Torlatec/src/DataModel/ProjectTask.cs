@@ -478,9 +478,9 @@ namespace Torlatec.DataModel
             if ((fieldSet & (1 << 10)) != 0) _Description = Streaming.readStringClientOrg(r, _Description, 1000);
             if ((fieldSet & (1 << 11)) != 0)
             {
-                bool forcedLoad;
-                _CustomFields = Streaming.readBytes(_CustomFields, r, out forcedLoad);
-                if (r.InternalUse || !forcedLoad)
+                bool unchanged;
+                _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
+                if (r.InternalUse || !unchanged)
                     userFields = null;
             }
         }

@@ -520,7 +520,7 @@ namespace Torlatec.DataModel
             // Bit 0x10000000000 carries both InvoicedOn and the custom field bytes; the cached
             // user field row is dropped unless the bytes came in the version 6 form on a
             // non-internal reader.
-            if ((fieldsBlock & 0x0000010000000000) != 0) { bool fromSaveVersion6; _CustomFields = Streaming.readBytes(_CustomFields, r, out fromSaveVersion6); if (r.InternalUse || !fromSaveVersion6) userFields = null; }
+            if ((fieldsBlock & 0x0000010000000000) != 0) { bool unchanged; _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged); if (r.InternalUse || !unchanged) userFields = null; }
             else { _CustomFields = null; userFields = null; }
         }
 

@@ -750,8 +750,8 @@ namespace Torlatec.DataModel
             // Set before the custom bytes, so the next record in the stream inherits from this
             // one.
             r.clientParm = this;
-            _CustomFields = Streaming.readBytes(_CustomFields, r, out bool hasFields);
-            if (r.InternalUse || !hasFields)
+            _CustomFields = Streaming.readBytes(_CustomFields, r, out bool unchanged);
+            if (r.InternalUse || !unchanged)
                 userFields = null; // so next time userfields are recalculated
         }
 

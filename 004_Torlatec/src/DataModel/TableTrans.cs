@@ -136,8 +136,8 @@ namespace Torlatec.DataModel
                 FindTableNo();
 
             r.clientParm = this;
-            _CustomFields = r.readBytes(_CustomFields, out var length);
-            if (r.InternalUse || !length)
+            _CustomFields = r.readBytes(_CustomFields, out var unchanged);
+            if (r.InternalUse || !unchanged)
                 userFields = null;
         }
 
