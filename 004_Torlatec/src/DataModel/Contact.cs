@@ -242,7 +242,7 @@ namespace Torlatec.DataModel
             }
             bool unchanged;
             _CustomFields = Streaming.readBytes(memberCache._CustomFields, r, out unchanged);
-            // The cached unpacked row is reused only when the byte block is new and the reader is
+            // The cached unpacked row is reused only when the byte block is unchanged and the reader is
             // not for internal use; otherwise it is unpacked again on demand.
             if (!r.InternalUse && unchanged)
                 userFields = memberCache.userFields;

@@ -269,7 +269,7 @@ namespace Torlatec.DataModel
             if (SavedWithVersion >= 6)
                 _PaymentFee = Streaming.readMoney32Null(r);
             if (SavedWithVersion >= 7) {
-                // When readBytes reports the flag unchanged and the reader is not internal, the live user
+                // When readBytes reports the bytes unchanged and the reader is not internal, the live user
                 // fields of the cached row are reused. Otherwise they are dropped, so UserField
                 // rebuilds them lazily from the new bytes.
                 var B = Streaming.readBytes(Def._CustomFields, r, out var unchanged);

@@ -1338,8 +1338,8 @@ namespace Torlatec.DataModel
                 _Lines = (short)r.readNum();
             }
 
-            // unchanged reports whether custom-field bytes were present in the stream. The
-            // built user-field row is taken over from the cached record only when bytes were read
+            // unchanged reports whether the custom-field bytes equal the cached record's. The
+            // built user-field row is taken over from the cached record only when they do
             // and the reader is not InternalUse. Otherwise it is cleared so UserField rebuilds
             // from _CustomFields on first use.
             _CustomFields = Streaming.readBytes(basedOn._CustomFields, r, out var unchanged);

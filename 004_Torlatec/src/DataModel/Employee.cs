@@ -465,7 +465,7 @@ namespace Torlatec.DataModel
 
             bool unchanged;
             // unchanged comes from readBytes. Unpacked user fields are taken over from the cached
-            // record only when the bytes changed and the reader is not for internal use. In every
+            // record only when the bytes are unchanged and the reader is not for internal use. In every
             // other case they are dropped and rebuilt lazily from _CustomFields.
             _CustomFields = Torlatec.DataModel.Streaming.readBytes(x._CustomFields, r, out unchanged);
             if (!r.InternalUse && unchanged)

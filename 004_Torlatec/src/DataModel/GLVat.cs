@@ -362,8 +362,8 @@ namespace Torlatec.DataModel
             {
                 bool unchanged;
                 _CustomFields = Streaming.readBytes(obj._CustomFields, r, out unchanged);
-                // The cached row's unpacked user fields are shared only when the stream marks the
-                // bytes as a reference and the reader is not for internal use. Otherwise they are
+                // The cached row's unpacked user fields are shared only when the
+                // bytes are unchanged and the reader is not for internal use. Otherwise they are
                 // unpacked lazily from _CustomFields.
                 if (unchanged && !r.InternalUse)
                     userFields = obj.userFields;

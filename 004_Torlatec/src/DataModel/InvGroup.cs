@@ -295,8 +295,8 @@ namespace Torlatec.DataModel
             {
                 bool unchanged;
                 _CustomFields = Streaming.readBytes(_obj._CustomFields, r, out unchanged);
-                // The cached record's parsed row is reused only when the stream carries user
-                // fields and the reader is not for internal use. Otherwise the row is dropped, so
+                // The cached record's parsed row is reused only when the bytes are
+                // unchanged and the reader is not for internal use. Otherwise the row is dropped, so
                 // UserField rebuilds it from _CustomFields on demand.
                 if (unchanged && !r.InternalUse)
                     userFields = _obj.userFields;

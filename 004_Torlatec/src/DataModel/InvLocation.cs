@@ -157,7 +157,7 @@ namespace Torlatec.DataModel
             {
                 bool unchanged;
                 // A previously unpacked row is discarded when the reader is for internal use or
-                // the stream has no unknown fields. Otherwise the unpacked values are kept.
+                // the bytes changed. Otherwise the unpacked values are kept.
                 _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
                 if (r.InternalUse || !unchanged)
                     userFields = null;

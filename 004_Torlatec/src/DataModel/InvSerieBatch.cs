@@ -216,7 +216,7 @@ namespace Torlatec.DataModel
                 _QtyInitial = Streaming.readDoubleNull(r);
                 bool unchanged;
                 // Only version 5 carries custom-field bytes. A row unpacked earlier is dropped for
-                // internal reads or when no user fields came back, so it cannot hide the newly
+                // internal reads or when the bytes changed, so it cannot hide the newly
                 // loaded bytes.
                 _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
                 if (r.InternalUse || !unchanged)

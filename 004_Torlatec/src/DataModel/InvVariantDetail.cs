@@ -249,7 +249,7 @@ namespace Torlatec.DataModel
             {
                 bool unchanged;
                 _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
-                // Parsed fields are dropped unless the bytes came from the reader's cache and this
+                // Parsed fields are dropped unless the bytes are unchanged and this
                 // is not internal use, so a stale parse never hides newer raw bytes.
                 if (r.InternalUse || !unchanged)
                     userFields = null;

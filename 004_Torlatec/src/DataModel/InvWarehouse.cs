@@ -524,7 +524,7 @@ namespace Torlatec.DataModel
             Trans = new InvTransClient();
             bool unchanged;
             _CustomFields = Streaming.readBytes(_CustomFields, r, out unchanged);
-            // Internal reads, or bytes that are not unchanged, drop the parsed row so it is
+            // Internal reads, or changed bytes, drop the parsed row so it is
             // rebuilt from the new bytes.
             if (r.InternalUse || !unchanged)
                 userFields = null;

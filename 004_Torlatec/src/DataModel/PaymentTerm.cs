@@ -298,8 +298,8 @@ namespace Torlatec.DataModel
             {
                 bool unchanged;
                 _CustomFields = Streaming.readBytes(oldRow._CustomFields, r, out unchanged);
-                // The cached row's live user fields are reused only when the stream flags
-                // developer fields and the reader is not internal. Otherwise the next access
+                // The cached row's live user fields are reused only when the bytes are
+                // unchanged and the reader is not internal. Otherwise the next access
                 // rebuilds them from _CustomFields.
                 if (unchanged && !r.InternalUse)
                     userFields = oldRow.userFields;

@@ -734,8 +734,8 @@ namespace Torlatec.DataModel
             if ((presence & 1073741824) != 0) { this._Installation = Streaming.ReadKeyStr(r, typeof(WorkInstallation)); } else { this._Installation = null; }
             if ((presence & 34359738368) != 0) { this._RootProject = Streaming.ReadKeyStr(r, typeof(Project)); } else { this._RootProject = null; }
             bool unchanged;
-            // readBytes reports whether the row carried its own user-field data. The unpacked
-            // userFields of the cached instance are reused only when the row has that data and the
+            // readBytes reports whether the bytes equal those of the cached instance. The unpacked
+            // userFields of the cached instance are reused only when they do and the
             // reader is not for internal use. In every other case they are cleared, so UserField
             // unpacks them again from _CustomFields.
             this._CustomFields = Streaming.readBytes(Org._CustomFields, r, out unchanged);

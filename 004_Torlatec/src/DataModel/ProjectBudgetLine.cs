@@ -515,8 +515,8 @@ namespace Torlatec.DataModel
                 {
                     _CustomFields = Streaming.readBytes(_CustomFields, r, out bool unchanged);
                     // An unpacked userFields row is dropped so that the freshly read bytes take
-                    // effect. It is kept only outside internal use when the bytes hold extended
-                    // fields only.
+                    // effect. It is kept only outside internal use when the bytes are
+                    // unchanged.
                     if (r.InternalUse || !unchanged)
                         userFields = null;
                 }

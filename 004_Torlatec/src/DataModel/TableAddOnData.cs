@@ -418,7 +418,7 @@ namespace Torlatec.DataModel
             if ((flags & 128) != 0)
             {
                 _CustomFields = Streaming.readBytes(_CustomFields, r, out bool unchanged);
-                // The parsed field row is kept only when the bytes changed and the reader is not
+                // The parsed field row is kept only when the bytes are unchanged and the reader is not
                 // for internal use; otherwise it is dropped and rebuilt lazily from the raw bytes
                 // by UserField.
                 if (r.InternalUse || !unchanged)
