@@ -48,7 +48,7 @@ namespace Torlatec.DataModel
         }
         public void loadFields(CustomReader r, int SavedWithVersion)
         {
-            if ((int)SavedWithVersion != 1) throw new VersionException(this, SavedWithVersion);
+            if (SavedWithVersion != 1) throw new VersionException(this, SavedWithVersion);
             _CompanyId = r.CompanyId;
             _Employee = Streaming.ReadKeyStr(r, typeof(Employee));
             _EmpPayrollCat = Streaming.ReadKeyStr(r, typeof(EmpPayrollCategory));

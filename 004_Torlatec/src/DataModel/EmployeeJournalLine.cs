@@ -63,7 +63,7 @@ namespace Torlatec.DataModel
         public void loadFields(CustomReader r, int SavedWithVersion)
         {
             // Only version 1 exists, so any other saved version throws instead of being read.
-            if ((int)SavedWithVersion != 1) throw new VersionException(this, SavedWithVersion);
+            if (SavedWithVersion != 1) throw new VersionException(this, SavedWithVersion);
             _CompanyId = r.CompanyId;
             _RowId = (int)r.readNum();
             _Flags = r.readByte();

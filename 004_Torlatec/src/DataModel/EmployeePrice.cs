@@ -54,7 +54,7 @@ namespace Torlatec.DataModel
         }
         public void loadFields(CustomReader r, int SavedWithVersion)
         {
-            if ((int)SavedWithVersion != 1) VersionException.Exit(this, SavedWithVersion);
+            if (SavedWithVersion != 1) VersionException.Exit(this, SavedWithVersion);
             _CompanyId = r.CompanyId;
             _Employee = Streaming.ReadKeyStr(r, typeof(Employee));
             _PrCategory = Streaming.ReadKeyStr(r, typeof(PrCategory));

@@ -663,20 +663,20 @@ namespace Torlatec.DataModel
 			_Invoice = (int)r.readNum();
 			_Package = r.readByte();
 			_Flags = r.readByte();
-			_LineAmount = (double)Streaming.readMoney32Null(r);
-			_DiscountPct = (double)Streaming.readMoney16Null(r);
-			_AdminCharge = (double)Streaming.readMoney32Null(r);
+			_LineAmount = Streaming.readMoney32Null(r);
+			_DiscountPct = Streaming.readMoney16Null(r);
+			_AdminCharge = Streaming.readMoney32Null(r);
 			_Send = Streaming.readSmallDateNull(r);
 			_InvoiceCompanyId = Streaming.readNum32Null(r);
 			_Pid = Streaming.readNum32Null(r);
 			if (SavedWithVersion >= 2)
-				_VatPct = (double)Streaming.readMoney16Null(r);
+				_VatPct = Streaming.readMoney16Null(r);
 			if (SavedWithVersion >= 3)
 				_TransCount = (int)r.readNum();
 			if (SavedWithVersion >= 4)
 			{
-				_DistributorCharge = (double)Streaming.readMoney32Null(r);
-				_ResellerCharge = (double)Streaming.readMoney32Null(r);
+				_DistributorCharge = Streaming.readMoney32Null(r);
+				_ResellerCharge = Streaming.readMoney32Null(r);
 			}
 		}
 		/// <summary>
@@ -965,7 +965,7 @@ namespace Torlatec.DataModel
 			if (SavedWithVersion != 1)
 				VersionException.Exit(this, SavedWithVersion);
 			_Pid = (int)r.readNum();
-			_VatPct = (double)Streaming.readMoney16Null(r);
+			_VatPct = Streaming.readMoney16Null(r);
 			_CompanyId = r.CompanyId;
 			_Currency = (Currencies)r.readByte();
 			_Country = (CountryCode)r.readByte();
