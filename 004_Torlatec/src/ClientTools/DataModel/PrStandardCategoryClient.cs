@@ -1,4 +1,3 @@
-using System;
 using Torlatec.DataModel;
 using Torlatec.Common;
 using System.ComponentModel.DataAnnotations;
@@ -6,23 +5,14 @@ using System.ComponentModel;
 using Newtonsoft.Json;
 
 namespace Torlatec.ClientTools.DataModel
-{
-    /// <summary>
-    /// One charge line for a category within a markup group. The markup group, the category and the
-    /// row id are all marked as key.
-    /// </summary>
-    [ClientTable(LabelKey = "CategoryCharge")]
-    public class PrStandardCategoryChargeClient : Torlatec.DataModel.PrStandardCategoryCharge, INotifyPropertyChanged
+{ 
+  /// <summary>
+  /// A category within a markup group, with its four charge totals. It is keyed by the markup group
+  /// and category pair.
+  /// </summary>
+  [ClientTable(LabelKey = "Category")]
+    public class PrStandardCategoryClient : Torlatec.DataModel.PrStandardCategory, INotifyPropertyChanged
     {
-        #region Properties
-        /// <summary>
-        /// Exposes the base RowId under a key name. The setter writes the backing field and
-        /// announces the change as PrimaryKeyId.
-        /// </summary>
-        [Display(Name = "RowId", ResourceType = typeof(VouchersClientText))]
-        [System.ComponentModel.DataAnnotations.Key]
-        public int PrimaryKeyId { get { return RowId; } set { _RowId = value; NotifyPropertyChanged("PrimaryKeyId"); } }
-        #endregion
         #region Properties
 
         [ForeignKey(ForeignKeyTable = typeof(Torlatec.DataModel.PrStandard))]
@@ -30,81 +20,62 @@ namespace Torlatec.ClientTools.DataModel
         [Required]
         [System.ComponentModel.DataAnnotations.Key]
         public string PrStandard { get { return _PrStandard; } set { _PrStandard = value; NotifyPropertyChanged("PrStandard"); } }
-
-
-
         #endregion
         #region Properties
 
-        /// <summary>
-        /// CategoryName is derived from PrCategory, so the setter announces both.
-        /// </summary>
         [ForeignKey(ForeignKeyTable = typeof(Torlatec.DataModel.PrCategory))]
         [Display(Name = "PrCategory", ResourceType = typeof(PrStandardCategoryText))]
         [Required]
         [System.ComponentModel.DataAnnotations.Key]
-        public string PrCategory { get { return _PrCategory; } set { _PrCategory = value; NotifyPropertyChanged("PrCategory"); NotifyPropertyChanged("CategoryName"); ; } }
+        public string PrCategory { 
+            get { return _PrCategory; } 
+            // CategoryName and CatType are both derived from PrCategory, so they are announced
+            // together with it.
+            set { _PrCategory = value; NotifyPropertyChanged("PrCategory"); NotifyPropertyChanged("CategoryName"); NotifyPropertyChanged("CatType"); } }
 
-        /// <summary>
-        /// Not stored. It is looked up on every read, so it always follows the current PrCategory
-        /// code.
-        /// </summary>
         [Display(Name = "CategoryName", ResourceType = typeof(PrCategoryText))]
         [NoSQL]
         public string CategoryName { get { return ClientHelper.GetName(this.CompanyId, typeof(Torlatec.DataModel.PrCategory), _PrCategory); } }
 
-        #endregion
-        #region Properties
-
-        [Display(Name = "Comment", ResourceType = typeof(PrStandardCategoryText))]
-      public string Name { get { return _Name; } set { _Name = value; NotifyPropertyChanged("Name"); } }
-
-        
-
-        #endregion
-        #region Properties
-
-        [Display(Name = "Value", ResourceType = typeof(PrStandardCategoryText))]
-      public double Value { get { return _Value; } set { _Value = value; NotifyPropertyChanged("Value"); } }
-
-        
-
-        #endregion
-        #region Properties
-
         /// <summary>
-        /// Stored as an enum value but shown as text. The enum value is used as an index into the
-        /// PctChargeType list, so that list's order must match PrCategoryChargeType.
+        /// Not stored. It is resolved from the category record on every read.
         /// </summary>
-        [AppEnum(EnumName = "PctChargeType")]
-        [Display(Name = "ChargeType", ResourceType = typeof(PrStandardCategoryText))]
-        public string ChargeType
+        [AppEnum(EnumName = "CategoryType")]
+        [NoSQL]
+        [Display(Name = "CatType", ResourceType = typeof(PrCategoryText))]
+        public string CatType
         {
             get
             {
-                return AppEnums.PctChargeType.ToString((int)_ChargeType);
+                // When the category is not found, CatType is null rather than an exception.
+                var prCat = (Torlatec.DataModel.PrCategory)ClientHelper.GetRef(this.CompanyId, typeof(Torlatec.DataModel.PrCategory), _PrCategory);
+                return prCat != null ? AppEnums.CategoryType.ToString((int)prCat._CatType) : null;
             }
-            set 
-            { 
-                // A null value leaves the current charge type unchanged.
-                if (value != null) 
-                { 
-                    _ChargeType = (PrCategoryChargeType)AppEnums.PctChargeType.IndexOf(value); 
-                    RefreshChartType(); 
-                }
-            }
-        }
-
-        public void RefreshChartType()
-        {
-            NotifyPropertyChanged("ChargeType");
         }
         #endregion
-
         #region Properties
-
         #endregion
-
+        #region Properties
+        /// <summary>
+        /// The charge totals are read-only here and always come from the backing fields.
+        /// </summary>
+        [Display(Name = "CostPctCharge", ResourceType = typeof(PrStandardCategoryText))]
+        public double CostPctCharge { get { return _CostPctCharge; } }
+        #endregion
+        #region Properties
+        [Display(Name = "CostAmountCharge", ResourceType = typeof(PrStandardCategoryText))]
+        public double CostAmountCharge { get { return _CostAmountCharge; } }
+        #endregion
+        #region Properties
+        [Display(Name = "SalesPctCharge", ResourceType = typeof(PrStandardCategoryText))]
+        public double SalesPctCharge { get { return _SalesPctCharge; } }
+        #endregion
+        #region Properties
+        [Display(Name = "SalesAmountCharge", ResourceType = typeof(PrStandardCategoryText))]
+        public double SalesAmountCharge { get { return _SalesAmountCharge; } }
+        #endregion
+        #region Properties
+        #endregion
         #region INotifyPropertyChanged Members 
         public event PropertyChangedEventHandler PropertyChanged;
         public void NotifyPropertyChanged(string propertyName)
@@ -115,31 +86,23 @@ namespace Torlatec.ClientTools.DataModel
         #endregion
 
         /// <summary>
-        /// Returns the object itself for computed columns. It is excluded from JSON so
-        /// serialization never meets the self-reference.
+        /// Returns the object itself. It is excluded from JSON so serialization never meets the
+        /// self-reference.
         /// </summary>
         [JsonIgnore]
         public object CalculatedFields { get { return this; } }
 
         /// <summary>
-        /// Resolved from CompanyId on every read.
+        /// Reporting references are resolved by code on every read and may be null when no record
+        /// matches.
         /// </summary>
         [Reporting]
-        public CompanyClient CompanyRef { get { return Global.CompanyRef(this.CompanyId); } }
+        public PrStandardClient PrStandardRef { get { return ClientHelper.GetRefClient<PrStandardClient>(this.CompanyId, typeof(Torlatec.DataModel.PrStandard), _PrStandard); } }
 
         [Reporting]
         public PrCategoryClient PrCategoryRef { get { return ClientHelper.GetRefClient<PrCategoryClient>(this.CompanyId, typeof(Torlatec.DataModel.PrCategory), _PrCategory); } }
-    }
 
-    /// <summary>
-    /// Orders category rows by category code with a culture-sensitive String.Compare, where null
-    /// sorts first. Both arguments must be PrStandardCategory, or the cast throws.
-    /// </summary>
-    public class PrStandardCategorySort : System.Collections.IComparer
-    {
-        public int Compare(object x, object y)
-        {
-            return String.Compare(((Torlatec.DataModel.PrStandardCategory)x)._PrCategory, ((Torlatec.DataModel.PrStandardCategory)y)._PrCategory);
-        }
+        [Reporting]
+        public CompanyClient CompanyRef { get { return Global.CompanyRef(this.CompanyId); } }
     }
 }
