@@ -34,7 +34,7 @@ namespace Torlatec.Common
     /// <summary>
     /// Cache of one table of a company: the records sorted by KeyStr, found by key or by RowId.
     /// The array keeps the element type of the table (ArrayType), so callers can cast it to their
-    /// class. Changes go into the cached instances, so the type of an entry never changes.
+    /// class. Update copies a change into the cached instance.
     /// </summary>
     public class SQLCache : SQLCacheTemplate<IdKey>
     {

@@ -90,8 +90,8 @@ namespace Torlatec.Common
         public new byte ReadByte() { return readByte(); }
 
         /// <summary>
-        /// Reads what writeBytes wrote and gives Org back when the bytes are the same, so IsEqual
-        /// tells whether the value changed. An empty value is null, equal to a null Org.
+        /// Reads what writeBytes wrote and gives Org back when the bytes are the same; IsEqual is
+        /// true when the value is unchanged. An empty value is null, equal to a null Org.
         /// </summary>
         public byte[] readBytes(byte[] Org, out bool IsEqual)
         {

@@ -506,8 +506,8 @@ namespace Torlatec.Common.Utility
                                     if (minusPos != offset + 1)
                                         return double.NaN;
                                 minusPos = 0;
-                                // Skips a run of spaces. Only a '-' may come before them, so "- 5"
-                                // parses and "1 000" gives NaN unless IgnoreSpace is set.
+                                // Skips a run of spaces. Unless IgnoreSpace is set, both "- 5" and
+                                // "1 000" give NaN.
                                 while (--offset >= 0 && str[offset] == ' ')
                                 { }
 

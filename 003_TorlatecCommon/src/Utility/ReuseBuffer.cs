@@ -127,7 +127,7 @@ namespace Torlatec.Common.Utility
 
         /// <summary>
         /// Finds an exact match or the smallest larger buffer within the allowed size. If not found we return null
-        /// we always check all buffers to minimize memory
+        /// all buffers are checked to minimize memory, unless one within minSize is found first
         /// </summary>
         static public byte[] Get(int bufferSize, int ShiftMatch)
         {

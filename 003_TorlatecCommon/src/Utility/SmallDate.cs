@@ -108,8 +108,8 @@ namespace Torlatec.Common.Utility
             {
                 int DifYear = (EndDate & 0xFFE0) - (StartDate & 0xFFE0);
                 if (DifYear == 0) return (EndDate & 31) - (StartDate & 31);
-                // A difference of 32 is a one-month step. Going from December into January crosses
-                // the 384 stride, so it uses the DateTime path instead.
+                // A difference of 32 is a one-month step, also from December into January, since
+                // twelve months of 32 make up the 384 of a year.
                 if (DifYear == 32)
                 {
                     var years = StartDate / 384;
@@ -209,9 +209,9 @@ namespace Torlatec.Common.Utility
         }
 
         /// <summary>
-        /// Moves forward by Count months, adding Count &lt;&lt; 5 to the packed value. When Count
-        /// reaches the end of the year, the month field goes past 11, since the stride is 32 per
-        /// month rather than a carry into the year.
+        /// Moves forward by Count months, adding Count &lt;&lt; 5 to the packed value. Past
+        /// December this carries into the next year, since twelve months of 32 make up the 384
+        /// of a year.
         /// </summary>
         public static short AddMonth(short Date, int Count)
         {
