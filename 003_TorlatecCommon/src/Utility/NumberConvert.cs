@@ -131,10 +131,10 @@ namespace Torlatec.Common.Utility
                 Buffer[--Result] = (byte)('0' + (n % 10));
                 n /= 10;
             }
-            // header is the digit count. If Len is not larger than it, no zeros are added and the
-            // number is not truncated.
-            int header = Buffersize - Result;
-            sb.Append('0', Math.Max(0, Len - header));
+            // If Len is not larger than the digit count, no zeros are added and the number is not
+            // truncated.
+            int digits = Buffersize - Result;
+            sb.Append('0', Math.Max(0, Len - digits));
             while (Result < Buffersize)
                 sb.Append((char)Buffer[Result++]);
 
@@ -592,7 +592,7 @@ namespace Torlatec.Common.Utility
             long Val = 0;
             long Expo = 1;
             int H_decimals = 0;
-            long postdecimals = 0; while (pos < len)
+            long integerPart = 0; while (pos < len)
             {
                 char ch = str[pos++];
                 if (ch >= '0' && ch <= '9')
@@ -605,8 +605,8 @@ namespace Torlatec.Common.Utility
                     }
                     else
                     {
-                        postdecimals = (postdecimals * 10) + (ch - '0');
-                        if (postdecimals > 1152921504606846975) // this value can be divided by 3600, so days - hours - minutes - seconds are still valid
+                        integerPart = (integerPart * 10) + (ch - '0');
+                        if (integerPart > 1152921504606846975) // this value can be divided by 3600, so days - hours - minutes - seconds are still valid
                             return double.NaN;
                     }
                 }
@@ -615,7 +615,7 @@ namespace Torlatec.Common.Utility
                     switch (ch)
                     {
                         case '-':
-                            if (Negative || postdecimals > 0)
+                            if (Negative || integerPart > 0)
                                 return double.NaN;
                             Negative = true;
                             break;
@@ -629,7 +629,7 @@ namespace Torlatec.Common.Utility
                         case ' ':
                             // A space is allowed before any digits, and after digits only as
                             // trailing space. Any character after it gives NaN.
-                            if (postdecimals != 0 || Expo > 1)
+                            if (integerPart != 0 || Expo > 1)
                             { // only allowed as thousand seperator or whitespace before - or EOL
                                 while (pos < len && str[pos] == ' ')
                                     pos++;
@@ -638,7 +638,7 @@ namespace Torlatec.Common.Utility
                             }
                             break;
                         case '+':
-                            if (Negative || postdecimals > 0)
+                            if (Negative || integerPart > 0)
                                 return double.NaN;
                             break;
                         case 'E':
@@ -653,17 +653,17 @@ namespace Torlatec.Common.Utility
             }
             // An all-zero fraction such as "3.00" returns the integer part unchanged.
             if (Val == 0)
-                return Negative ? -postdecimals : postdecimals;
+                return Negative ? -integerPart : integerPart;
 
             decimals = H_decimals;
             double v;
-            if (Expo > 10000 && postdecimals > 10000) // to big values will loose decimals, introducing rounding problems
+            if (Expo > 10000 && integerPart > 10000) // to big values will loose decimals, introducing rounding problems
             {
-                v = Math.Round((double)postdecimals + (double)Val / Expo, H_decimals);
+                v = Math.Round((double)integerPart + (double)Val / Expo, H_decimals);
             }
             else
             {
-                v = ((double)(postdecimals * Expo + Val)) / Expo;
+                v = ((double)(integerPart * Expo + Val)) / Expo;
             }
             return Negative ? -v : v;
         }

@@ -106,11 +106,11 @@ namespace Torlatec.Common.Utility
         {
             if (StartDate > 0)
             {
-                int DifYear = (EndDate & 0xFFE0) - (StartDate & 0xFFE0);
-                if (DifYear == 0) return (EndDate & 31) - (StartDate & 31);
+                int DifMonth = (EndDate & 0xFFE0) - (StartDate & 0xFFE0);
+                if (DifMonth == 0) return (EndDate & 31) - (StartDate & 31);
                 // A difference of 32 is a one-month step, also from December into January, since
                 // twelve months of 32 make up the 384 of a year.
-                if (DifYear == 32)
+                if (DifMonth == 32)
                 {
                     var years = StartDate / 384;
                     var month = (StartDate - (years * 384)) >> 5;
