@@ -386,7 +386,7 @@ namespace Torlatec.Common.Utility
             // Keeps exactly 1 as 1, without the multiply-and-round step.
             if (value == 1f)
                 return 1.0d;
-            return (double)NumberConvert.ToLong(value * 1e6f) / 1e6;
+            return NumberConvert.ToLong(value * 1e6f) / 1e6;
         }
 
         public static double ToDouble(string str)

@@ -100,7 +100,7 @@ namespace Torlatec.Common.Utility
         public void Release()
         {
             if (pos < 0)
-                throw new Exception("Pos is negative =" + ((long)pos).ToString());
+                throw new Exception("Pos is negative =" + pos.ToString());
                 
             ReuseBuffer.Release(buf, true);
             buf = null;
@@ -115,7 +115,7 @@ namespace Torlatec.Common.Utility
         void SecureSize(int n)
         {
             if (pos < 0)
-                throw new Exception("Pos is negative =" + ((long)pos).ToString());
+                throw new Exception("Pos is negative =" + pos.ToString());
 
             if (n + pos > bufferLen)
                 _secureSize(n);
@@ -130,7 +130,7 @@ namespace Torlatec.Common.Utility
         void _secureSize(int n)
         {
             if (pos < 0)
-                throw new Exception("Pos is negative =" + ((long)pos).ToString());
+                throw new Exception("Pos is negative =" + pos.ToString());
 
             var oldbuf = this.buf;
             int size;
@@ -843,7 +843,7 @@ namespace Torlatec.Common.Utility
                 if (n >= 0)
                 {
                     if (n <= 9)
-                        return Append((char)((int)'0' + (int)n));
+                        return Append((char)('0' + n));
                     return Append(StringSplit.numbers[n]);
                 }
                 else
@@ -917,7 +917,7 @@ namespace Torlatec.Common.Utility
             {
                 if (pos == 0)
                     return string.Empty;
-                throw new Exception("Pos is negative =" + ((long)pos).ToString());
+                throw new Exception("Pos is negative =" + pos.ToString());
             }
             unsafe
             {
