@@ -772,8 +772,7 @@ namespace Torlatec.Common.Utility
 
         public int CompareTo(IntNoZero obj)
         {
-            int val = obj.integerVal;
-            return integerVal - val;
+            return integerVal - obj.integerVal;
         }
 
         public bool Equals(IntNoZero obj)

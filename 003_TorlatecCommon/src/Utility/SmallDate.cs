@@ -159,8 +159,7 @@ namespace Torlatec.Common.Utility
 
             var dif = ~Date;
             var years = dif / 384;  // how many full years
-            var Month = 12 - ((dif - (years * 384)) >> 5);   // how many month in current year
-            return Month;
+            return 12 - ((dif - (years * 384)) >> 5);   // how many month in current year
         }
 
         /// <summary>
@@ -187,8 +186,7 @@ namespace Torlatec.Common.Utility
             var dt = SmallDate.Unpack(Date);
             var d = dt.AddDays(1 - dt.Day);
             d = d.AddMonths(1);
-            var res = d.AddDays(-1);
-            return SmallDate.Pack(res);
+            return SmallDate.Pack(d.AddDays(-1));
         }
 
         public static int DaysInMonth(short Date)

@@ -70,8 +70,7 @@ namespace Torlatec.Common.Utility
             var hour = timeOnly / 3600;
             var minutes = (timeOnly - hour * 60 * 60) / 60;
             var second = timeOnly - hour * 60 * 60 - minutes * 60;
-            var res = new DateTime(years + BaseYear, month + 1, day, hour, minutes, second);
-            return res;
+            return new DateTime(years + BaseYear, month + 1, day, hour, minutes, second);
         }
 
         public static int Seconds(uint compactDate)
@@ -85,8 +84,7 @@ namespace Torlatec.Common.Utility
         public static int Year(uint compactDate)
         {
             int dateOnly = (int)(compactDate >> 17);
-            var years = dateOnly / 384;
-            return years;
+            return dateOnly / 384;
         }
 
         public static int Month(uint compactDate)
