@@ -75,7 +75,7 @@ namespace Torlatec.API.Service {
     {
         internal readonly ITorlatecService ServiceConnection;
         internal static TorlatecConnection GlobalConnection;
-        private readonly TorlatecRemoteService RemoveService;
+        private readonly TorlatecRemoteService RemoteService;
         public static bool UpdateCacheOnQuery = false;
         APITarget target;
         public APITarget Target { get { return target; } }
@@ -102,15 +102,15 @@ namespace Torlatec.API.Service {
                     url += "//mobile";
                 // Any protocol whose numeric value is above zero is passed as true. The default
                 // http value is presumably 0, because it is the one passed as false.
-                RemoveService = new TorlatecRemoteService(url, Xamarin, InternalCall, (uint)prot > 0);
+                RemoteService = new TorlatecRemoteService(url, Xamarin, InternalCall, (uint)prot > 0);
 
-                ServiceConnection = RemoveService.srv;
+                ServiceConnection = RemoteService.srv;
             }
         }
         public Task<byte[]> CertificateLoadTask
         {
             // Null when no remote service was created, for example with an empty address.
-            get { return RemoveService?.CertificateLoadTask; }
+            get { return RemoteService?.CertificateLoadTask; }
         }
 
         public TorlatecConnection(APITarget target, bool Xamarin, HttpProtocol Protocol)

@@ -45,11 +45,11 @@ public class Session
     {
         lock (userSessions)
         {
-            if (userSessions.TryGetValue(Cookie, out var _tmp))
+            if (userSessions.TryGetValue(Cookie, out var session))
             {
                 // Each lookup records the access time on the session that was found.
-                _tmp.lastSessionRequestedOn = DateTime.UtcNow;
-                return _tmp;
+                session.lastSessionRequestedOn = DateTime.UtcNow;
+                return session;
             }
         }
         return null;

@@ -111,13 +111,13 @@ namespace Torlatec.DirectDebitPayment.NETS.LS
             LSFiles filesContent = new LSFiles();
             filesContent.DirectDebitId = DirectDebitId;
 
-            filesContent.Export(company, transactions, debMandateCache, debtorCache, out var success);
+            filesContent.Export(company, transactions, debMandateCache, debtorCache, out var outputString);
 
             var fileResult = new List<CreatePaymentsResponse>
             {
                 new CreatePaymentsResponse()
                 {
-                    OutputString = success,
+                    OutputString = outputString,
                     FileExtension = string.Empty,
                     Zip           = false
                 },
@@ -1487,13 +1487,13 @@ namespace Torlatec.DirectDebitPayment.NETS.LS
         {
             comp = company;
 
-            var isError = string.Empty;
+            var error = string.Empty;
 
             var debCur = rec.Currency ?? comp._CurrencyId;
 
             if (debCur != Currencies.DKK)
             {
-                isError = $"Only currency {Currencies.DKK} is valid for Nets Leverandørservice.";
+                error = $"Only currency {Currencies.DKK} is valid for Nets Leverandørservice.";
             }
 
             var newStatus = AppEnums.PaymentStatus.ToString((int)changeToStatus);
@@ -1504,7 +1504,7 @@ namespace Torlatec.DirectDebitPayment.NETS.LS
                     // Resetting to None is refused only when the row already has status None.
                     if (rec._PaymentStatus == changeToStatus)
                     {
-                        isError = $"Change status from '{rec._PaymentStatus}'->'{newStatus}' not possible";
+                        error = $"Change status from '{rec._PaymentStatus}'->'{newStatus}' not possible";
                 }
                     break;
                 case PaymentStatusLevel.Resend:
@@ -1515,7 +1515,7 @@ namespace Torlatec.DirectDebitPayment.NETS.LS
                         rec._PaymentStatus != PaymentStatusLevel.Error && 
                         rec._PaymentStatus != PaymentStatusLevel.Information)
                     {
-                        isError = $"Change status from '{rec._PaymentStatus}'->'{newStatus}' not possible";
+                        error = $"Change status from '{rec._PaymentStatus}'->'{newStatus}' not possible";
                     }
                     break;
                 case PaymentStatusLevel.StopPayment:
@@ -1532,12 +1532,12 @@ namespace Torlatec.DirectDebitPayment.NETS.LS
 
                         if (timeNow >= deadline)
                         {
-                            isError = $"'Stop Payment' not possible (Deadline {deadline.ToString("dd-MM-yyyy kl. HH:mm")})";
+                            error = $"'Stop Payment' not possible (Deadline {deadline.ToString("dd-MM-yyyy kl. HH:mm")})";
                         }
                     }
                     else
                     {
-                        isError = $"Change status from '{rec._PaymentStatus}'->'{newStatus}' not possible";
+                        error = $"Change status from '{rec._PaymentStatus}'->'{newStatus}' not possible";
                     }
                     break;
                 case PaymentStatusLevel.OnHold:
@@ -1550,11 +1550,11 @@ namespace Torlatec.DirectDebitPayment.NETS.LS
                         rec._PaymentStatus != PaymentStatusLevel.Error &&
                         rec._PaymentStatus != PaymentStatusLevel.Information)
                     {
-                        isError = $"Change status from '{rec._PaymentStatus}'->'{newStatus}' not possible";
+                        error = $"Change status from '{rec._PaymentStatus}'->'{newStatus}' not possible";
                     }
                     break;
             }
-            errorText = isError;
+            errorText = error;
         }
         private static string FieldCannotBeEmpty(string field, string table)
         {
