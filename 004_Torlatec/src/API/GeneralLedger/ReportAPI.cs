@@ -559,9 +559,9 @@ namespace Torlatec.API.GeneralLedger
                 var sumInfo = acc.SumInfo;
                 if (sumInfo != null)
                 {
-                    // The sum pass handles Sum accounts and accounts whose type byte is 0. A type
+                    // The sum pass handles Sum and Header accounts. A type
                     // byte above 2 is what counts an account as included in a sum below.
-                    if (acc.AccountTypeEnum == GLAccountTypes.Sum || (byte)acc.AccountTypeEnum == 0)
+                    if (acc.AccountTypeEnum == GLAccountTypes.Sum || acc.AccountTypeEnum == GLAccountTypes.Header)
                     {
                         var result = AccountSum.Generate(acc);
                         if (result != null)
@@ -631,7 +631,7 @@ namespace Torlatec.API.GeneralLedger
                     // The formula is parsed once per expression account. It is then evaluated
                     // repeatedly, once for each dimension combination found in sumMethod. If
                     // parsing gives null, the account's SumOfAccounts stays empty.
-                    var p = parser.parse(acc.SumInfo, (Torlatec.Script.ValueType)1);
+                    var p = parser.parse(acc.SumInfo, Torlatec.Script.ValueType.Int);
                     if (p != null)
                     {
                         // process for every column

@@ -42,7 +42,7 @@ namespace Torlatec.API.System
         {
             // Only the runtime type of CompanyType is used; company 0 and country 0 are passed, so
             // results depend on Uid alone.
-            return session.GetCompanies(0, (CountryCode)0, Uid, CompanyType.GetType());
+            return session.GetCompanies(0, CountryCode.Unknown, Uid, CompanyType.GetType());
         }
     }
 }

@@ -50,11 +50,11 @@ namespace TorlatecAPI.Project.API
             StreamingManager.writeNum(Journal.RowId, cs);
 
             // A journal whose date function is Today always posts with the current time, and date
-            // function zero sends DateTime.MinValue. For any other function the caller's date is
+            // function None sends DateTime.MinValue. For any other function the caller's date is
             // used.
             if (Journal._DateFunction == GLJournalDate.Today)
                 Date = DateTime.Now;
-            else if (Journal._DateFunction == (GLJournalDate)0)
+            else if (Journal._DateFunction == GLJournalDate.None)
                 Date = DateTime.MinValue;
             cs.writeSmallDate(Date);
             // The zero bytes keep the field positions fixed when no group, dimension type or
