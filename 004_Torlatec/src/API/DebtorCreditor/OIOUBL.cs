@@ -1391,7 +1391,7 @@ public static CreationResult GenerateOioXML(
                             // The attachment's own issue date, when given, overrides the order's
                             // invoice date.
                             if (dr.IssueDate != null)
-                                voucher._DocumentDate = (DateTime)dr.IssueDate.Value;
+                                voucher._DocumentDate = dr.IssueDate.Value;
                         }
                     }
                     if (multiVouchersClient.Count > 0)
@@ -1504,7 +1504,7 @@ public static CreationResult GenerateOioXML(
                             voucher._Data = xsdType.Value;
                             voucher._Text = dr.ID?.Value;
                             if (dr.IssueDate != null)
-                                voucher._DocumentDate = (DateTime)dr.IssueDate.Value;
+                                voucher._DocumentDate = dr.IssueDate.Value;
                         }
                     }
                     if (multiVouchersClient.Count > 0)
@@ -1613,7 +1613,7 @@ public static CreationResult GenerateOioXML(
                             voucher._Data = xsdType.Value;
                             voucher._Text = dr.ID?.Value;
                             if (dr.IssueDate != null)
-                                voucher._DocumentDate = (DateTime)dr.IssueDate.Value;
+                                voucher._DocumentDate = dr.IssueDate.Value;
                         }
                     }
                     if (multiVouchersClient.Count > 0)
@@ -2357,7 +2357,7 @@ public static CreationResult GenerateOioXML(
                     // due date becomes the delivery date.
                     if (!string.IsNullOrWhiteSpace(creditorOrder._PaymentId))
                     {
-                        creditorOrder._DeliveryDate = paymientMean.PaymentDueDate == null ? DateTime.MinValue : (DateTime)paymientMean.PaymentDueDate.Value;
+                        creditorOrder._DeliveryDate = paymientMean.PaymentDueDate == null ? DateTime.MinValue : paymientMean.PaymentDueDate.Value;
                         break;
                     }
                 }

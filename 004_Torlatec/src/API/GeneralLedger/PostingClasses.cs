@@ -232,7 +232,7 @@ namespace Torlatec.API.GeneralLedger
                     w.writeNum(Torlatec.Common.Utility.NumberConvert.GetOnlyNumbers(Invoice));
             }
 
-            if ((flags & (int)(1 << 20)) != 0)
+            if ((flags & (1 << 20)) != 0)
                 w.writeNum(DocumentRef);
             if ((flags & (1 << 1)) != 0)
                 w.writeNotNullStr(Text);
@@ -355,7 +355,7 @@ namespace Torlatec.API.GeneralLedger
             if ((flags & (1 << (5 - 1))) != 0)
                 DCPostType = (DCPostType)r.readByte();
 
-            if ((flags & (int)(1 << 6 - 1)) != 0)
+            if ((flags & (1 << 6 - 1)) != 0)
                 AccountType = (GLJournalAccountType)r.readByte();
 
             _Flags = r.readByte();

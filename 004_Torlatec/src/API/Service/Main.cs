@@ -385,7 +385,7 @@ namespace Torlatec.API.Service {
                             if (!float.IsNaN(fval))
                             {
                                 strm.write(StreamingType.Float);
-                                strm.write((float)fval);
+                                strm.write(fval);
                             }
                             else
                                 strm.write(StreamingType.Null);

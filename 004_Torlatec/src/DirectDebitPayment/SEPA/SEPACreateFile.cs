@@ -102,7 +102,7 @@ namespace Torlatec.DirectDebitPayment.SEPA
                         string[] Ustrd = bankSpecific.Ustrd(externalMessage).ToArray();
 
                         // Falls back to the company currency when the transaction has none.
-                        var currency = (Currencies)(rec.Currency ?? company._CurrencyId);
+                        var currency = rec.Currency ?? company._CurrencyId;
 
                         CreateTrans(bankSpecific.DebtorBIC(debtor), currency.ToString(), bankSpecific.DebtorIBAN(debtor),
                                     bankSpecific.DebtorAddress(debtor), bankSpecific.DebtorCountry(debtor), bankSpecific.DebtorName(debtor),
@@ -160,7 +160,7 @@ namespace Torlatec.DirectDebitPayment.SEPA
                         var externalMessage = ExternalMessage(debPaymFormat?._Message, rec, company);
                         string[] Ustrd = bankSpecific.Ustrd(externalMessage).ToArray();
 
-                        var currency = (Currencies)(rec.Currency ?? company._CurrencyId);
+                        var currency = rec.Currency ?? company._CurrencyId;
 
                         CreateTrans(bankSpecific.DebtorBIC(debtor), currency.ToString(), bankSpecific.DebtorIBAN(debtor),
                                     bankSpecific.DebtorAddress(debtor), bankSpecific.DebtorCountry(debtor), bankSpecific.DebtorName(debtor),
