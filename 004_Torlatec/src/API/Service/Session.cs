@@ -159,9 +159,9 @@ public class Session
                 {
                     if (SetAsDefault)
                         _DefaultCompany = Comp;
-                    var xx = GetOpenCompany(CompanyId);
+                    var existing = GetOpenCompany(CompanyId);
                     var companies = openCompanies;
-                    if (xx == null)
+                    if (existing == null)
                     {
                         // an array will resize the next time the set the value. One should consider a .net List instead
                         int Max = companies.Length;
