@@ -100,8 +100,8 @@ namespace Torlatec.API.Service {
                 var url = string.Format("{0}://{1}/Services/MellezaWCFService.svc", prot.ToString(), IP);
                 if (Xamarin)
                     url += "//mobile";
-                // Any protocol whose numeric value is above zero is passed as true. The default
-                // http value is presumably 0, because it is the one passed as false.
+                // Any protocol whose numeric value is above zero is passed as true; http is 0, so
+                // only https is.
                 RemoteService = new TorlatecRemoteService(url, Xamarin, InternalCall, (uint)prot > 0);
 
                 ServiceConnection = RemoteService.srv;

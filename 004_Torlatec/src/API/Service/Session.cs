@@ -177,9 +177,8 @@ public class Session
                         {
                             if (companies[i].CompanyId == CompanyId)
                             {
-                                // This updates the stored entry in place. If CompanyInfo is a
-                                // struct, indexing the array element is what makes the write
-                                // stick.
+                                // This updates the stored entry in place; CompanyInfo is a
+                                // class, so the open list sees the new rights at once.
                                 companies[i].Rights = Comp.Rights;
                                 break;
                             }
