@@ -407,6 +407,9 @@ namespace Torlatec.Tests
 
             var tm = ReadBack(88, new TMJournalLine { _Task = "T1", _Employee = "E1" }, new TMJournalLine { _Task = "T1", _Employee = "E1" });
             Assert.Equal(new[] { "T1", "T1" }, tm.Select(l => l._Task));
+
+            var pr = ReadBack(70, new Project { _Number = "P1", _Name = "N", _Email = "e@x", _Requisition = "R1", _OurRef = "O1" })[0];
+            Assert.Equal(new[] { "N", "e@x", "R1", null }, new[] { pr._Name, pr._Email, pr._Requisition, pr._OurRef });
         }
 
         static EmpPayrollCategoryEmployeeClient Rate(Employee e, string cat, string project, string dc, double sales, double cost, DateTime from)

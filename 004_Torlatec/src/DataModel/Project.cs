@@ -634,7 +634,7 @@ namespace Torlatec.DataModel
             long presence = r.readNum();
             if ((presence & 1) != 0) { this._Name = Streaming.readString(r, Org._Name, 60); } else { this._Name = null; }
             if ((presence & 2) != 0) { this._YourRef = Streaming.readString(r, Org._YourRef, 60); } else { this._YourRef = null; }
-            if ((presence & 17179869184) != 0) { this._OurRef = Streaming.readString(r, Org._OurRef, 30); } else { this._OurRef = null; }
+            if ((presence & 17179869184) != 0 && SavedWithVersion >= 6) { this._OurRef = Streaming.readString(r, Org._OurRef, 30); } else { this._OurRef = null; }
             if ((presence & 4) != 0) { this._Email = Streaming.readString(r, Org._Email, 60); } else { this._Email = null; }
             if ((presence & 8) != 0) { this._Mobil = Streaming.readString(r, Org._Mobil, 20); } else { this._Mobil = null; }
             if ((presence & 16) != 0) { this._WorkAddress1 = Streaming.readString(r, Org._WorkAddress1, 40); } else { this._WorkAddress1 = null; }
