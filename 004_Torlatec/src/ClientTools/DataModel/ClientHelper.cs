@@ -205,16 +205,16 @@ namespace Torlatec.ClientTools.DataModel
             if (dict == null)
                 return null;
 
-            if (dict.TryGetValue(TableType, out var val))
-                return val as T;
-
-            var newRec = comp.CreateUserType<T>();
-            ((dynamic)newRec).CompanyId = CompanyId;
             lock (dict)
             {
+                if (dict.TryGetValue(TableType, out var val))
+                    return val as T;
+
+                var newRec = comp.CreateUserType<T>();
+                ((dynamic)newRec).CompanyId = CompanyId;
                 dict.Add(TableType, newRec);
+                return newRec;
             }
-            return newRec;
 
         }
 
