@@ -250,6 +250,11 @@ namespace Torlatec.Tests
             old.ClientAPIVersion = 70;
             old.ToStream(new TableHeader { _Name = "Cars", _Prompt = "Our cars" });
             Assert.Equal("Our cars", ((TableHeader)StreamingManager.CreateClass(typeof(TableHeader), old.ToByteArrayAndExit(), 70, 0))._Prompt);
+
+            // The bank-as-offset flag and the days slip keep their own bits.
+            var bank = (BankStatement)StreamingManager.Clone(new BankStatement { _DaysSlip = 3, _BankAsOffset = true });
+            Assert.Equal(3, bank._DaysSlip);
+            Assert.True(bank._BankAsOffset);
         }
 
         [Fact]

@@ -187,6 +187,6 @@ namespace Torlatec.DataModel
             get => _Currency > 0 ? (Currencies)_Currency : (Currencies?)null;
             set { _Currency = value.HasValue ? (byte)value.Value : (byte)0; }
         }
-        public bool _BankAsOffset   {get =>(_Flags & 0x10)    !=0;    set => _Flags = (byte)(     (_Flags & ~0x10)  |   (value ? 0x10 : 0));}
+        public bool _BankAsOffset   {get =>(_Flags & 0x80)    !=0;    set => _Flags = (byte)(     (_Flags & ~0x80)  |   (value ? 0x80 : 0));}
     }
 }
