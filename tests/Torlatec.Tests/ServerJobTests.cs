@@ -255,6 +255,14 @@ namespace Torlatec.Tests
             var bank = (BankStatement)StreamingManager.Clone(new BankStatement { _DaysSlip = 3, _BankAsOffset = true });
             Assert.Equal(3, bank._DaysSlip);
             Assert.True(bank._BankAsOffset);
+
+            // A document with user fields written for a client without them leaves the next one whole.
+            var docs = StreamingManagerReuse.Create();
+            docs.ClientAPIVersion = 74;
+            var withFields = new Document { _Text = "one" };
+            withFields.SetUserFields(new object[] { "x" });
+            docs.ToStream(new[] { withFields, new Document { _Text = "two" } });
+            Assert.Equal(new[] { "one", "two" }, StreamingManager.ToArray(typeof(Document), docs.ToByteArrayAndExit(), 74, 0).Cast<Document>().Select(d => d._Text));
         }
 
         [Fact]

@@ -392,9 +392,9 @@ namespace Torlatec.DataModel
             w.clientParm = this;
             _CompanyId = w.CompanyId;
 
-            // Materialised user fields are packed from the current field definitions; otherwise
-            // the raw custom field bytes are written unchanged for versions 11 and up.
-            var bytes = userFields?.PackFieldsInStreamingManager(UserFieldDef());
+            // User fields are written only for versions 11 and up: materialised ones are packed
+            // from the current field definitions, otherwise the raw bytes are written unchanged.
+            var bytes = SaveVersion >= 11 ? userFields?.PackFieldsInStreamingManager(UserFieldDef()) : null;
             if (bytes != null)
             {
                 w.writeBytes(bytes);
