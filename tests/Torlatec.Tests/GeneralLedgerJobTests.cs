@@ -82,8 +82,8 @@ namespace Torlatec.Tests
                 () => api.GenerateDepreciation(new[] { new FamClient() }, "DAY", "D", To));
             Assert.Equal(0L, api.MaxLineNumber("DAY").Result);
 
-            // A bank statement document that is not saved gives no task.
-            Assert.Null(api.ImportJournalLines(new BankImportFormatClient(), new VouchersClient(), false, From, To));
+            // A bank statement document that is not saved gives an error, not a call.
+            Assert.Equal(ErrorCodes.RecordNotInCache, api.ImportJournalLines(new BankImportFormatClient(), new VouchersClient(), false, From, To)?.Result);
         }
 
         [Fact]

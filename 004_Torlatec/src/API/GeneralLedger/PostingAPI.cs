@@ -708,10 +708,8 @@ namespace Torlatec.API.GeneralLedger
     public Task<ErrorCodes> ImportJournalLines(BankImportFormat Format, Document BankStatement, bool Append, DateTime FromDate, DateTime ToDate)
     {
       CheckCompany(BankStatement);
-      // A document without a RowId returns null, not a task, so an await on the result throws a
-      // NullReferenceException.
       if (BankStatement.RowId == 0)
-        return null;
+        return RetErr(ErrorCodes.RecordNotInCache);
 
       var cS = InitCall(ImportJournalGuid);
       cS.ToStream(Format);
