@@ -143,6 +143,7 @@ namespace Torlatec.API.GeneralLedger
                     }
                     else
                         l = 0x1ff;
+                    w.writeByte((byte)1); /* continue gltrans */
                     // The mask is written before Last is replaced, and the fields after it must
                     // follow this exact order for the reader.
                     w.writeNum(l);
@@ -180,7 +181,6 @@ namespace Torlatec.API.GeneralLedger
                 }
             }
             // Terminates the transaction list of this bank line.
-            w.writeByte((byte)1); /* continue gltrans */
             w.writeByte0(); /* no more lines */
             return transSum;
         }
