@@ -143,11 +143,12 @@ namespace Torlatec.API.Crm
         public Task<ErrorCodes> SendMail(DMCrm.CompanySMTP Smtp, IEnumerable<DMCrm.CrmCampaignMember> CampaignList, DMCrm.CrmFollowUp AddFollowUp = null)
         {
             CheckCompany(Smtp);
-            // This uses the same server method as the campaign overload but sends an explicit
-            // member list instead of a campaign row id.
+            // This uses the same server method as the campaign overload but sends a zero campaign
+            // row id and an explicit member list.
             var command = InitCall(new Guid(0x21AFF6D4, 0x4953, 0x47E4, 0x9D, 0x15, 0xB1, 0xC5, 0x22, 0x56, 0x63, 0x92));
             command.write(Smtp._Number);
-            command.writeByte((Byte)0); // No SmtpList
+            command.writeNum(0); // No Campaign
+            command.writeByte((Byte)1); // has a member list
             // The count is written before the entries so the server knows how many type and row
             // pairs to read. The sequence is enumerated twice, so it must yield the same items
             // both times.
