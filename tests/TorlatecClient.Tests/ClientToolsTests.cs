@@ -131,6 +131,13 @@ namespace TorlatecClient.Tests
         }
 
         [Fact]
+        public void ClientRows_ShowTheirOwnFields()
+        {
+            var line = new DebtorDeliveryNoteLineClient { _DiscountPct = 10, _Discount = 25.5 };
+            Assert.Equal(new double?[] { 10, 25.5 }, new[] { line.DiscountPct, line.Discount });
+        }
+
+        [Fact]
         public void CheckDebtorKeyWords_MergesRecordValuesIntoMailText()
         {
             Client.Init();

@@ -340,7 +340,7 @@ namespace Torlatec.ClientTools.DataModel
         [Display(Name = "Discount", ResourceType = typeof(DCOrderText))]
         public double? Discount
         {
-            get { return ClientHelper.DoubleTestNull(_DiscountPct); }
+            get { return ClientHelper.DoubleTestNull(_Discount); }
         }
         [Display(Name = "QtyPrice", ResourceType = typeof(InvTransText))]
         [Price]
