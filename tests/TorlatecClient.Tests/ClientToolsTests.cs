@@ -131,10 +131,23 @@ namespace TorlatecClient.Tests
         }
 
         [Fact]
-        public void ClientRows_ShowTheirOwnFields()
+        public void ClientRows_ShowTheirOwnFieldsAndReferences()
         {
             var line = new DebtorDeliveryNoteLineClient { _DiscountPct = 10, _Discount = 25.5 };
             Assert.Equal(new double?[] { 10, 25.5 }, new[] { line.DiscountPct, line.Discount });
+
+            Client.Init();
+            var employee = new EmployeeClient { _Number = "E1", _Name = "Anna" };
+            var getCache = ClientHelper.dlgGetCache;
+            ClientHelper.dlgGetCache = (id, type) => type == typeof(Employee) ? new SQLCache(new[] { employee }) : getCache(id, type);
+            try
+            {
+                Assert.Same(employee, new ProjectBudgetPivotClient { _CompanyId = 1, _Employee = "E1" }.EmployeeRef);
+            }
+            finally
+            {
+                ClientHelper.dlgGetCache = getCache;
+            }
         }
 
         [Fact]

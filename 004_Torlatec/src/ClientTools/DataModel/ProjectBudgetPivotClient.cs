@@ -69,7 +69,7 @@ namespace Torlatec.ClientTools.DataModel
         [Reporting]
         public PrCategoryClient RefPrCategory { get { return ClientHelper.GetRefClient<PrCategoryClient>(CompanyId, typeof(PrCategory), _PrCategory); } }
         [Reporting]
-        public ProjectClient EmployeeRef { get { return ClientHelper.GetRefClient<ProjectClient>(_CompanyId, typeof(Employee), _Employee); } }
+        public EmployeeClient EmployeeRef { get { return ClientHelper.GetRefClient<EmployeeClient>(_CompanyId, typeof(Employee), _Employee); } }
         #endregion
     }
 
