@@ -121,6 +121,7 @@ namespace TorlatecClient.Tests
             Assert.Equal("-0.1234", new PriceDouble(-0.1234).ToString("N2", inv));
             Assert.Equal("12.3", new PriceDouble(12.345).ToString("N1", inv));
             Assert.Equal(string.Empty, new PriceDouble(0).ToString("N2", inv));
+            Assert.Equal("Price 12.345", string.Format(inv, "Price {0}", new PriceDouble(12.345)));
 
             var day = new DateTime(2024, 3, 15);
             Assert.Equal(day.ToShortDateString(), new EmptyDateTime(day).ToString());

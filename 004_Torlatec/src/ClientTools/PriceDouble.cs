@@ -84,8 +84,8 @@ namespace Torlatec.ClientTools
             if (val == 0d)
                 return string.Empty;
             // Only formats whose second character is '2' (such as "N2") are widened to more
-            // decimals; any other format is used as given.
-            if (format.Length >= 2 && format[1] == '2')
+            // decimals; any other format, or none, is used as given.
+            if (format != null && format.Length >= 2 && format[1] == '2')
             {
                 // Math.Truncate keeps the fraction's sign for negatives, so the remainder tests
                 // still detect non-zero digits either way.
