@@ -380,7 +380,7 @@ namespace Torlatec.DirectDebitPayment
                         ZipArchiveEntry entry = archive.CreateEntry(fileName + paymFileContent.FileExtension);
                         using (Stream entryStream = entry.Open())
                         {
-                            StreamWriter writer = new StreamWriter(entryStream);
+                            StreamWriter writer = new StreamWriter(entryStream, Encoding.GetEncoding("iso-8859-1"));
                             writer.Write(paymFileContent.OutputString);
                             writer.Flush();
                         }
