@@ -144,6 +144,18 @@ namespace Cyvevia.Tests
             var company = agency.Single(x => x.BusinessIdentityCode == StandIn.Bic);
             Assert.Equal(Company.Id, company.Id);
             Assert.Equal("Exempel AB", company.Name);
+
+            // A failed company list leaves nothing cached, so the next call reads the list again.
+            using (var other = new Server("anna", "secret", "annan"))
+            {
+                communicator.SetServiceUrl(other.Url);
+                var second = new CommunicatorClass();
+                second.InitNew("anna", "secret");
+                other.Agencies[""] = "Tom";  // its company list is not found
+                Assert.ThrowsAny<Exception>(() => second.GetAgencies());
+                other.Agencies.Remove("");
+                Assert.Equal(new[] { "annan" }, ((AgenciesClass)second.GetAgencies()).Select(x => x.Id));
+            }
         }
 
         [Fact]

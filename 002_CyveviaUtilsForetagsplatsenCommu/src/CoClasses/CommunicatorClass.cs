@@ -790,13 +790,13 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
         {
             if (agencies == null)
             {
-                agencies = new CoClasses.Entities.AgenciesClass();
+                var newAgencies = new CoClasses.Entities.AgenciesClass();
 
                 AgencyResource agencyResource = CurrentApiClient.Client.GetAgencyResource();
 
                 foreach (Agency agency in agencyResource.List())
                 {
-                    IAgency Agency = ((CoClasses.Entities.AgenciesClass) agencies).Add();
+                    IAgency Agency = newAgencies.Add();
 
                     Agency.Name = agency.name;
                     // The agency's short name, not a numeric id, is what callers pass as agencyId.
@@ -811,6 +811,7 @@ namespace Cyvevia.Utils.Foretagsplatsen.Communication.Source.CoClasses
                         Company.Name = company.name;
                     }
                 }
+                agencies = newAgencies;
             }
             return agencies;
         }
